@@ -1,0 +1,181 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Threading.Tasks;
+
+namespace SydaTix
+{
+    /// <summary>
+    /// Interaction logic for EditNotes.xaml
+    /// </summary>
+    public partial class EditNotes : Window
+    {
+        public EditNotes(string cext,string cname)
+        {
+            this.InitializeComponent();
+            ext = cext;
+            name = cname;
+        }
+
+        string ext = "";
+        string name = "";
+
+        private static string SqlText(string value)
+        {
+            return (value ?? "").Replace("'", "''");
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Task.Factory.StartNew(() =>
+                {
+                    Version myVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+                    GoogleApi.TrackScreen("Edit Notes", "BOC", "Version: " + myVersion.ToString());
+                });
+            }
+            catch { }
+            try
+            {
+                if (ClassGlobals.BReg.GetKey("AlwaysOnTop") == "1")
+                {
+                    Topmost = true;
+                }
+                else
+                {
+                    Task.Factory.StartNew(() =>
+                    {
+                        System.Threading.Thread.Sleep(500);
+                        this.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(() =>
+                        {
+                            Topmost = true;
+                            Topmost = false;
+                        }));
+                    });
+                }
+            }
+            catch { }
+            try
+            {
+                bkPanel.Background = ClassGlobals.Globals.themeBrush;
+                this.FontSize = Convert.ToDouble(ClassGlobals.BReg.GetKey("CustomFontSize"));
+                this.FontFamily = new System.Windows.Media.FontFamily(ClassGlobals.BReg.GetKey("CustomFontFamily"));
+            }
+            catch { }
+            try
+            {
+                WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                Itempic.ImageSource = ClassGlobals.Globals.getCachedImageExtended(ext, name, false);
+                Itemtext.VerticalAlignment = VerticalAlignment.Center;
+                Itemtext.Text = (name + " (" + ext + ")").Replace("()","");
+                notesText.Text = getNotes(ext);
+                pnotesText.Text = getPNotes(ext);
+            }
+            catch { }
+            try
+            {
+            notesText.Focus();
+            }
+            catch { }
+            
+        }
+
+        private void SaveButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                try
+                {
+                    string justsaved = "insert into notes_table(ext,notes) values ('" + SqlText(ext) + "','" + notesText.Text.Replace("'", "") + "')";                    
+                    ClassGlobals.Globals.RunSQLScript("delete from notes_table where ext='" + SqlText(ext) + "'", true);
+                    try
+                    {
+                        ClassGlobals.Globals.arrayNotes.RemoveAll(item => item.Ext == ext);
+                    }
+                    catch { }
+                    if (!string.IsNullOrEmpty(notesText.Text))
+                    {
+                        ClassGlobals.Globals.RunSQLScript(justsaved, true);
+                    }
+                    else
+                    {
+                        ClassGlobals.Globals.RunSQLScript("delete from notes_table where ext='" + SqlText(ext) + "'", true);
+                    }
+                }
+                catch { }
+                try
+                {
+                    string justsaved = "insert into pnotes_table(myext,ext,notes) values ('" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "','" + SqlText(ext) + "','" + pnotesText.Text.Replace("'", "") + "')";
+                    ClassGlobals.Globals.RunSQLScript("delete from pnotes_table where ext='" + SqlText(ext) + "' and myext='" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "'", true);
+                    try
+                    {
+                        ClassGlobals.Globals.arrayPNotes.RemoveAll(item => item.Ext == ext);
+                    }
+                    catch { }
+                    if (!string.IsNullOrEmpty(pnotesText.Text))
+                    {
+                        ClassGlobals.Globals.RunSQLScript(justsaved, true);
+                    }
+                    else
+                    {
+                        ClassGlobals.Globals.RunSQLScript("delete from pnotes_table where ext='" + SqlText(ext) + "' and myext='" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "'", true);
+                    }
+                }
+                catch { }
+                this.Close();
+            }
+            catch { }
+        }
+        private string getNotes(string ext)
+        {
+            string retval = "";
+            ClassGlobals.Globals.UserNotes theren = null;
+            try
+            {
+                theren = ClassGlobals.Globals.arrayNotes.FirstOrDefault(r => r.Ext == ext);
+                if (theren != null)
+                {
+                    retval = theren.Notes;
+                }
+            }
+            catch 
+            {
+                retval = "";
+            }
+            return retval;
+        }
+        private string getPNotes(string ext)
+        {
+            string retval = "";
+            ClassGlobals.Globals.UserNotes theren = null;
+            try
+            {
+                theren = ClassGlobals.Globals.arrayPNotes.FirstOrDefault(r => r.Ext == ext);
+                if (theren != null)
+                {
+                    retval = theren.Notes;
+                }
+            }
+            catch
+            {
+                retval = "";
+            }
+            return retval;
+        }
+
+        private void ClearButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                notesText.Text = "";
+                notesText.Focus();
+                pnotesText.Text = "";
+            }
+            catch { }
+        }
+    }
+    
+}

@@ -1,0 +1,42 @@
+using Newtonsoft.Json;
+using System;
+using System.Threading.Tasks;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using PRIDALIN.Win.SDK.Model;
+using PRIDALIN.Win.SDK.Converters;
+
+namespace PRIDALIN.Win.SDK.Api
+{
+    public class Search
+    {
+        public static async Task<SearchReplyData> ExecuteAsync(SearchParams searchParams)
+        {            
+            var client = new HttpClient(new HttpClientHandler());            
+            var tsk = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + "search");
+            tsk.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);            
+            // SearchParamsConverter decides the request JSON shape, not the default property
+            // serialization.
+            tsk.Content = new StringContent( JsonConvert.SerializeObject(searchParams,Formatting.None,new SearchParamsConverter()) );
+            tsk.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+
+            SearchResponseData searchresponse;
+            using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
+            {
+                // Non-success statuses throw before parsing, so searchresponse is always assigned
+                // when reached.
+                response.EnsureSuccessStatusCode();
+                var jsonString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);                    
+                searchresponse = JsonConvert.DeserializeObject<SearchResponseData>(jsonString);
+            }
+            // Only the reply part is returned; any other response fields are dropped.
+            return searchresponse.reply;
+        }
+
+        public static SearchReplyData Execute(SearchParams searchParams)
+        {
+            return new SyncTask<SearchReplyData>().RunAsyncTaskAsSync(ExecuteAsync(searchParams));
+        }
+        
+    }
+}
