@@ -24,7 +24,7 @@ namespace OnPage
         /// </summary>
         public string _Token = "Failed";
         public string _Permissions = "None";
-        public string _ServiceURL = "https://api.onpage.com/v1";
+        public string _ServiceURL = System.Configuration.ConfigurationManager.AppSettings["ServiceURL"] ?? "https://api.onpage.com/v1";
 
         public MainWindow(string _user, string _password, string _recip, string _from)
         {
