@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using PRIDALIN.Win.SDK.Model;
+using TT.Win.SDK; using TT.Win.SDK.Model;
 using System.Linq;
 
 namespace PRIDALIN.Win.SDK.Api

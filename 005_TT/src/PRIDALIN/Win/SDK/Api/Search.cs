@@ -3,8 +3,8 @@ using System;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using PRIDALIN.Win.SDK.Model;
-using PRIDALIN.Win.SDK.Converters;
+using TT.Win.SDK; using TT.Win.SDK.Model;
+using TT.Win.SDK.Converters;
 
 namespace PRIDALIN.Win.SDK.Api
 {

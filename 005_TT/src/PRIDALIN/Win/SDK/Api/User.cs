@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using PRIDALIN.Win.SDK.Model;
+using TT.Win.SDK; using TT.Win.SDK.Model;
 using Newtonsoft.Json;
-using PRIDALIN.Win.SDK.Converters;
+using TT.Win.SDK.Converters;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Linq;
