@@ -34,7 +34,7 @@ using Microsoft.Xrm.Sdk.Soap;
 using Microsoft.Xrm.Sdk.WebServiceClient;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Navigation;
-using static SydaTix.ClassGlobals;
+using SydaTix.ClassGlobals;
 using DR = Blynclight.DeviceResult;
 using System.Windows.Markup;
 using System.DirectoryServices.AccountManagement;
