@@ -5,6 +5,7 @@ using System.Net.Http.Headers;
 using System.Net.Http;
 using TT.Win.SDK.Model;
 using TT.Win.SDK.Events;
+using PRIDALIN.Win.SDK.Api;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO;

@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using MimeTypes;
 
 namespace TT.Win.SDK.Model
 {
@@ -176,8 +177,22 @@ namespace TT.Win.SDK.Model
         {
             get
             {
-                return MimeTypeMap.GetFileTypeFromMime(this._mimeType);
+                return GetFileTypeFromMime(this._mimeType);
             }
+        }
+
+        // MediaTypeMap.Core maps only extensions and mime types, so the file type is read from the mime type here.
+        static FileType GetFileTypeFromMime(string mimeType)
+        {
+            if (string.IsNullOrEmpty(mimeType)) return FileType.Unassigned;
+            if (mimeType.StartsWith("image/")) return FileType.Image;
+            if (mimeType.StartsWith("video/")) return FileType.Video;
+            if (mimeType.StartsWith("text/")) return FileType.Text;
+            if (mimeType == "application/pdf") return FileType.PDF;
+            if (mimeType.Contains("excel") || mimeType.Contains("spreadsheet")) return FileType.Excel;
+            if (mimeType.Contains("msword") || mimeType.Contains("wordprocessing")) return FileType.Doc;
+            if (mimeType.Contains("powerpoint") || mimeType.Contains("presentation")) return FileType.PPT;
+            return FileType.Unknown;
         }
 
     }
