@@ -14,7 +14,7 @@ using System.Windows.Markup;
 using System.Windows.Interop;
 using SydaTix.ClassGlobals.Database;
 using System.Windows.Controls.Ribbon;
-using ConnectToCrm;
+using DradeRix;
 using Microsoft.Xrm.Sdk;
 using System.Runtime;
 using Telerik.Windows.Controls.RibbonView;

@@ -30,7 +30,7 @@ using Drariren;
 using System.Data.OleDb;
 using Telerik.Windows.Controls.GridView;
 using Trace;
-using ConnectToCrm;
+using DradeRix;
 
 namespace SydaTix {
     /// <summary>

@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Net.NetworkInformation;
 using System.Windows.Threading;
-using ConnectToCrm;
+using DradeRix;
 using Xceed.Wpf.Toolkit;
 using System.Threading;
 using TigerText.Windows.SDK;

@@ -13,7 +13,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using SydaTix.ClassData;
 using SydaTix.ClassGlobals;
-using ConnectToCrm;
+using DradeRix;
 using DR;
 using Telerik.Windows.Controls;
 

@@ -20,7 +20,7 @@ using System.Windows.Automation.Peers;
 using System.Data.SqlClient;
 using System.Data;
 
-using ConnectToCrm;
+using DradeRix;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 

@@ -40,7 +40,7 @@ namespace Microsoft.Crm.Sdk.Samples
 
 		public virtual Configuration GetServerConfiguration() { return config ?? new Configuration { OrganizationUri = new Uri("http://localhost/org") }; }
 
-		public static OrganizationServiceProxy GetOrganizationProxy(Configuration configuration) { return new InMemoryProxy(); }
+		public static InMemoryProxy GetOrganizationProxy(Configuration configuration) { return new InMemoryProxy(); }
 
 		protected DiscoveryServiceProxy GetDiscoveryProxy() { return null; }
 
@@ -55,9 +55,64 @@ namespace Microsoft.Crm.Sdk.Samples
 			return Enum.TryParse(authType, true, out t) ? t : AuthenticationProviderType.ActiveDirectory;
 		}
 
-		class InMemoryProxy : OrganizationServiceProxy
+		public class InMemoryProxy : OrganizationServiceProxy
 		{
-			public InMemoryProxy() : base((IServiceConfiguration<IOrganizationService>)null, (ClientCredentials)null) { }
+			public InMemoryProxy() : base(new LocalConfiguration(), new ClientCredentials()) { }
+
+			Dictionary<string, Type> proxyTypes = new Dictionary<string, Type>();
+
+			/// <summary>As the SDK's EnableProxyTypes (which needs a configuration read from a live server): records are
+			/// handed out as the early-bound classes of the loaded proxy types assemblies.</summary>
+			public new void EnableProxyTypes()
+			{
+				proxyTypes = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.IsDefined(typeof(ProxyTypesAssemblyAttribute), false))
+					.SelectMany(a => a.GetTypes()).Where(t => t.IsDefined(typeof(EntityLogicalNameAttribute), false))
+					.GroupBy(t => ((EntityLogicalNameAttribute)t.GetCustomAttributes(typeof(EntityLogicalNameAttribute), false)[0]).LogicalName)
+					.ToDictionary(g => g.Key, g => g.First());
+			}
+
+			Entity Typed(Entity e)
+			{
+				Type t;
+				if (!proxyTypes.TryGetValue(e.LogicalName, out t)) return e;
+				var c = (Entity)Activator.CreateInstance(t);
+				c.Id = e.Id;
+				foreach (var a in e.Attributes) c[a.Key] = a.Value;
+				return c;
+			}
+
+			/// <summary>Describes the organization service on this machine; the proxy never opens a channel to it.</summary>
+			class LocalConfiguration : IServiceConfiguration<IOrganizationService>, IEndpointSwitch
+			{
+				public Uri AlternateEndpoint { get { return null; } }
+				public Uri PrimaryEndpoint { get { return null; } }
+				public bool IsPrimaryEndpoint { get { return true; } }
+				public bool EndpointAutoSwitchEnabled { get; set; }
+				public event EventHandler<EndpointSwitchEventArgs> EndpointSwitched { add { } remove { } }
+				public event EventHandler<EndpointSwitchEventArgs> EndpointSwitchRequired { add { } remove { } }
+				public bool CanSwitch(Uri currentUri) { return false; }
+				public bool HandleEndpointSwitch() { return false; }
+				public void SwitchEndpoint() { }
+				public AuthenticationProviderType AuthenticationType { get { return AuthenticationProviderType.ActiveDirectory; } }
+				public System.ServiceModel.Description.ServiceEndpoint CurrentServiceEndpoint { get; set; } =
+					new System.ServiceModel.Description.ServiceEndpoint(System.ServiceModel.Description.ContractDescription.GetContract(typeof(IOrganizationService)));
+				public CrossRealmIssuerEndpointCollection CrossRealmIssuerEndpoints { get { return new CrossRealmIssuerEndpointCollection(); } }
+				public IssuerEndpoint CurrentIssuer { get; set; }
+				public IssuerEndpointDictionary IssuerEndpoints { get { return new IssuerEndpointDictionary(); } }
+				public PolicyConfiguration PolicyConfiguration { get { return null; } }
+				public ServiceEndpointDictionary ServiceEndpoints { get { return new ServiceEndpointDictionary(); } }
+				public SecurityTokenResponse Authenticate(ClientCredentials clientCredentials) { return null; }
+				public SecurityTokenResponse Authenticate(ClientCredentials clientCredentials, SecurityTokenResponse deviceSecurityToken) { return null; }
+				public SecurityTokenResponse Authenticate(System.IdentityModel.Tokens.SecurityToken securityToken) { return null; }
+				public SecurityTokenResponse AuthenticateCrossRealm(ClientCredentials clientCredentials, string appliesTo, Uri crossRealmSts) { return null; }
+				public SecurityTokenResponse AuthenticateCrossRealm(System.IdentityModel.Tokens.SecurityToken securityToken, string appliesTo, Uri crossRealmSts) { return null; }
+				public SecurityTokenResponse AuthenticateDevice(ClientCredentials clientCredentials) { return null; }
+				public System.ServiceModel.ChannelFactory<IOrganizationService> CreateChannelFactory() { throw new NotSupportedException(); }
+				public System.ServiceModel.ChannelFactory<IOrganizationService> CreateChannelFactory(ClientAuthenticationType clientAuthenticationType) { throw new NotSupportedException(); }
+				public System.ServiceModel.ChannelFactory<IOrganizationService> CreateChannelFactory(ClientCredentials clientCredentials) { throw new NotSupportedException(); }
+				public System.ServiceModel.ChannelFactory<IOrganizationService> CreateChannelFactory(TokenServiceCredentialType endpointType) { throw new NotSupportedException(); }
+				public IdentityProvider GetIdentityProvider(string userPrincipalName) { return null; }
+			}
 
 			static Entity Copy(Entity e, string name = null)
 			{
@@ -79,7 +134,7 @@ namespace Microsoft.Crm.Sdk.Samples
 			protected override Entity RetrieveCore(string entityName, Guid id, ColumnSet columnSet)
 			{
 				lock (Store)
-					if (Store.TryGetValue(id, out var e) && e.LogicalName == entityName) return Copy(e);
+					if (Store.TryGetValue(id, out var e) && e.LogicalName == entityName) return Typed(Copy(e));
 				throw new InvalidOperationException(entityName + " With Id = " + id + " Does Not Exist");
 			}
 
@@ -118,7 +173,7 @@ namespace Microsoft.Crm.Sdk.Samples
 				foreach (var o in q.Orders.Reverse())
 					rows = (o.OrderType == OrderType.Ascending ? rows.OrderBy(e => Value(e, o.AttributeName)) : rows.OrderByDescending(e => Value(e, o.AttributeName))).ToList();
 				if (q.TopCount.HasValue) rows = rows.Take(q.TopCount.Value).ToList();
-				return new EntityCollection(rows) { EntityName = q.EntityName };
+				return new EntityCollection(rows.Select(Typed).ToList()) { EntityName = q.EntityName };
 			}
 
 			static List<Entity> Join(List<Entity> rows, LinkEntity link)
