@@ -1,5 +1,10 @@
-// The project's own helper library DR.Dlib is not in the first commit; this holds the one member the paging window calls.
+// The project's own helper library DR.Dlib is not in the first commit; this holds the members that the paging window
+// and the main program (002, which references this part) call.
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
 
 namespace DR
 {
@@ -22,6 +27,30 @@ namespace DR
                 from = source.IndexOf(start, to + end.Length);
             }
             return found.ToArray();
+        }
+
+        /// <summary>The UTF-8 bytes of text in Base64.</summary>
+        public static string base64Encode(string text)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+        }
+
+        public static string GetFileContents(string path)
+        {
+            return File.ReadAllText(path);
+        }
+
+        /// <summary>The body of a GET of url; a failed request throws.</summary>
+        public static string GetPageContent(string url)
+        {
+            using (WebClient client = new WebClient())
+                return client.DownloadString(url);
+        }
+
+        /// <summary>Seconds as hh:mm:ss.</summary>
+        public static string timestringconv(int seconds)
+        {
+            return TimeSpan.FromSeconds(seconds).ToString(@"hh\:mm\:ss");
         }
     }
 }
