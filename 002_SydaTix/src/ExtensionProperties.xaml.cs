@@ -18,7 +18,7 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Diagnostics;
-using Atapi;
+using JulMar.Atapi;
 using System.DirectoryServices.AccountManagement;
 
 using System.Windows.Controls.Primitives;

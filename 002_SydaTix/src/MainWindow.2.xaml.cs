@@ -12,7 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using Telerik.Windows.Data;
-using ATAPI;
+using JulMar.Atapi;
 using SydaTix.ClassGlobals;
 using SydaTix.Properties;
 using System.Windows.Media.Animation;

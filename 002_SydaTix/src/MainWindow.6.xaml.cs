@@ -10,7 +10,7 @@ using System.Windows.Threading;
 using DradeRix;
 using Xceed.Wpf.Toolkit;
 using System.Threading;
-using TigerText.Windows.SDK;
+using TT.Win.SDK;
 using SydaTix.ClassGlobals;
 using System.Collections.Concurrent;
 using System.Linq;

@@ -24,7 +24,7 @@ using System.Windows.Automation;
 using System.Security.Principal;
 using System.Windows.Media.Animation;
 
-using Atapi;
+using JulMar.Atapi;
 
 using SydaTix.ClassGlobals;
 using SydaTix.ClassData;

@@ -30,7 +30,6 @@ using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Metadata;
 using Microsoft.Xrm.Sdk.Metadata.Query;
 using Microsoft.Xrm.Sdk.Query;
-using Microsoft.Xrm.Sdk.Soap;
 using Microsoft.Xrm.Sdk.WebServiceClient;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Navigation;

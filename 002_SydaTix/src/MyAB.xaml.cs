@@ -23,7 +23,7 @@ using System.ComponentModel;
 using System.Threading;
 using Telerik.Windows.Controls.FormatProviders;
 using Telerik.Windows.Controls.GridView;
-using TigerText.SDK;
+using TT.Win.SDK;
 
 namespace SydaTix
 {

@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using TigerText;
+using TT;
 using SydaTix.Properties;
 using SydaTix.JSON;
 
