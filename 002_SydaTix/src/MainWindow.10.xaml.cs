@@ -12,7 +12,6 @@ using System.Windows.Media.Effects;
 using Telerik.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Interop;
-using SydaTix.ClassGlobals.Database;
 using System.Windows.Controls.Ribbon;
 using DradeRix;
 using Microsoft.Xrm.Sdk;

@@ -26,10 +26,8 @@ using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Controls.RibbonView;
 using System.Windows.Controls.Ribbon;
 using System.ServiceModel.Syndication;
-using Drariren;
 using System.Data.OleDb;
 using Telerik.Windows.Controls.GridView;
-using Trace;
 using DradeRix;
 
 namespace SydaTix {

@@ -15,7 +15,6 @@ using System.Windows.Controls.Ribbon;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using SydaTix.ClassCustom;
-using SydaTix.WhCalllogData;
 
 namespace SydaTix {
     /// <summary>

@@ -603,7 +603,7 @@ namespace SydaTix
                 // The internet check runs on a worker thread and is not awaited, so
                 // Globals.HasInternet may still hold its previous value while the rest of startup
                 // runs.
-                Task t = Task.Factory.StartNew(() => Globals.HasInternet = Globals.CheckForInternet());
+                System.Threading.Tasks.Task t = System.Threading.Tasks.Task.Factory.StartNew(() => Globals.HasInternet = Globals.CheckForInternet());
             }
             catch
             {

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using TT;
 using SydaTix.Properties;
-using SydaTix.JSON;
 
 namespace SydaTix
 {
