@@ -1,5 +1,10 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls): the simple controls the program uses,
-// each the matching WPF control under the Telerik name, and the Office 2016 theme palette.
+// each the matching WPF control under the Telerik name, and the Office 2016 theme palette. The
+// ribbon is a tab control of ribbon tabs whose groups lay their buttons out in a row; the grid view
+// is a data grid that is disabled with a wait cursor while busy.
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace Telerik.Windows.Controls
@@ -13,6 +18,44 @@ namespace Telerik.Windows.Controls
     public class RadRibbonButton : System.Windows.Controls.Button { }
 
     public class RadRibbonComboBox : System.Windows.Controls.ComboBox { }
+
+    public class RadRibbonView : System.Windows.Controls.TabControl
+    {
+        public string ApplicationName { get; set; }
+
+        public string Title { get; set; }
+
+        public bool IsMinimized { get; set; }
+    }
+
+    public class RadRibbonTab : TabItem { }
+
+    public class RadRibbonGroup : ItemsControl
+    {
+        public RadRibbonGroup()
+        {
+            ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(WrapPanel)));
+        }
+
+        public object Header { get; set; }
+    }
+
+    public class RadGridView : DataGrid
+    {
+        public static readonly DependencyProperty IsBusyProperty =
+            DependencyProperty.Register(nameof(IsBusy), typeof(bool), typeof(RadGridView), new PropertyMetadata(false, (d, e) =>
+            {
+                var g = (RadGridView)d;
+                g.IsEnabled = !(bool)e.NewValue;
+                g.Cursor = (bool)e.NewValue ? Cursors.Wait : null;
+            }));
+
+        public bool IsBusy
+        {
+            get { return (bool)GetValue(IsBusyProperty); }
+            set { SetValue(IsBusyProperty, value); }
+        }
+    }
 
     // The theme colours the program sets; plain values kept for whoever styles with them.
     public class Office2016Palette

@@ -25,6 +25,24 @@ namespace Telerik.Windows.Controls
 
         public IEnumerable SpecialSlotsSource { get; set; }
 
+        private ViewDefinitionBase activeViewDefinition;
+        private DateTime currentDate = DateTime.Today;
+
+        // Raised when the shown view or date changes.
+        public event EventHandler VisibleRangeChanged;
+
+        public ViewDefinitionBase ActiveViewDefinition
+        {
+            get { return activeViewDefinition; }
+            set { activeViewDefinition = value; VisibleRangeChanged?.Invoke(this, EventArgs.Empty); }
+        }
+
+        public DateTime CurrentDate
+        {
+            get { return currentDate; }
+            set { currentDate = value; VisibleRangeChanged?.Invoke(this, EventArgs.Empty); }
+        }
+
         // Brings the first shown appointment that overlaps the slot into view.
         public void ScrollIntoView(Slot slot)
         {
