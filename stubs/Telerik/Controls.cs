@@ -1,10 +1,11 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls): the simple controls the program uses,
 // each the matching WPF control under the Telerik name, and the Office 2016 theme palette. The
-// ribbon is a tab control of ribbon tabs whose groups lay their buttons out in a row; the grid view
-// is a data grid that is disabled with a wait cursor while busy.
+// ribbon is a tab control of ribbon tabs showing their groups in a row, each group a group box laying
+// its buttons out in a row; the grid view is a data grid, disabled with a wait cursor while busy.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Markup;
 using System.Windows.Media;
 
 namespace Telerik.Windows.Controls
@@ -28,16 +29,45 @@ namespace Telerik.Windows.Controls
         public bool IsMinimized { get; set; }
     }
 
-    public class RadRibbonTab : TabItem { }
-
-    public class RadRibbonGroup : ItemsControl
+    // A ribbon tab shows its groups side by side.
+    [ContentProperty(nameof(Items))]
+    public class RadRibbonTab : TabItem
     {
-        public RadRibbonGroup()
+        private readonly ItemsControl row = RadRibbonGroup.Row();
+
+        public RadRibbonTab()
         {
-            ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(WrapPanel)));
+            Content = row;
         }
 
-        public object Header { get; set; }
+        public ItemCollection Items
+        {
+            get { return row.Items; }
+        }
+    }
+
+    // A ribbon group is a group box showing its header over its buttons side by side.
+    [ContentProperty(nameof(Items))]
+    public class RadRibbonGroup : System.Windows.Controls.GroupBox
+    {
+        private readonly ItemsControl row = Row();
+
+        public RadRibbonGroup()
+        {
+            Content = row;
+        }
+
+        public ItemCollection Items
+        {
+            get { return row.Items; }
+        }
+
+        internal static ItemsControl Row()
+        {
+            var panel = new FrameworkElementFactory(typeof(StackPanel));
+            panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            return new ItemsControl { ItemsPanel = new ItemsPanelTemplate(panel) };
+        }
     }
 
     public class RadGridView : DataGrid
