@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SydaTix
+{
+    public partial class App : Application
+    {
+    }
+}
