@@ -18,18 +18,6 @@ namespace SydaTix
     /// </summary>
     public partial class MainWindow : Window
     {
-        Dispatcher dispatcher;
-
-        private ClassCustom.statusBarData sbDataLive;
-        private ClassCustom.extClass myExt;
-        private ClassCustom.mycallClass myCalls;
-        private ClassGlobals.Globals.CallsClass mySelectedCall;
-
-        Version ver;
-        BitmapImage iconPending = Application.Current.TryFindResource("PendingTransferImage") as BitmapImage;
-
-        private System.Timers.Timer MyCallsTimer;
-        private System.Timers.Timer VariableTimer;
 
         
         /// <summary>
