@@ -1,0 +1,46 @@
+using System.Windows;
+using SydaTix.ClassGlobals;
+
+namespace SydaTix
+{
+    /// <summary>
+    /// Interaction logic for SecureLogin.xaml
+    /// Asks for the extension this client runs as; the caller then applies the security rights
+    /// for the stored Extension key.
+    /// </summary>
+    public partial class SecureLogin : Window
+    {
+        public SecureLogin()
+        {
+            InitializeComponent();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (BReg.GetKey("AlwaysOnTop") == "1")
+                {
+                    this.Topmost = true;
+                }
+            }
+            catch { }
+            try
+            {
+                extText.Text = BReg.GetKey("Extension");
+                extText.Focus();
+            }
+            catch { }
+        }
+
+        private void okButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                BReg.SetKey("Extension", extText.Text.Trim());
+                this.DialogResult = true;
+            }
+            catch { }
+        }
+    }
+}
