@@ -45,7 +45,7 @@ namespace SydaTix
         /// extension by name; custom global, custom local and range groups list their members by
         /// their Order value. EGloading is true while the rebuild runs.
         /// </summary>
-        private void getExtsGroupOld(string tofind)
+        private void getExtsGroup(string tofind)
         {
             // Runs off the UI thread, so the label updates at the end have to be marshalled back
             // through the dispatcher.
@@ -97,7 +97,7 @@ namespace SydaTix
 
                     if (tofind == "All")
                     {
-                        devset = Globals.cdExt
+                        devset = Globals.cdExt.Where(p => SearchGlobal || p.Name.ToUpper().Contains(SearchString.ToUpper()) || p.Ext.Contains(SearchString))
                         .OrderBy(p => p.Name);
 
 

@@ -195,7 +195,7 @@ namespace SydaTix.ClassGlobals
 
         public static void RemoveFromExcluded(string myext, string ext) { Execute("delete from excluded_table where myext=@m and ext=@e", "@m", myext, "@e", ext); }
 
-        private static void Execute(string sql, params object[] nameValues)
+        public static void Execute(string sql, params object[] nameValues)
         {
             try
             {
@@ -296,7 +296,7 @@ namespace SydaTix.ClassGlobals
         public static string GetMyPhonesIP() { return GetAnotherPhonesIP(BReg.GetKey("Extension")); }
         public static string GetAnotherPhonesIP(string ext) { return Strings("select ipaddr from registeredphones_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
         public static string getUpdateVersion(string fileName) { return getFileVer(Path.Combine(UpdateFileLocation ?? "", fileName)); }
-        public static bool hasNewChatMessage() { return Rows("select top 1 id from chat_table where toext=@e and isread=0", "@e", BReg.GetKey("Extension")).Count > 0; }
+        public static bool hasNewChatMessage() { return Rows("select top 1 toext from chat_table where toext=@e and msgread=0", "@e", BReg.GetKey("Extension")).Count > 0; }
         public static void SendHeartBeat(string version)
         {
             Execute("delete from usage_table where ext=@e and pcname=@p", "@e", BReg.GetKey("Extension"), "@p", Environment.MachineName + Environment.UserName);
