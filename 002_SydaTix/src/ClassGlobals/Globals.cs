@@ -273,7 +273,7 @@ namespace SydaTix.ClassGlobals
         public static void loadHunttoArray() { arrayHuntName = Rows("select ext, name from huntstatus_table").Select(r => Text(r[0]) + "," + Text(r[1])).ToList(); }
         public static void loadHlogStatus() { hlogin = Strings("select ext from huntstatus_table where status='IN'"); hlogout = Strings("select ext from huntstatus_table where status='OUT'"); }
         public static void loadHlogStatusSl() { loadHlogStatus(); MyHGLOGActive = hlogin.Contains(BReg.GetKey("Extension")); }
-        public static void loadOnPageExt() { OnPageExts = Strings("select ext from ad_table where " + "onpage" + " <> ''"); hasOnPage = OnPageExts.Count > 0; }
+        public static void loadOnPageExt() { OnPageExts = Strings("select ext from ad_table where onpage <> ''"); hasOnPage = OnPageExts.Count > 0; }
         public static void loadPrimaryLines() { dups = Strings("select number from devices_table group by number having count(*) > 1"); }
         public static void loadScripts() { reportedScripts.Clear(); }
         public static void loadBAUsers() { baIPs = Rows("select ext, ipaddr from registeredphones_table").GroupBy(r => Text(r[0])).ToDictionary(g => g.Key, g => Text(g.First()[1])); }
