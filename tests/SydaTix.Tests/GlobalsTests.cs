@@ -102,4 +102,18 @@ public class GlobalsTests : IDisposable
         Assert.Equal("ann@chat.test", Globals.getXMPP("201", "ann@desk.test", "").Jid);
         Assert.Null(Globals.getXMPP("305", "", ""));
     }
+
+    [Fact]
+    public void TaggedExtensionsAreSavedAndReadBackAfterNilEntriesAreRepaired()
+    {
+        string file = System.IO.Path.GetTempFileName();
+        try
+        {
+            DR.XML.SerializeObject(new System.Collections.Generic.List<string> { "201", null, "305" }, file);
+            Assert.Contains("xsi:nil=\"true\"", Globals.GetFileContents(file));
+            Globals.FixXMLFile(file, "xsi:nil=\"true\"");
+            Assert.Equal(new[] { "201", "", "305" }, DR.XML.DeSerializeObject<System.Collections.Generic.List<string>>(file));
+        }
+        finally { System.IO.File.Delete(file); }
+    }
 }

@@ -191,9 +191,9 @@ namespace SydaTix.ClassGlobals
 
         public static void deleteLocal(string location) { Execute("delete from customphonebook_table where location=@l and locationtype='LOCAL' and localuser=@u", "@l", location, "@u", BReg.GetKey("Extension")); }
 
-        public static void InsertIntoExcluded(string myext, string ext) { Execute("insert into excluded_table(myext, ext) values (@m, @e)", "@m", myext, "@e", ext); }
+        public static void InsertIntoExcluded(string myext, string ext) { Execute("insert into excluded_table(ext, exttoexclude) values (@m, @e)", "@m", myext, "@e", ext); }
 
-        public static void RemoveFromExcluded(string myext, string ext) { Execute("delete from excluded_table where myext=@m and ext=@e", "@m", myext, "@e", ext); }
+        public static void RemoveFromExcluded(string myext, string ext) { Execute("delete from excluded_table where ext=@m and exttoexclude=@e", "@m", myext, "@e", ext); }
 
         public static void Execute(string sql, params object[] nameValues)
         {
@@ -277,7 +277,13 @@ namespace SydaTix.ClassGlobals
         public static void loadPrimaryLines() { dups = Strings("select number from devices_table group by number having count(*) > 1"); }
         public static void loadScripts() { reportedScripts.Clear(); }
         public static void loadBAUsers() { baIPs = Rows("select ext, ipaddr from registeredphones_table").GroupBy(r => Text(r[0])).ToDictionary(g => g.Key, g => Text(g.First()[1])); }
-        public static void loadBARules() { baRights = Rows("select ext, rights from redirectrules_table").GroupBy(r => Text(r[0])).ToDictionary(g => g.Key, g => Text(g.First()[1])); }
+        /// <summary>Boss/assistant rights: this console may handle the calls of the people whose directory entry names it as assistant or secretary.</summary>
+        public static void loadBARules()
+        {
+            string me = BReg.GetKey("Extension"), myName = BReg.GetKey("ExtensionName");
+            baRights = Rows("select ext from ad_table where assistant in (@e, @n) or secretary in (@e, @n)", "@e", me, "@n", myName)
+                .Select(r => Text(r[0])).Distinct().ToDictionary(e => e, e => "CALLS,PARTICIPANT,REDIRECT");
+        }
         public static void loadXMPP() { cdXMPP = Rows("select ext, email, upn, jid, presence, status from ad_table").Select(r => new cacheXMPP(Text(r[0]), Text(r[1]), Text(r[2]), Text(r[3]), Text(r[4]), Text(r[5]))).ToList(); }
         public static void loadGoogleXMPP() { loadXMPP(); }
         public static void loadLync() { cdLync = Rows("select email, presence, status, note from ad_table").Select(r => new cacheLync(Text(r[0]), Text(r[1]), Text(r[2]), Text(r[3]))).ToList(); }
@@ -288,8 +294,10 @@ namespace SydaTix.ClassGlobals
         public static bool hasBARights(string ext, string right) { string r; return baRights.TryGetValue(ext ?? "", out r) && r.ToUpper().Contains(right.ToUpper()); }
         public static string getBAIPAddress(string ext) { string ip; return baIPs.TryGetValue(ext ?? "", out ip) ? ip : ""; }
         public static bool RedirectAllowed(string ext) { return hasBARights(ext, "REDIRECT"); }
-        public static bool IsGlobalABChangeAllowed() { return Rows("select ext from gabkeystore_table where ext=@e", "@e", BReg.GetKey("Extension")).Count > 0; }
-        public static bool IsPictureChangeAllowed() { return BReg.GetKey("PictureChange") == "1"; }
+        public static bool IsGlobalABChangeAllowed() { return Allowed("GlobalABChange"); }
+        public static bool IsPictureChangeAllowed() { return Allowed("PictureChange"); }
+        /// <summary>A permission setting holds "True" for everyone, or the extensions it is given to, comma separated.</summary>
+        private static bool Allowed(string setting) { string v = getSetting(setting); return v == "True" || v.Split(',').Select(e => e.Trim()).Contains(BReg.GetKey("Extension")); }
         public static void SetSecurity(string ext) { HasSecurity = true; HasGlobalEditPermission = IsGlobalABChangeAllowed(); ImageUpdateAllowed = IsPictureChangeAllowed(); }
         public static string getOnPageID(string ext) { return Strings("select onpage from ad_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
         public static string GetSEPFromExt(string ext) { return Strings("select name from devices_table where number=@e", "@e", ext).FirstOrDefault() ?? ""; }
