@@ -347,7 +347,7 @@ namespace SydaTix
             {
                foreach (Globals.cachGlobalAB item in globalLV.SelectedItems)
                {
-                  Globals.RunSQLScript("delete from globalab_table where rowguid='" + (item.Rowguid ?? "").Replace("'", "''") + "'", true);
+                  Globals.Execute("delete from globalab_table where rowguid=@rowguid", "@rowguid", item.Rowguid);
                   Globals.cdGlobalAB.RemoveAll(delegate (Globals.cachGlobalAB item2) { return item2.Rowguid == item.Rowguid; });
                }
                loadGABCat();

@@ -109,25 +109,30 @@ namespace SydaTix.ClassGlobals
             try
             {
                 using (SqlConnection con = new SqlConnection(BData.DBConnString))
-                using (SqlCommand cmd = new SqlCommand(sql, con))
-                {
-                    for (int i = 0; i < nameValues.Length; i += 2)
-                        cmd.Parameters.AddWithValue((string)nameValues[i], nameValues[i + 1] ?? "");
-                    con.Open();
-                    using (SqlDataReader r = cmd.ExecuteReader())
-                        while (r.Read())
-                        {
-                            object[] row = new object[r.FieldCount];
-                            r.GetValues(row);
-                            rows.Add(row.Select(v => v is DBNull ? null : v).ToArray());
-                        }
-                }
+                using (SqlCommand cmd = Command(sql, con, nameValues))
+                using (SqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read())
+                    {
+                        object[] row = new object[r.FieldCount];
+                        r.GetValues(row);
+                        rows.Add(row.Select(v => v is DBNull ? null : v).ToArray());
+                    }
             }
             catch (Exception ex)
             {
                 BError.report_error("Globals: " + ex.Message);
             }
             return rows;
+        }
+
+        /// <summary>The command for sql on the opened connection, with its parameters given as name, value pairs.</summary>
+        private static SqlCommand Command(string sql, SqlConnection con, object[] nameValues)
+        {
+            SqlCommand cmd = new SqlCommand(sql, con);
+            for (int i = 0; i < nameValues.Length; i += 2)
+                cmd.Parameters.AddWithValue((string)nameValues[i], nameValues[i + 1] ?? "");
+            con.Open();
+            return cmd;
         }
 
         private static string Text(object value) { return value == null ? "" : value.ToString(); }
@@ -200,13 +205,8 @@ namespace SydaTix.ClassGlobals
             try
             {
                 using (SqlConnection con = new SqlConnection(BData.DBConnString))
-                using (SqlCommand cmd = new SqlCommand(sql, con))
-                {
-                    for (int i = 0; i < nameValues.Length; i += 2)
-                        cmd.Parameters.AddWithValue((string)nameValues[i], nameValues[i + 1] ?? "");
-                    con.Open();
+                using (SqlCommand cmd = Command(sql, con, nameValues))
                     cmd.ExecuteNonQuery();
-                }
             }
             catch (Exception ex)
             {
