@@ -126,6 +126,7 @@ namespace Microsoft.Crm.Sdk.Samples
 				var c = Copy(entity);
 				if (c.Id == Guid.Empty) c.Id = Guid.NewGuid();
 				c[c.LogicalName + "id"] = c.Id;
+				if (!c.Contains("createdon")) c["createdon"] = DateTime.UtcNow;
 				if (entity.LogicalName == "phonecall" || entity.LogicalName == "task" || entity.LogicalName == "email") c["activityid"] = c.Id;
 				lock (Store) Store[c.Id] = c;
 				return c.Id;

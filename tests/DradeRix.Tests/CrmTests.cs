@@ -34,7 +34,7 @@ public class CrmTests
     public void AddedCallsLinkTheCallerAndTheUserByDirection()
     {
         Guid contact = Put("contact", "fullname", "Jane Doe"), account = Put("account", "name", "Acme"), lead = Put("lead", "lastname", "Lee");
-        Guid user = ServerConnection.CurrentUserId;
+        Guid user = ServerConnection.CurrentUserId, older = Put("phonecall", "createdon", DateTime.UtcNow.AddDays(-1));
         Func<Guid, bool, string, string, Guid>[] adds =
         {
             (id, o, d, p) => crm.AddPhoneCall(id, o, d, false, p, "out", 1), (id, o, d, p) => crm.AddPhoneCallInbound(id, o, d, false, p, "in", 1),
@@ -49,7 +49,8 @@ public class CrmTests
             Assert.Equal(PhoneCallState.Open, call.StateCode);
             Assert.Equal(i % 2 == 0 ? new[] { callers[i], user } : new[] { user, callers[i] }, new[] { Party(call, true), Party(call, false) });
         }
-        Assert.Equal(6, crm.getPhoneCallAll().Count);
+        Assert.Equal(7, crm.getPhoneCallAll().Count);
+        Assert.Equal(older, crm.getPhoneCallAll()[6].Id);
     }
 
     [Fact]
