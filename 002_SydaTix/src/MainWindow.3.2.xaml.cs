@@ -437,6 +437,7 @@ namespace SydaTix
                 if (BReg.GetKey("TigerTextShowIncoming")=="1")
                 {
                     // The stored password is base64-decoded before login.
+                    TT.Win.SDK.Global.API_Base_Url = BReg.GetKey("TigerTextURL");
                     loginReplyData = TT.Win.SDK.Api.Authentication.Login(BReg.GetKey("TigerTextUser"), Globals.base64Decode(BReg.GetKey("TigerTextPassword")), "1.0", BReg.GetKey("ExtensionName") + " Bot");
                     TT.Win.SDK.Api.Events.MessageReceivedEvent += Events_MessageReceivedEvent;
                     TT.Win.SDK.Api.Events.StartListening();

@@ -26,6 +26,7 @@ namespace SydaTix
             body = _body;
                // Login runs in the constructor, before the window shows, and its reply is stored
                // but not read in this class. The stored password is base64-decoded before use.
+               TT.Win.SDK.Global.API_Base_Url = ClassGlobals.BReg.GetKey("TigerTextURL");
                loginReplyData = TT.Win.SDK.Api.Authentication.Login(ClassGlobals.BReg.GetKey("TigerTextUser"), ClassGlobals.Globals.base64Decode(ClassGlobals.BReg.GetKey("TigerTextPassword")), "1.0", ClassGlobals.BReg.GetKey("ExtensionName") + " Bot", "");
         }
 

@@ -2,7 +2,7 @@
 // everything in memory. It serves the SDK's routes under Url: login, logout, events, message, message/{id},
 // message/{id}/attachment/{n}, message/status, user, user/{address}, user/{address}/organization[/{token}],
 // confirm_email, roster, search and metadata/{token}. Accounts and organizations are added with AddUser/AddOrganization.
-// Run: TTServer.exe port user password  (then pass http://127.0.0.1:port/v2/ as the SDK's apiBaseUrl).
+// Run: TTServer.exe port user password [user password ...]  (then pass http://127.0.0.1:port/v2/ as the SDK's apiBaseUrl).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -185,20 +185,22 @@ namespace TTServer
         {
             ctx.Response.SendChunked = true;
             ctx.Response.ContentType = "text/event-stream";
+            string line = null;
             try
             {
                 using (StreamWriter writer = new StreamWriter(ctx.Response.OutputStream, new UTF8Encoding(false)))
                 {
                     writer.AutoFlush = true;
-                    string line;
                     while (me.Inbox.TryTake(out line))
                         writer.WriteLine(line);
                     writer.WriteLine(Event("solnoren:iq:client_advisory", new JObject { ["advisory"] = "replay_stop" }));
                     while (true)
-                        writer.WriteLine(me.Inbox.TryTake(out line, 1000) ? line : "");
+                        writer.WriteLine(line = me.Inbox.TryTake(out line, 250) ? line : "");
                 }
             }
-            catch { }
+            // The connection is gone: an event whose write failed waits for the next listener.
+            catch { if (!string.IsNullOrEmpty(line)) me.Inbox.Add(line); }
+            finally { ctx.Response.Abort(); }
         }
 
         private static string Event(string type, JObject data) => "data:" + new JObject { ["event"] = new JObject { [type] = data } }.ToString(Formatting.None);
@@ -277,8 +279,8 @@ namespace TTServer
                 byte[] data = Latin1.GetBytes(part.Substring(split + 4, part.Length - split - 6));
                 string name = head.Substring(head.IndexOf("name=") + 5).Split(';', '\r')[0].Trim('"');
                 string type = head.Split('\n').Select(h => h.Trim()).FirstOrDefault(h => h.StartsWith("Content-Type:", StringComparison.OrdinalIgnoreCase));
-                if (type != null && !type.Contains("text/plain"))
-                    files.Add(Tuple.Create(type.Substring(13).Trim(), data));
+                if (name == "attachment" || name == "avatar")
+                    files.Add(Tuple.Create(type?.Substring(13).Trim(), data));
                 else
                     fields[name] = Encoding.UTF8.GetString(data);
             }
@@ -319,7 +321,8 @@ namespace TTServer
         {
             using (MessagingServer server = new MessagingServer(int.Parse(args[0])))
             {
-                server.AddUser(args[1], args[2], args[1]);
+                for (int i = 1; i + 1 < args.Length; i += 2)
+                    server.AddUser(args[i], args[i + 1], args[i]);
                 Console.WriteLine("Messaging service stand-in at " + server.Url + "; Enter stops it.");
                 Console.ReadLine();
             }

@@ -84,11 +84,14 @@ public class SdkTests : IDisposable
             Assert.Equal("waiting for you", received[0].body);
             Assert.Equal(ann, received[0].sender_token);
             Events.StopListening();
-            Thread.Sleep(1500);
+            Thread.Sleep(4000); // the stopped listener drops its stream at the next keep-alive line
             Authentication.Login("ann", "pw-a");
             Message.SendMessage("too late", bob);
             Thread.Sleep(1500);
             Assert.Single(received);
+            Authentication.Login("bob", "pw-b");
+            Events.StartListening();
+            Assert.Equal("too late", Wait(() => received.Skip(1).FirstOrDefault())?.body);
         }
         finally { Events.MessageReceivedEvent -= onMessage; }
     }
@@ -110,9 +113,10 @@ public class SdkTests : IDisposable
     {
         string org = server.AddOrganization("Front desk", ann, bob);
         Authentication.Login("ann", "pw-a");
-        byte[] file = { 137, 80, 78, 71, 0, 255, 13, 10 };
-        MessageEventData sent = Message.SendMessage("see scan", bob, org, new List<AttachedFile> { new AttachedFile { FullFileName = "scan.png", FileContents = file } });
-        Assert.Equal("image/png", sent.attachmentMimeType);
+        byte[] file = { 67, 97, 108, 108, 32, 48, 50, 48, 49, 13, 10 };
+        MessageEventData sent = Message.SendMessage("see notes", bob, org, new List<AttachedFile> { new AttachedFile { FullFileName = "notes.txt", FileContents = file } });
+        Assert.Equal("text/plain", sent.attachmentMimeType);
+        Assert.True(sent.IsSenderSelf);
         Assert.Equal(org, Message.GetMessage(sent.message_id).recipient_organization);
         Assert.Equal(file, Message.GetAttachmentAsync(sent.message_id).Result);
     }
@@ -162,6 +166,7 @@ public class SdkTests : IDisposable
         me.emails = new List<UserEmail> { new UserEmail { address = "ann@desk.test" } };
         Assert.Equal(ann, User.UpdateUser(me));
         Assert.Equal("Team lead", User.GetUser("ann@desk.test").title);
+        Assert.Equal(ann, User.GetUser(ann).unique_id);
         Assert.True(User.ConfirmEmail("ann@desk.test", null, ann));
         Assert.True(User.GetUser(ann).emails.Single().verified);
     }

@@ -278,8 +278,9 @@ namespace SydaTix.ClassGlobals {
 				CheckKey("PredictiveTransfer", "1");
 				CheckKey("PTPrompt", "1");
 				CheckKey("TigerTextUser", "User");
-				CheckKey("TigerPassword", Globals.base64Encode("Password"));
+				CheckKey("TigerTextPassword", Globals.base64Encode("Password"));
 				CheckKey("TigerTextShowIncoming", "0");
+				CheckKey("TigerTextURL", TT.Win.SDK.Global.API_Base_Url);
 				CheckKey("SearchLimit", "199");
 				CheckKey("CRMEnabled", "0");
 				CheckKey("CRMServer", "https://crm.dynamics.com");

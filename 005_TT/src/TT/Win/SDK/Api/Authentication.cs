@@ -106,6 +106,7 @@ namespace TT.Win.SDK.Api
                         "{0}:{1}",
                         tempResponse.reply.auth.key,
                         tempResponse.reply.auth.secret)));
+            Global.CurrentUser = tempResponse.reply.user;
 
             return tempResponse.reply;
         }

@@ -26,6 +26,12 @@ namespace TT.Win.SDK.Converters
         {
             serializer.NullValueHandling = NullValueHandling.Ignore;
 
+            // if unique_id is not populated - use the token
+            if (String.IsNullOrEmpty(((UserData)value).unique_id))
+            {
+                ((UserData)value).unique_id = ((UserData)value).token;
+            }
+
             JObject jsonObject;
             jsonObject = JObject.FromObject(value);
 
@@ -47,12 +53,6 @@ namespace TT.Win.SDK.Converters
             {
                 JToken phones = JToken.FromObject(((UserData)value).phones.Select(e => e.phone).ToList());
                 jsonObject.Add("phones", phones);
-            }
-
-            // if unique_id is not populated - use the token
-            if (String.IsNullOrEmpty(((UserData)value).unique_id))
-            {
-                ((UserData)value).unique_id = ((UserData)value).token;
             }
 
             // try to get rid of null/empty values
