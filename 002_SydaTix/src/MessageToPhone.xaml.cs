@@ -116,7 +116,7 @@ namespace SydaTix
         /// </summary>
         void sendMessage(string toExt, string toName)
         {
-            Globals.PMInsertMessage(toExt, toName, MyExt, MyName, "", "Message", msgText.Text, "From: " + MyName + "(" + MyExt + ")", "", "", "", "TEXT");
+            Globals.PMInsertMessage(toExt, toName, MyExt, MyName, "", "Message", msgText.Text, "From: " + MyName + "(" + MyExt + ")", "", "", "", "BOCFORWARD");
         }
     }
 }

@@ -220,22 +220,22 @@ namespace SydaTix.ClassGlobals
             Execute("insert into actionslog_table(ext, action, actiontype, actiontime) values (@e, @a, @t, @d)", "@e", BReg.GetKey("Extension"), "@a", action, "@t", type, "@d", DateTime.Now);
         }
 
-        /// <summary>Stores a message for an extension (pending message list).</summary>
-        public static void PMInsertMessage(string fromUser, string fromName, string ext, string extName, string company, string time, string subject,
-            string body, string title, string number, string email, string type, string when = null)
+        /// <summary>Queues a message, key press or page for the phone server as an operation of its type: for the target (a phone's IP,
+        /// an extension or a group) from the sender, with the text and the line under it.</summary>
+        public static void PMInsertMessage(string target, string targetName, string from, string fromName, string company, string subject, string text,
+            string fromLine, string title, string number, string email, string type, string when = null)
         {
-            Execute("insert into operations_table(fromuser, fromname, ext, extname, company, msgtime, subject, body, title, number, email, msgtype, created) " +
-                "values (@fu, @fn, @e, @en, @c, @t, @s, @b, @ti, @n, @em, @ty, @w)", "@fu", fromUser, "@fn", fromName, "@e", ext, "@en", extName, "@c", company,
-                "@t", time, "@s", subject, "@b", body, "@ti", title, "@n", number, "@em", email, "@ty", type, "@w", when ?? DateTime.Now.ToString());
+            Execute("insert into operations_table(operation, server, exten, destination, sep) values (@o, @s, @e, @d, @p)",
+                "@o", type, "@s", target, "@e", from, "@d", text, "@p", fromLine);
         }
 
         public static void SetMyStatus(string ext, string name, string status, string notes, string returnDate)
         {
             arrayUserStatus.RemoveAll(s => s.Ext == ext);
             arrayUserStatus.Add(new UserStatus(ext, name, status, notes, returnDate));
-            Execute("delete from operations_table where ext=@e and msgtype='STATUS'", "@e", ext);
-            Execute("insert into operations_table(ext, extname, subject, body, title, msgtype, created) values (@e, @n, @s, @b, @r, 'STATUS', @w)",
-                "@e", ext, "@n", name, "@s", status, "@b", notes, "@r", returnDate, "@w", DateTime.Now.ToString());
+            Execute("delete from operations_table where operation='STATUS' and exten=@e", "@e", ext);
+            Execute("insert into operations_table(operation, server, exten, destination, sep) values ('STATUS', @r, @e, @s, @b)",
+                "@r", returnDate, "@e", ext, "@s", status, "@b", notes);
         }
 
         public static UserStatus getUserStatus(string ext)
@@ -245,8 +245,8 @@ namespace SydaTix.ClassGlobals
 
         public static void loadUserStatus()
         {
-            arrayUserStatus = Rows("select ext, extname, subject, body, title from operations_table where msgtype='STATUS'")
-                .Select(r => new UserStatus(Text(r[0]), Text(r[1]), Text(r[2]), Text(r[3]), Text(r[4]))).ToList();
+            arrayUserStatus = Rows("select exten, server, destination, sep from operations_table where operation='STATUS'")
+                .Select(r => new UserStatus(Text(r[0]), getCachedExt(Text(r[0])).Name, Text(r[2]), Text(r[3]), Text(r[1]))).ToList();
         }
 
         public static void loadUserNotes() { arrayNotes = Rows("select ext, notes from notes_table").Select(r => new UserNotes(Text(r[0]), Text(r[1]))).ToList(); }
@@ -269,7 +269,7 @@ namespace SydaTix.ClassGlobals
         public static void loadHB() { arrayHB = Strings("select ext from registeredphones_table where reg='1'"); }
         public static void loadOnlinePhones() { arrayOnline = Strings("select ext from registeredphones_table"); }
         public static void loadMessagingPhones() { MessagingExt = Strings("select ext from registeredphones_table where httpd='1'"); }
-        public static void loadVM() { arrayVm = Strings("select ext from operations_table where msgtype='VM'"); }
+        public static void loadVM() { arrayVm = Strings("select exten from operations_table where operation='VM'"); }
         public static void loadHunttoArray() { arrayHuntName = Rows("select ext, name from huntstatus_table").Select(r => Text(r[0]) + "," + Text(r[1])).ToList(); }
         public static void loadHlogStatus() { hlogin = Strings("select ext from huntstatus_table where status='IN'"); hlogout = Strings("select ext from huntstatus_table where status='OUT'"); }
         public static void loadHlogStatusSl() { loadHlogStatus(); MyHGLOGActive = hlogin.Contains(BReg.GetKey("Extension")); }
