@@ -180,7 +180,7 @@ namespace SydaTix.ClassGlobals
 
         public static bool IsCustomGlobal(string location) { return Rows("select location from customphonebook_table where location=@l and locationtype='GLOBAL'", "@l", location).Count > 0; }
 
-        public static bool IsCustomGlobalTapi(string location) { return Rows("select name from tapilocations_table where name=@l", "@l", location).Count > 0; }
+        public static bool IsCustomGlobalTapi(string location) { return Rows("select location from tapilocations_table where location=@l", "@l", location).Count > 0; }
 
         public static bool IsVLANGroup(string name) { return Rows("select name from pagingvlan_table where name=@n", "@n", name).Count > 0; }
 
@@ -217,7 +217,8 @@ namespace SydaTix.ClassGlobals
         /// <summary>Writes an action of this console to the actions log.</summary>
         public static void logAction(string action, string type)
         {
-            Execute("insert into actionslog_table(ext, action, actiontype, actiontime) values (@e, @a, @t, @d)", "@e", BReg.GetKey("Extension"), "@a", action, "@t", type, "@d", DateTime.Now);
+            Execute("insert into actionslog_table(ext, name, actiondate, action, actiontype) values (@e, @n, @d, @a, @t)", "@e", BReg.GetKey("Extension"), "@n", BReg.GetKey("ExtensionName"),
+                "@d", DateTime.Now, "@a", action, "@t", type);
         }
 
         /// <summary>Queues a message, key press or page for the phone server as an operation of its type: for the target (a phone's IP,
@@ -270,8 +271,8 @@ namespace SydaTix.ClassGlobals
         public static void loadOnlinePhones() { arrayOnline = Strings("select ext from registeredphones_table"); }
         public static void loadMessagingPhones() { MessagingExt = Strings("select ext from registeredphones_table where httpd='1'"); }
         public static void loadVM() { arrayVm = Strings("select exten from operations_table where operation='VM'"); }
-        public static void loadHunttoArray() { arrayHuntName = Rows("select ext, name from huntstatus_table").Select(r => Text(r[0]) + "," + Text(r[1])).ToList(); }
-        public static void loadHlogStatus() { hlogin = Strings("select ext from huntstatus_table where status='IN'"); hlogout = Strings("select ext from huntstatus_table where status='OUT'"); }
+        public static void loadHunttoArray() { arrayHuntName = Rows("select number, name from devices_table where devicetype='HUNT'").Select(r => Text(r[0]) + "," + Text(r[1])).ToList(); }
+        public static void loadHlogStatus() { hlogin = Strings("select exten from operations_table where operation='HLOGIN'"); hlogout = Strings("select exten from operations_table where operation='HLOGOUT'"); }
         public static void loadHlogStatusSl() { loadHlogStatus(); MyHGLOGActive = hlogin.Contains(BReg.GetKey("Extension")); }
         public static void loadOnPageExt() { OnPageExts = Strings("select ext from ad_table where onpage <> ''"); hasOnPage = OnPageExts.Count > 0; }
         public static void loadPrimaryLines() { dups = Strings("select number from devices_table group by number having count(*) > 1"); }
@@ -288,7 +289,7 @@ namespace SydaTix.ClassGlobals
         public static void loadGoogleXMPP() { loadXMPP(); }
         public static void loadLync() { cdLync = Rows("select email, presence, status, note from ad_table").Select(r => new cacheLync(Text(r[0]), Text(r[1]), Text(r[2]), Text(r[3]))).ToList(); }
         public static void getExtNames() { loadDevices(); }
-        public static void getMostUsed() { cdGroupOrder = Rows("select ext, name, count(*) from callhistory_table group by ext, name").Select(r => new cacheGroupOrder(Text(r[0]), Text(r[1]), Convert.ToInt32(r[2]))).ToList(); }
+        public static void getMostUsed() { cdGroupOrder = Rows("select dst, count(*) from callhistory_table group by dst").Select(r => new cacheGroupOrder(Text(r[0]), getCachedExt(Text(r[0])).Name, Convert.ToInt32(r[1]))).ToList(); }
         public static void loadImagestoCache() { getAllPictures(); }
 
         public static bool hasBARights(string ext, string right) { string r; return baRights.TryGetValue(ext ?? "", out r) && r.ToUpper().Contains(right.ToUpper()); }
