@@ -274,7 +274,9 @@ namespace SydaTix.ClassGlobals
         public static void loadHunttoArray() { arrayHuntName = Rows("select number, name from devices_table where devicetype='HUNT'").Select(r => Text(r[0]) + "," + Text(r[1])).ToList(); }
         public static void loadHlogStatus() { hlogin = Strings("select exten from operations_table where operation='HLOGIN'"); hlogout = Strings("select exten from operations_table where operation='HLOGOUT'"); }
         public static void loadHlogStatusSl() { loadHlogStatus(); MyHGLOGActive = hlogin.Contains(BReg.GetKey("Extension")); }
-        public static void loadOnPageExt() { OnPageExts = Strings("select ext from ad_table where onpage <> ''"); hasOnPage = OnPageExts.Count > 0; }
+        /// <summary>The directory column that the OnPageField setting names, as an identifier.</summary>
+        private static string OnPageColumn { get { return "[" + OnPageField.Replace("]", "]]") + "]"; } }
+        public static void loadOnPageExt() { OnPageExts = Strings("select ext from ad_table where " + OnPageColumn + " <> ''"); hasOnPage = OnPageExts.Count > 0; }
         public static void loadPrimaryLines() { dups = Strings("select number from devices_table group by number having count(*) > 1"); }
         public static void loadScripts() { reportedScripts.Clear(); }
         public static void loadBAUsers() { baIPs = Rows("select ext, ipaddr from registeredphones_table").GroupBy(r => Text(r[0])).ToDictionary(g => g.Key, g => Text(g.First()[1])); }
@@ -300,7 +302,7 @@ namespace SydaTix.ClassGlobals
         /// <summary>A permission setting holds "True" for everyone, or the extensions it is given to, comma separated.</summary>
         private static bool Allowed(string setting) { string v = getSetting(setting); return v == "True" || v.Split(',').Select(e => e.Trim()).Contains(BReg.GetKey("Extension")); }
         public static void SetSecurity(string ext) { HasSecurity = true; HasGlobalEditPermission = IsGlobalABChangeAllowed(); ImageUpdateAllowed = IsPictureChangeAllowed(); }
-        public static string getOnPageID(string ext) { return Strings("select onpage from ad_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
+        public static string getOnPageID(string ext) { return Strings("select " + OnPageColumn + " from ad_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
         public static string GetSEPFromExt(string ext) { return Strings("select name from devices_table where number=@e", "@e", ext).FirstOrDefault() ?? ""; }
         public static string GetMyPhonesIP() { return GetAnotherPhonesIP(BReg.GetKey("Extension")); }
         public static string GetAnotherPhonesIP(string ext) { return Strings("select ipaddr from registeredphones_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
