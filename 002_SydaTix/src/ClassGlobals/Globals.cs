@@ -306,7 +306,7 @@ namespace SydaTix.ClassGlobals
         public static string GetSEPFromExt(string ext) { return Strings("select name from devices_table where number=@e", "@e", ext).FirstOrDefault() ?? ""; }
         public static string GetMyPhonesIP() { return GetAnotherPhonesIP(BReg.GetKey("Extension")); }
         public static string GetAnotherPhonesIP(string ext) { return Strings("select ipaddr from registeredphones_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
-        public static string getUpdateVersion(string fileName) { return getFileVer(Path.Combine(UpdateFileLocation ?? "", fileName)); }
+        public static string getUpdateVersion(string fileName) { return getFileVer(UpdateFileLocation); }
         public static bool hasNewChatMessage() { return Rows("select top 1 toext from chat_table where toext=@e and msgread=0", "@e", BReg.GetKey("Extension")).Count > 0; }
         public static void SendHeartBeat(string version)
         {
