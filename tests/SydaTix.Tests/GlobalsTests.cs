@@ -48,9 +48,10 @@ public class GlobalsTests : IDisposable
         string channel = Only().Channel;
         Globals.blindtransfer(channel, "305", "201", "201");
         Assert.Equal("305", Only().Extension);
-        Assert.Equal("<BOC><TRANSFERCALL><CHANNEL>" + channel + "</CHANNEL><EXT>201</EXT><DIAL>305</DIAL>", pbx.Log.Last(m => m.Contains("TRANSFERCALL")));
+        Assert.Equal("<BOC><TRANSFERCALL><CHANNEL>" + channel + "</CHANNEL><EXT>201</EXT><DIAL>305</DIAL><SEP></SEP>", pbx.Log.Last(m => m.Contains("TRANSFERCALL")));
         Globals.redirectcall(channel, "305", "410");
         Assert.Equal("410", Only().Extension);
+        Assert.EndsWith("<DIAL>410</DIAL><SEP></SEP>", pbx.Log.Last(m => m.Contains("REDIRECTCALL")));
     }
 
     [Fact]

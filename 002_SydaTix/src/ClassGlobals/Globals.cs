@@ -438,15 +438,18 @@ namespace SydaTix.ClassGlobals
 
         private static string Tag(string name, string value) { return "<" + name + ">" + value + "</" + name + ">"; }
 
+        /// <summary>The extension, the number to dial and the extension's phone (SEP), as the transfer and redirect messages carry them.</summary>
+        private static string ExtDialSep(string ext, string dial) { return Tag("EXT", ext) + Tag("DIAL", dial) + Tag("SEP", GetSEPFromExt(ext)); }
+
         public static string SocketmakeCall(string number) { return SendSocket("<BOC><MAKECALL>" + Tag("EXT", BReg.GetKey("Extension")) + Tag("DIAL", fixphone(number))); }
         public static string SocketanswerCall(string channel) { return SendSocket("<BOC><ANSWERCALL>" + Tag("CHANNEL", channel)); }
         public static string SockethangupCall(string channel) { return SendSocket("<BOC><HANGUPCALL>" + Tag("CHANNEL", channel)); }
         public static string SocketholdCall(string channel) { return SendSocket("<BOC><HOLDCALL>" + Tag("CHANNEL", channel)); }
         public static string SocketunholdCall(string channel) { return SendSocket("<BOC><UNHOLDCALL>" + Tag("CHANNEL", channel)); }
         public static string SocketparkCall(string channel) { return SendSocket("<BOC><PARKCALL>" + Tag("CHANNEL", channel)); }
-        public static string SockettransferCall(string dial, string channel) { return SendSocket("<BOC><TRANSFERCALL>" + Tag("CHANNEL", channel) + Tag("EXT", BReg.GetKey("Extension")) + Tag("DIAL", dial)); }
-        public static string SocketredirectCall(string dial, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + Tag("EXT", BReg.GetKey("Extension")) + Tag("DIAL", dial)); }
-        public static string SocketredirectCallToMe(string ext, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + Tag("EXT", ext) + Tag("DIAL", BReg.GetKey("Extension"))); }
+        public static string SockettransferCall(string dial, string channel) { return SendSocket("<BOC><TRANSFERCALL>" + Tag("CHANNEL", channel) + ExtDialSep(BReg.GetKey("Extension"), dial)); }
+        public static string SocketredirectCall(string dial, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + ExtDialSep(BReg.GetKey("Extension"), dial)); }
+        public static string SocketredirectCallToMe(string ext, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + ExtDialSep(ext, BReg.GetKey("Extension"))); }
 
         /// <summary>Starts a supervised transfer; answers the channel of the new call to dial, which the server replies.</summary>
         public static string SocketstartsupervisedtransferCall(string dial, string channel)
