@@ -281,12 +281,10 @@ namespace SydaTix.ClassGlobals
         public static void loadPrimaryLines() { dups = Strings("select number from devices_table group by number having count(*) > 1"); }
         public static void loadScripts() { reportedScripts.Clear(); }
         public static void loadBAUsers() { baIPs = Rows("select ext, ipaddr from registeredphones_table").GroupBy(r => Text(r[0])).ToDictionary(g => g.Key, g => Text(g.First()[1])); }
-        /// <summary>Boss/assistant rights: this console may handle the calls of the people whose directory entry names it as assistant or secretary.</summary>
+        /// <summary>Boss/assistant rights: the extensions whose calls this console may handle, each with the rights it holds (any of CALLS, PARTICIPANT, REDIRECT).</summary>
         public static void loadBARules()
         {
-            string me = BReg.GetKey("Extension"), myName = BReg.GetKey("ExtensionName");
-            baRights = Rows("select ext from ad_table where assistant in (@e, @n) or secretary in (@e, @n)", "@e", me, "@n", myName)
-                .Select(r => Text(r[0])).Distinct().ToDictionary(e => e, e => "CALLS,PARTICIPANT,REDIRECT");
+            baRights = Rows("select bossext, rights from barules_table where ext=@e", "@e", BReg.GetKey("Extension")).ToDictionary(r => Text(r[0]), r => Text(r[1]));
         }
         public static void loadXMPP() { cdXMPP = Rows("select ext, email, upn, jid, presence, status from ad_table").Select(r => new cacheXMPP(Text(r[0]), Text(r[1]), Text(r[2]), Text(r[3]), Text(r[4]), Text(r[5]))).ToList(); }
         public static void loadGoogleXMPP() { loadXMPP(); }
