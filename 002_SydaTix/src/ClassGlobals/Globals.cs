@@ -24,7 +24,8 @@ namespace SydaTix.ClassGlobals
         public static CallsClass selectedCall = new CallsClass("", "", "", "", "", "IDLE", "", "", "", "", "", "", "");
         public static string ConnectionType = "SOCKET", ChatType = "BOC", LastPopUpAction = "", AttendedTransferChannel = "", FFTransferDst = "";
         public static string STOption = "", LastRecordingChannel = "", OnPageField = "", BlyncColor = "", popChannel = "", popScript = "";
-        public static string FolderApp = "", FolderBase = "", FolderPictureCache = "", UpdateFileLocation = "", SharedFolderSettingsFile = "";
+        public static string FolderApp = "", UpdateFileLocation = "", SharedFolderSettingsFile = "";
+        public static string FolderBase = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\BOC\\", FolderPictureCache = FolderBase + "PictureCache\\";
         public static string XMLcdBATags = "", TaskDelete = "/delete /tn \"SydaTix\" /f";
         public static bool Asterisk, CIDRedirectAllowed, CallsRunning, MyCallsRunning, ParkRunning, ExtUpdateRunning, IsClosing, NewMyCall;
         public static bool DisableAllUpdates, DisableCID, DisableChat, DisableFWD, DisableMessaging, DisablePaging;
@@ -180,7 +181,7 @@ namespace SydaTix.ClassGlobals
 
         public static bool IsCustomGlobal(string location) { return Rows("select location from customphonebook_table where location=@l and locationtype='GLOBAL'", "@l", location).Count > 0; }
 
-        public static bool IsCustomGlobalTapi(string location) { return Rows("select name from tapilocations_table where name=@l", "@l", location).Count > 0; }
+        public static bool IsCustomGlobalTapi(string location) { return Rows("select location from tapilocations_table where location=@l", "@l", location).Count > 0; }
 
         public static bool IsVLANGroup(string name) { return Rows("select name from pagingvlan_table where name=@n", "@n", name).Count > 0; }
 
@@ -217,25 +218,26 @@ namespace SydaTix.ClassGlobals
         /// <summary>Writes an action of this console to the actions log.</summary>
         public static void logAction(string action, string type)
         {
-            Execute("insert into actionslog_table(ext, action, actiontype, actiontime) values (@e, @a, @t, @d)", "@e", BReg.GetKey("Extension"), "@a", action, "@t", type, "@d", DateTime.Now);
+            Execute("insert into actionslog_table(ext, name, actiondate, action, actiontype) values (@e, @n, @d, @a, @t)", "@e", BReg.GetKey("Extension"), "@n", BReg.GetKey("ExtensionName"),
+                "@d", DateTime.Now, "@a", action, "@t", type);
         }
 
-        /// <summary>Stores a message for an extension (pending message list).</summary>
-        public static void PMInsertMessage(string fromUser, string fromName, string ext, string extName, string company, string time, string subject,
-            string body, string title, string number, string email, string type, string when = null)
+        /// <summary>Queues a message, key press or page for the phone server as an operation of its type: for the target (a phone's IP,
+        /// an extension or a group) from the sender, with the text and the line under it.</summary>
+        public static void PMInsertMessage(string target, string targetName, string from, string fromName, string company, string subject, string text,
+            string fromLine, string title, string number, string email, string type, string when = null)
         {
-            Execute("insert into operations_table(fromuser, fromname, ext, extname, company, msgtime, subject, body, title, number, email, msgtype, created) " +
-                "values (@fu, @fn, @e, @en, @c, @t, @s, @b, @ti, @n, @em, @ty, @w)", "@fu", fromUser, "@fn", fromName, "@e", ext, "@en", extName, "@c", company,
-                "@t", time, "@s", subject, "@b", body, "@ti", title, "@n", number, "@em", email, "@ty", type, "@w", when ?? DateTime.Now.ToString());
+            Execute("insert into operations_table(operation, server, exten, destination, sep) values (@o, @s, @e, @d, @p)",
+                "@o", type, "@s", target, "@e", from, "@d", text, "@p", fromLine);
         }
 
         public static void SetMyStatus(string ext, string name, string status, string notes, string returnDate)
         {
             arrayUserStatus.RemoveAll(s => s.Ext == ext);
             arrayUserStatus.Add(new UserStatus(ext, name, status, notes, returnDate));
-            Execute("delete from operations_table where ext=@e and msgtype='STATUS'", "@e", ext);
-            Execute("insert into operations_table(ext, extname, subject, body, title, msgtype, created) values (@e, @n, @s, @b, @r, 'STATUS', @w)",
-                "@e", ext, "@n", name, "@s", status, "@b", notes, "@r", returnDate, "@w", DateTime.Now.ToString());
+            Execute("delete from operations_table where operation='STATUS' and exten=@e", "@e", ext);
+            Execute("insert into operations_table(operation, server, exten, destination, sep) values ('STATUS', @r, @e, @s, @b)",
+                "@r", returnDate, "@e", ext, "@s", status, "@b", notes);
         }
 
         public static UserStatus getUserStatus(string ext)
@@ -245,8 +247,8 @@ namespace SydaTix.ClassGlobals
 
         public static void loadUserStatus()
         {
-            arrayUserStatus = Rows("select ext, extname, subject, body, title from operations_table where msgtype='STATUS'")
-                .Select(r => new UserStatus(Text(r[0]), Text(r[1]), Text(r[2]), Text(r[3]), Text(r[4]))).ToList();
+            arrayUserStatus = Rows("select exten, server, destination, sep from operations_table where operation='STATUS'")
+                .Select(r => new UserStatus(Text(r[0]), getCachedExt(Text(r[0])).Name, Text(r[2]), Text(r[3]), Text(r[1]))).ToList();
         }
 
         public static void loadUserNotes() { arrayNotes = Rows("select ext, notes from notes_table").Select(r => new UserNotes(Text(r[0]), Text(r[1]))).ToList(); }
@@ -269,26 +271,26 @@ namespace SydaTix.ClassGlobals
         public static void loadHB() { arrayHB = Strings("select ext from registeredphones_table where reg='1'"); }
         public static void loadOnlinePhones() { arrayOnline = Strings("select ext from registeredphones_table"); }
         public static void loadMessagingPhones() { MessagingExt = Strings("select ext from registeredphones_table where httpd='1'"); }
-        public static void loadVM() { arrayVm = Strings("select ext from operations_table where msgtype='VM'"); }
-        public static void loadHunttoArray() { arrayHuntName = Rows("select ext, name from huntstatus_table").Select(r => Text(r[0]) + "," + Text(r[1])).ToList(); }
-        public static void loadHlogStatus() { hlogin = Strings("select ext from huntstatus_table where status='IN'"); hlogout = Strings("select ext from huntstatus_table where status='OUT'"); }
+        public static void loadVM() { arrayVm = Strings("select exten from operations_table where operation='VM'"); }
+        public static void loadHunttoArray() { arrayHuntName = Rows("select number, name from devices_table where devicetype='HUNT'").Select(r => Text(r[0]) + "," + Text(r[1])).ToList(); }
+        public static void loadHlogStatus() { hlogin = Strings("select exten from operations_table where operation='HLOGIN'"); hlogout = Strings("select exten from operations_table where operation='HLOGOUT'"); }
         public static void loadHlogStatusSl() { loadHlogStatus(); MyHGLOGActive = hlogin.Contains(BReg.GetKey("Extension")); }
-        public static void loadOnPageExt() { OnPageExts = Strings("select ext from ad_table where onpage <> ''"); hasOnPage = OnPageExts.Count > 0; }
+        /// <summary>The directory column that the OnPageField setting names, as an identifier.</summary>
+        private static string OnPageColumn { get { return "[" + OnPageField.Replace("]", "]]") + "]"; } }
+        public static void loadOnPageExt() { OnPageExts = Strings("select ext from ad_table where " + OnPageColumn + " <> ''"); hasOnPage = OnPageExts.Count > 0; }
         public static void loadPrimaryLines() { dups = Strings("select number from devices_table group by number having count(*) > 1"); }
         public static void loadScripts() { reportedScripts.Clear(); }
         public static void loadBAUsers() { baIPs = Rows("select ext, ipaddr from registeredphones_table").GroupBy(r => Text(r[0])).ToDictionary(g => g.Key, g => Text(g.First()[1])); }
-        /// <summary>Boss/assistant rights: this console may handle the calls of the people whose directory entry names it as assistant or secretary.</summary>
+        /// <summary>Boss/assistant rights: the extensions whose calls this console may handle, each with the rights it holds (any of CALLS, PARTICIPANT, REDIRECT).</summary>
         public static void loadBARules()
         {
-            string me = BReg.GetKey("Extension"), myName = BReg.GetKey("ExtensionName");
-            baRights = Rows("select ext from ad_table where assistant in (@e, @n) or secretary in (@e, @n)", "@e", me, "@n", myName)
-                .Select(r => Text(r[0])).Distinct().ToDictionary(e => e, e => "CALLS,PARTICIPANT,REDIRECT");
+            baRights = Rows("select bossext, rights from barules_table where ext=@e", "@e", BReg.GetKey("Extension")).ToDictionary(r => Text(r[0]), r => Text(r[1]));
         }
         public static void loadXMPP() { cdXMPP = Rows("select ext, email, upn, jid, presence, status from ad_table").Select(r => new cacheXMPP(Text(r[0]), Text(r[1]), Text(r[2]), Text(r[3]), Text(r[4]), Text(r[5]))).ToList(); }
         public static void loadGoogleXMPP() { loadXMPP(); }
         public static void loadLync() { cdLync = Rows("select email, presence, status, note from ad_table").Select(r => new cacheLync(Text(r[0]), Text(r[1]), Text(r[2]), Text(r[3]))).ToList(); }
         public static void getExtNames() { loadDevices(); }
-        public static void getMostUsed() { cdGroupOrder = Rows("select ext, name, count(*) from callhistory_table group by ext, name").Select(r => new cacheGroupOrder(Text(r[0]), Text(r[1]), Convert.ToInt32(r[2]))).ToList(); }
+        public static void getMostUsed() { cdGroupOrder = Rows("select dst, count(*) from callhistory_table group by dst").Select(r => new cacheGroupOrder(Text(r[0]), getCachedExt(Text(r[0])).Name, Convert.ToInt32(r[1]))).ToList(); }
         public static void loadImagestoCache() { getAllPictures(); }
 
         public static bool hasBARights(string ext, string right) { string r; return baRights.TryGetValue(ext ?? "", out r) && r.ToUpper().Contains(right.ToUpper()); }
@@ -299,16 +301,16 @@ namespace SydaTix.ClassGlobals
         /// <summary>A permission setting holds "True" for everyone, or the extensions it is given to, comma separated.</summary>
         private static bool Allowed(string setting) { string v = getSetting(setting); return v == "True" || v.Split(',').Select(e => e.Trim()).Contains(BReg.GetKey("Extension")); }
         public static void SetSecurity(string ext) { HasSecurity = true; HasGlobalEditPermission = IsGlobalABChangeAllowed(); ImageUpdateAllowed = IsPictureChangeAllowed(); }
-        public static string getOnPageID(string ext) { return Strings("select onpage from ad_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
+        public static string getOnPageID(string ext) { return Strings("select " + OnPageColumn + " from ad_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
         public static string GetSEPFromExt(string ext) { return Strings("select name from devices_table where number=@e", "@e", ext).FirstOrDefault() ?? ""; }
         public static string GetMyPhonesIP() { return GetAnotherPhonesIP(BReg.GetKey("Extension")); }
         public static string GetAnotherPhonesIP(string ext) { return Strings("select ipaddr from registeredphones_table where ext=@e", "@e", ext).FirstOrDefault() ?? ""; }
-        public static string getUpdateVersion(string fileName) { return getFileVer(Path.Combine(UpdateFileLocation ?? "", fileName)); }
+        public static string getUpdateVersion(string fileName) { return getFileVer(UpdateFileLocation); }
         public static bool hasNewChatMessage() { return Rows("select top 1 toext from chat_table where toext=@e and msgread=0", "@e", BReg.GetKey("Extension")).Count > 0; }
         public static void SendHeartBeat(string version)
         {
-            Execute("delete from usage_table where ext=@e and pcname=@p", "@e", BReg.GetKey("Extension"), "@p", Environment.MachineName + Environment.UserName);
-            Execute("insert into usage_table(ext, pcname, version, lastseen) values (@e, @p, @v, @d)", "@e", BReg.GetKey("Extension"), "@p", Environment.MachineName + Environment.UserName, "@v", version, "@d", DateTime.Now);
+            Execute("delete from usage_table where ext=@e and pcname=@p", "@e", BReg.GetKey("Extension"), "@p", Environment.MachineName + Environment.UserName + version);
+            Execute("insert into usage_table(ext, pcname, version, lastseen) values (@e, @p, @v, @d)", "@e", BReg.GetKey("Extension"), "@p", Environment.MachineName + Environment.UserName + version, "@v", version, "@d", DateTime.Now);
         }
         public static bool CheckForInternet() { try { using (var c = new System.Net.WebClient()) c.OpenRead("http://www.msftncsi.com/ncsi.txt").Dispose(); return HasInternet = true; } catch { return HasInternet = false; } }
         #endregion
@@ -435,15 +437,18 @@ namespace SydaTix.ClassGlobals
 
         private static string Tag(string name, string value) { return "<" + name + ">" + value + "</" + name + ">"; }
 
+        /// <summary>The extension, the number to dial and the extension's phone (SEP), as the transfer and redirect messages carry them.</summary>
+        private static string ExtDialSep(string ext, string dial) { return Tag("EXT", ext) + Tag("DIAL", dial) + Tag("SEP", GetSEPFromExt(ext)); }
+
         public static string SocketmakeCall(string number) { return SendSocket("<BOC><MAKECALL>" + Tag("EXT", BReg.GetKey("Extension")) + Tag("DIAL", fixphone(number))); }
         public static string SocketanswerCall(string channel) { return SendSocket("<BOC><ANSWERCALL>" + Tag("CHANNEL", channel)); }
         public static string SockethangupCall(string channel) { return SendSocket("<BOC><HANGUPCALL>" + Tag("CHANNEL", channel)); }
         public static string SocketholdCall(string channel) { return SendSocket("<BOC><HOLDCALL>" + Tag("CHANNEL", channel)); }
         public static string SocketunholdCall(string channel) { return SendSocket("<BOC><UNHOLDCALL>" + Tag("CHANNEL", channel)); }
         public static string SocketparkCall(string channel) { return SendSocket("<BOC><PARKCALL>" + Tag("CHANNEL", channel)); }
-        public static string SockettransferCall(string dial, string channel) { return SendSocket("<BOC><TRANSFERCALL>" + Tag("CHANNEL", channel) + Tag("EXT", BReg.GetKey("Extension")) + Tag("DIAL", dial)); }
-        public static string SocketredirectCall(string dial, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + Tag("EXT", BReg.GetKey("Extension")) + Tag("DIAL", dial)); }
-        public static string SocketredirectCallToMe(string ext, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + Tag("EXT", ext) + Tag("DIAL", BReg.GetKey("Extension"))); }
+        public static string SockettransferCall(string dial, string channel) { return SendSocket("<BOC><TRANSFERCALL>" + Tag("CHANNEL", channel) + ExtDialSep(BReg.GetKey("Extension"), dial)); }
+        public static string SocketredirectCall(string dial, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + ExtDialSep(BReg.GetKey("Extension"), dial)); }
+        public static string SocketredirectCallToMe(string ext, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + ExtDialSep(ext, BReg.GetKey("Extension"))); }
 
         /// <summary>Starts a supervised transfer; answers the channel of the new call to dial, which the server replies.</summary>
         public static string SocketstartsupervisedtransferCall(string dial, string channel)
