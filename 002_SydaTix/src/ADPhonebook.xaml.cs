@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -11,7 +12,7 @@ namespace SydaTix
     /// <summary>
     /// Interaction logic for ADPhonebook.xaml
     /// Directory search over ad_table by name, seeded with the text the caller passes. The
-    /// ADCommand call and transfer commands act on the extension, mobile or primary number of the
+    /// ADCommand call and transfer commands act on the extension, mobile, primary or home number of the
     /// selected person.
     /// </summary>
     public partial class ADPhonebook : Window
@@ -24,6 +25,7 @@ namespace SydaTix
             public string Department { get; set; }
             public string Mobile { get; set; }
             public string Primary { get; set; }
+            public string Home { get; set; }
         }
 
         string search;
@@ -71,7 +73,7 @@ namespace SydaTix
                 cMD.Connection = dbConn;
                 cMD.Parameters.AddWithValue("@limit", Globals.searchlimit);
                 cMD.Parameters.AddWithValue("@name", "%" + name.Trim() + "%");
-                cMD.CommandText = "select top (@limit) ext, name, title, department, mobile, telephone from ad_table where name like @name order by name";
+                cMD.CommandText = "select top (@limit) ext, name, title, department, mobile, telephone, homephone from ad_table where name like @name order by name";
                 SqlDataReader cRD = cMD.ExecuteReader();
                 while (cRD.Read())
                 {
@@ -82,7 +84,8 @@ namespace SydaTix
                         Title = cRD[2].ToString().Trim(),
                         Department = cRD[3].ToString().Trim(),
                         Mobile = cRD[4].ToString().Trim(),
-                        Primary = cRD[5].ToString().Trim()
+                        Primary = cRD[5].ToString().Trim(),
+                        Home = cRD[6].ToString().Trim()
                     });
                 }
                 cRD.Close();
@@ -100,14 +103,15 @@ namespace SydaTix
         }
 
         /// <summary>
-        /// The number of the selected entry that the command names: ext, mob or pri.
+        /// The number of the selected entry that the command names: ext, mob, pri or home.
         /// </summary>
         private string getNumber(ICommand command)
         {
             ADEntry entry = adLV.SelectedItem as ADEntry;
             if (entry == null) return "";
-            if (command == ADCommand.mobCall || command == ADCommand.mobTransfer) return entry.Mobile;
-            if (command == ADCommand.priCall || command == ADCommand.priTransfer) return entry.Primary;
+            if (command == ADCommand.mobCall || command == ADCommand.mobTransfer || command == ADCommand.mobSupTransfer) return entry.Mobile;
+            if (command == ADCommand.priCall || command == ADCommand.priTransfer || command == ADCommand.priSupTransfer) return entry.Primary;
+            if (command == ADCommand.homeCall || command == ADCommand.homeTransfer || command == ADCommand.homeSupTransfer) return entry.Home;
             return entry.Ext;
         }
 
@@ -177,6 +181,69 @@ namespace SydaTix
             try
             {
                 e.CanExecute = !string.IsNullOrEmpty(getNumber(e.Command)) && !string.IsNullOrEmpty(Globals.selectedCall.Channel);
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// As in the other address books: a held call is taken off hold, the consultation leg
+        /// started, and the operator's Yes completes the transfer; on TAPI, No hangs up the
+        /// consultation leg and resumes the call.
+        /// </summary>
+        private void SupTransferCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                string number = getNumber(e.Command);
+                if (Globals.selectedCall.State == "HOLD")
+                {
+                    if (Globals.ConnectionType == "TAPI")
+                    {
+                        Globals.unholdcall(Globals.selectedCall.Channel, Globals.selectedCall.Line, BReg.GetKey("MyPhone"));
+                    }
+                    else
+                    {
+                        Globals.SocketunholdCall(Globals.selectedCall.Channel);
+                    }
+                    for (int wait = 0; (Globals.selectedCall.State != "TALK") && (wait < 100); wait++)
+                    {
+                        Thread.Sleep(20);
+                    }
+                }
+                else if (Globals.selectedCall.State != "TALK")
+                {
+                    return;
+                }
+                if (Globals.ConnectionType == "TAPI")
+                {
+                    Globals.beginattendedtransfer(Globals.selectedCall.Channel, number, Globals.selectedCall.Extension, BReg.GetKey("MyPhone"));
+                    if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                    {
+                        Globals.endattendedtransfer(Globals.selectedCall.Channel, number, Globals.selectedCall.Extension, BReg.GetKey("MyPhone"));
+                    }
+                    else
+                    {
+                        Globals.hangupcall(Globals.AttendedTransferChannel, BReg.GetKey("Extension"), BReg.GetKey("MyPhone"));
+                        Globals.unholdcall(Globals.selectedCall.Channel, Globals.selectedCall.Line, BReg.GetKey("MyPhone"));
+                    }
+                }
+                else
+                {
+                    Globals.SocketstartsupervisedtransferCall(number, Globals.selectedCall.Channel);
+                    if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                    {
+                        Globals.SocketendsupervisedtransferCall(number, Globals.selectedCall.Channel);
+                    }
+                }
+            }
+            catch { }
+        }
+
+        private void SupTransferCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            try
+            {
+                e.CanExecute = !string.IsNullOrEmpty(getNumber(e.Command)) && !string.IsNullOrEmpty(Globals.selectedCall.Channel) && BReg.GetKey("AutoSelectTalkingCall") == "0";
             }
             catch { }
         }
