@@ -29,6 +29,8 @@ namespace SydaTix
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            try { System.Threading.Tasks.Task.Factory.StartNew(() => GoogleApi.TrackScreen("Image For Extension", "BOC", "Version: " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString())); }
+            catch { }
             try
             {
                 if (BReg.GetKey("AlwaysOnTop") == "1")
@@ -39,6 +41,7 @@ namespace SydaTix
             catch { }
             try
             {
+                bkPanel.Background = Globals.themeBrush;
                 Itemtext.Text = key;
                 Itempic.ImageSource = (ImageSource)Globals.getCachedImageExtended(key, key, false);
             }

@@ -23,6 +23,8 @@ namespace SydaTix
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            try { System.Threading.Tasks.Task.Factory.StartNew(() => GoogleApi.TrackScreen("Park For Popup", "BOC", "Version: " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString())); }
+            catch { }
             try
             {
                 if (BReg.GetKey("AlwaysOnTop") == "1")

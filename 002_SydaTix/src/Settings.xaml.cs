@@ -18,6 +18,8 @@ namespace SydaTix
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            try { System.Threading.Tasks.Task.Factory.StartNew(() => GoogleApi.TrackScreen("Settings", "BOC", "Version: " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString())); }
+            catch { }
             try
             {
                 if (BReg.GetKey("AlwaysOnTop") == "1")
@@ -28,6 +30,7 @@ namespace SydaTix
             catch { }
             try
             {
+                bkPanel.Background = Globals.themeBrush;
                 this.FontSize = Convert.ToDouble(BReg.GetKey("CustomFontSize"));
                 this.FontFamily = new FontFamily(BReg.GetKey("CustomFontFamily"));
             }
