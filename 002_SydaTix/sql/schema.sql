@@ -10,7 +10,7 @@ CREATE TABLE actionslog_table (ext nvarchar(50), name nvarchar(255), actiondate 
 
 -- onpage: the column that the OnPageField setting names
 CREATE TABLE ad_table (rowguid uniqueidentifier NOT NULL DEFAULT newid(), ext nvarchar(50), name nvarchar(255), title nvarchar(255),
-    department nvarchar(255), email nvarchar(255), upn nvarchar(255), office nvarchar(255), mobile nvarchar(50), telephone nvarchar(50),
+    department nvarchar(255), email nvarchar(255), upn nvarchar(255), office nvarchar(255), mobile nvarchar(50), telephone nvarchar(50), homephone nvarchar(50),
     manager nvarchar(255), photo varbinary(max), onpage nvarchar(255), jid nvarchar(255), presence nvarchar(50), status nvarchar(255), note nvarchar(max));
 
 CREATE TABLE barules_table (ext nvarchar(50) NOT NULL, bossext nvarchar(50) NOT NULL, rights nvarchar(255), PRIMARY KEY (ext, bossext));
