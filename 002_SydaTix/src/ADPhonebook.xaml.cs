@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -188,57 +187,12 @@ namespace SydaTix
         }
 
         /// <summary>
-        /// As in the other address books: a held call is taken off hold, the consultation leg
-        /// started, and the operator's Yes completes the transfer; on TAPI, No hangs up the
-        /// consultation leg and resumes the call.
+        /// As in the global address book: a held call is taken off hold, the consultation leg
+        /// started, and the operator's Yes completes the transfer.
         /// </summary>
         private void SupTransferCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            try
-            {
-                string number = getNumber(e.Command);
-                if (Globals.selectedCall.State == "HOLD")
-                {
-                    if (Globals.ConnectionType == "TAPI")
-                    {
-                        Globals.unholdcall(Globals.selectedCall.Channel, Globals.selectedCall.Line, BReg.GetKey("MyPhone"));
-                    }
-                    else
-                    {
-                        Globals.SocketunholdCall(Globals.selectedCall.Channel);
-                    }
-                    for (int wait = 0; (Globals.selectedCall.State != "TALK") && (wait < 100); wait++)
-                    {
-                        Thread.Sleep(20);
-                    }
-                }
-                else if (Globals.selectedCall.State != "TALK")
-                {
-                    return;
-                }
-                if (Globals.ConnectionType == "TAPI")
-                {
-                    Globals.beginattendedtransfer(Globals.selectedCall.Channel, number, Globals.selectedCall.Extension, BReg.GetKey("MyPhone"));
-                    if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-                    {
-                        Globals.endattendedtransfer(Globals.selectedCall.Channel, number, Globals.selectedCall.Extension, BReg.GetKey("MyPhone"));
-                    }
-                    else
-                    {
-                        Globals.hangupcall(Globals.AttendedTransferChannel, BReg.GetKey("Extension"), BReg.GetKey("MyPhone"));
-                        Globals.unholdcall(Globals.selectedCall.Channel, Globals.selectedCall.Line, BReg.GetKey("MyPhone"));
-                    }
-                }
-                else
-                {
-                    Globals.SocketstartsupervisedtransferCall(number, Globals.selectedCall.Channel);
-                    if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-                    {
-                        Globals.SocketendsupervisedtransferCall(number, Globals.selectedCall.Channel);
-                    }
-                }
-            }
-            catch { }
+            GlobalAB.supTransfer(this, getNumber(e.Command));
         }
 
         private void SupTransferCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)

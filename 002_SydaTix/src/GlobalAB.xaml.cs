@@ -98,7 +98,19 @@ namespace SydaTix
       {
          try
          {
-            string target = number(selectedGlobal);
+            supTransfer(this, number(selectedGlobal));
+         }
+         catch { }
+      }
+
+      /// <summary>
+      /// The supervised transfer of the selected call to the target, asked in the owner window; the
+      /// directory search uses it too.
+      /// </summary>
+      internal static void supTransfer(Window owner, string target)
+      {
+         try
+         {
             if (Globals.ConnectionType == "TAPI")
             {
                if (Globals.selectedCall.State == "HOLD")
@@ -114,7 +126,7 @@ namespace SydaTix
                   return;
                }
                Globals.beginattendedtransfer(Globals.selectedCall.Channel, target, Globals.selectedCall.Extension, BReg.GetKey("MyPhone"));
-               if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+               if (MessageBox.Show(owner, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                {
                   Globals.endattendedtransfer(Globals.selectedCall.Channel, target, Globals.selectedCall.Extension, BReg.GetKey("MyPhone"));
                }
@@ -139,7 +151,7 @@ namespace SydaTix
                   return;
                }
                Globals.SocketstartsupervisedtransferCall(target, Globals.selectedCall.Channel);
-               if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+               if (MessageBox.Show(owner, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                {
                   Globals.SocketendsupervisedtransferCall(target, Globals.selectedCall.Channel);
                }

@@ -309,8 +309,9 @@ namespace SydaTix.ClassGlobals
         public static bool hasNewChatMessage() { return Rows("select top 1 toext from chat_table where toext=@e and msgread=0", "@e", BReg.GetKey("Extension")).Count > 0; }
         public static void SendHeartBeat(string version)
         {
-            Execute("delete from usage_table where ext=@e and pcname=@p", "@e", BReg.GetKey("Extension"), "@p", Environment.MachineName + Environment.UserName + version);
-            Execute("insert into usage_table(ext, pcname, version, lastseen) values (@e, @p, @v, @d)", "@e", BReg.GetKey("Extension"), "@p", Environment.MachineName + Environment.UserName + version, "@v", version, "@d", DateTime.Now);
+            string ext = BReg.GetKey("Extension"), pcName = Environment.MachineName + Environment.UserName + version;
+            Execute("delete from usage_table where ext=@e and pcname=@p", "@e", ext, "@p", pcName);
+            Execute("insert into usage_table(ext, pcname, version, lastseen) values (@e, @p, @v, @d)", "@e", ext, "@p", pcName, "@v", version, "@d", DateTime.Now);
         }
         public static bool CheckForInternet() { try { using (var c = new System.Net.WebClient()) c.OpenRead("http://www.msftncsi.com/ncsi.txt").Dispose(); return HasInternet = true; } catch { return HasInternet = false; } }
         #endregion
