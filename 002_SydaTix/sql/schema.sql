@@ -15,10 +15,11 @@ CREATE TABLE ad_table (rowguid uniqueidentifier NOT NULL DEFAULT newid(), ext nv
 
 CREATE TABLE barules_table (ext nvarchar(50) NOT NULL, bossext nvarchar(50) NOT NULL, rights nvarchar(255), PRIMARY KEY (ext, bossext));
 
--- read by position: 2 subject, 3 location, 4 and 5 start and end (text), 7 all day (True/False), 10 free/busy, 11 body
+-- read by position: 2 subject, 3 location, 4 and 5 start and end (text), 6 is meeting, 7 all day (True/False), 8 is recurring,
+-- 9 is online meeting (6 to 9 shown as text), 10 free/busy, 11 body
 CREATE TABLE calendar_table (rowguid uniqueidentifier NOT NULL DEFAULT newid(), ext nvarchar(50), subject nvarchar(255), location nvarchar(255),
-    startdate nvarchar(50), enddate nvarchar(50), organizer nvarchar(255), alldayevent nvarchar(10), categories nvarchar(255),
-    importance nvarchar(50), freebusy nvarchar(50), body nvarchar(max));
+    startdate nvarchar(50), enddate nvarchar(50), ismeeting nvarchar(10), alldayevent nvarchar(10), isrecurring nvarchar(10),
+    isonlinemeeting nvarchar(10), freebusy nvarchar(50), body nvarchar(max));
 
 CREATE TABLE callhistory_table (calldate datetime, clid nvarchar(255), src nvarchar(50), dst nvarchar(50), duration int, disposition nvarchar(50));
 
@@ -45,7 +46,7 @@ CREATE TABLE deploymentinfo_table (cenddate nvarchar(255), mycompany nvarchar(25
 
 CREATE TABLE devices_table (number nvarchar(50), name nvarchar(255), devicetype nvarchar(50));
 
-CREATE TABLE DI_Medical_ptTable (ext nvarchar(50), pcp_ext nvarchar(50), pcp_name nvarchar(255));
+CREATE TABLE DI_Medical_ptTable (ext nvarchar(50), pcp_ext nvarchar(50), pcp_name nvarchar(255), pcn_ext nvarchar(50), pcn_name nvarchar(255));
 
 CREATE TABLE excluded_table (ext nvarchar(50), exttoexclude nvarchar(50));
 
@@ -73,7 +74,7 @@ CREATE TABLE meetme_table (meetme nvarchar(50), usernum nvarchar(50), channel nv
 
 CREATE TABLE notes_table (ext nvarchar(50), notes nvarchar(max));
 
-CREATE TABLE operations_table (operation nvarchar(50), server nvarchar(255), exten nvarchar(255), destination nvarchar(max), sep nvarchar(255));
+CREATE TABLE operations_table (operation nvarchar(50), server nvarchar(255), exten nvarchar(255), destination nvarchar(max), sep nvarchar(max));
 
 CREATE TABLE paginggroups_table (name nvarchar(255), type nvarchar(50), ext nvarchar(50));
 
