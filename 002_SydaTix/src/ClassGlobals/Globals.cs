@@ -24,9 +24,9 @@ namespace SydaTix.ClassGlobals
         public static CallsClass selectedCall = new CallsClass("", "", "", "", "", "IDLE", "", "", "", "", "", "", "");
         public static string ConnectionType = "SOCKET", ChatType = "BOC", LastPopUpAction = "", AttendedTransferChannel = "", FFTransferDst = "";
         public static string STOption = "", LastRecordingChannel = "", OnPageField = "", BlyncColor = "", popChannel = "", popScript = "";
-        public static string FolderApp = "", UpdateFileLocation = "", SharedFolderSettingsFile = "";
-        public static string FolderBase = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\BOC\\", FolderPictureCache = FolderBase + "PictureCache\\";
-        public static string XMLcdBATags = "", TaskDelete = "/delete /tn \"SydaTix\" /f";
+        public static string FolderApp = "", UpdateFileLocation = "";
+        public static string FolderBase = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\BOC\\", FolderPictureCache = FolderBase + "PictureCache\\", SharedFolderSettingsFile = FolderBase + "Settings.csv";
+        public static string XMLcdBATags = FolderBase + "cdBATags.xml", TaskDelete = "/delete /tn \"SydaTix\" /f";
         public static bool Asterisk, CIDRedirectAllowed, CallsRunning, MyCallsRunning, ParkRunning, ExtUpdateRunning, IsClosing, NewMyCall;
         public static bool DisableAllUpdates, DisableCID, DisableChat, DisableFWD, DisableMessaging, DisablePaging;
         public static bool FirstClickPictureNoCache = true, FirstClickPictureNoCacheGlobal = true, FirstRun = true, PictureRecache;
