@@ -43,9 +43,12 @@ namespace DradeRix
 
 
 		/// <summary>
-		/// This static field starts as an empty template and is overwritten by SetConfigXML before
-		/// each request. It is shared by all instances and by the static connect helpers.
+		/// This per-thread static field is overwritten by SetConfigXML before each request. Each
+		/// thread holds its own copy, used by the instances and static connect helpers on that thread.
+		/// The empty template is the starting value only on the thread that first uses this class;
+		/// on any other thread the field is null until SetConfigXML runs there.
 		/// </summary>
+		[ThreadStatic]
 		public static string SampleCrmConfiguration = "<?xml version=\"1.0\" encoding=\"utf-8\"?><Configurations><Configuration><ServerAddress></ServerAddress><OrganizationName></OrganizationName><DiscoveryUri></DiscoveryUri><OrganizationUri></OrganizationUri><HomeRealmUri /><Credentials><UserName></UserName><Domain></Domain><Password></Password></Credentials><EndpointType></EndpointType><UserPrincipalName /></Configuration></Configurations>";
 
 
@@ -131,13 +134,13 @@ namespace DradeRix
 			};
 			Console.WriteLine("Created activity parties.");
 
-			// The contact goes into To and the current user into From, while DirectionCode marks
+			// The contact goes into From and the current user into To, and DirectionCode marks
 			// the call as incoming. The record is created already Completed with a fixed 10
 			// minutes.
 			PhoneCall phonecall = new PhoneCall()
 			{
-				To = new ActivityParty[] { fromParty },
-				From = new ActivityParty[] { toParty },
+				To = new ActivityParty[] { toParty },
+				From = new ActivityParty[] { fromParty },
 				Description = "Test Description " + DateTime.Now,
 				// DirectionCode takes a true for Outbound Phone Call or false for Incoming Phone Call.  
 				DirectionCode = false,
@@ -153,10 +156,9 @@ namespace DradeRix
 		{
 			try
 			{
-				// Every value is pasted in as raw text with no escaping, so a password or name
-				// holding "<" or "&" yields XML that will not parse. Callers must pass values that
-				// are already valid XML text content.
-				SampleCrmConfiguration = "<?xml version=\"1.0\" encoding=\"utf-8\"?><Configurations><Configuration><ServerAddress>" + _ServerAddress + "</ServerAddress><OrganizationName>" + _OrganizationName + "</OrganizationName><DiscoveryUri>" + _DiscoveryUri + "</DiscoveryUri><OrganizationUri>" + _OrganizationUri + "</OrganizationUri><HomeRealmUri /><Credentials><UserName>" + _UserName + "</UserName><Domain>" + _Domain + "</Domain><Password>" + _Password + "</Password></Credentials><EndpointType>" + _EndpointType + "</EndpointType><UserPrincipalName /></Configuration></Configurations>";
+				// Every value is XML-escaped before it is pasted in, so a password or name
+				// holding "<" or "&" still yields XML that parses.
+				SampleCrmConfiguration = "<?xml version=\"1.0\" encoding=\"utf-8\"?><Configurations><Configuration><ServerAddress>" + System.Security.SecurityElement.Escape(_ServerAddress) + "</ServerAddress><OrganizationName>" + System.Security.SecurityElement.Escape(_OrganizationName) + "</OrganizationName><DiscoveryUri>" + System.Security.SecurityElement.Escape(_DiscoveryUri) + "</DiscoveryUri><OrganizationUri>" + System.Security.SecurityElement.Escape(_OrganizationUri) + "</OrganizationUri><HomeRealmUri /><Credentials><UserName>" + System.Security.SecurityElement.Escape(_UserName) + "</UserName><Domain>" + System.Security.SecurityElement.Escape(_Domain) + "</Domain><Password>" + System.Security.SecurityElement.Escape(_Password) + "</Password></Credentials><EndpointType>" + System.Security.SecurityElement.Escape(_EndpointType) + "</EndpointType><UserPrincipalName /></Configuration></Configurations>";
 			}
 			catch { }
 		}
@@ -191,8 +193,9 @@ namespace DradeRix
 				lpc = _lpc[0];
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				report_error("getPhoneCall: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 			return lpc;
 		}
@@ -223,8 +226,9 @@ namespace DradeRix
 				_lpc = lpc;
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				report_error("getPhoneCallAll: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 			return _lpc;
 		}
@@ -703,7 +707,7 @@ namespace DradeRix
 		}
 		/// <summary>
 		/// Sets the duration and marks the call Completed in one save. First() throws when the id
-		/// matches nothing. The error is only written to the console and never reaches the event
+		/// matches nothing. The error is written to the console and to the event
 		/// log.
 		/// </summary>
 		public void updatePhoneCallMinutes(Guid _id, int _Minutes)
@@ -734,6 +738,7 @@ namespace DradeRix
 			catch (Exception ex)
 			{
 				Console.WriteLine(ex.Message);
+				report_error("updatePhoneCallMinutes: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 		}
 		/// <summary>
