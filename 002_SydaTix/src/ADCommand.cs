@@ -15,7 +15,7 @@ namespace SydaTix
        public static readonly RoutedUICommand mobCall = new RoutedUICommand(SydaTix.Properties.Resources.lblCall, "mobCall", typeof(ADPhonebook));
 
        public static readonly RoutedUICommand priTransfer = new RoutedUICommand(SydaTix.Properties.Resources.lblTransferCall, "priTransfer", typeof(ADPhonebook));
-       public static readonly RoutedUICommand priSupTransfer = new RoutedUICommand(SydaTix.Properties.Resources.lblSupervisedTransferCall, "extSupTransfer", typeof(ADPhonebook));
+       public static readonly RoutedUICommand priSupTransfer = new RoutedUICommand(SydaTix.Properties.Resources.lblSupervisedTransferCall, "priSupTransfer", typeof(ADPhonebook));
        public static readonly RoutedUICommand priCall = new RoutedUICommand(SydaTix.Properties.Resources.lblCall, "priCall", typeof(ADPhonebook));
 
        public static readonly RoutedUICommand homeTransfer = new RoutedUICommand(SydaTix.Properties.Resources.lblTransferCall, "homeTransfer", typeof(ADPhonebook));
