@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Timers;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -54,10 +55,10 @@ namespace SydaTix
                 // the key is missing or malformed, the XAML size and the default position are
                 // kept.
                 string[] loc = BReg.GetKey("BACallsLoc").Split(',');
-                Height = Convert.ToDouble(loc[0]);
-                Width = Convert.ToDouble(loc[1]);
-                this.Top = Convert.ToDouble(loc[2]);
-                this.Left = Convert.ToDouble(loc[3]);
+                Height = Convert.ToDouble(loc[0], CultureInfo.InvariantCulture);
+                Width = Convert.ToDouble(loc[1], CultureInfo.InvariantCulture);
+                this.Top = Convert.ToDouble(loc[2], CultureInfo.InvariantCulture);
+                this.Left = Convert.ToDouble(loc[3], CultureInfo.InvariantCulture);
             }
             catch { }
             try
@@ -150,7 +151,7 @@ namespace SydaTix
             {
                 try
                 {
-                    string loc = Height.ToString() + "," + Width.ToString() + "," + Top.ToString() + "," + Left.ToString();
+                    string loc = Height.ToString(CultureInfo.InvariantCulture) + "," + Width.ToString(CultureInfo.InvariantCulture) + "," + Top.ToString(CultureInfo.InvariantCulture) + "," + Left.ToString(CultureInfo.InvariantCulture);
                     BReg.SetKey("BACallsLoc", loc);
                 }
                 catch { }
