@@ -56,7 +56,7 @@ namespace SydaTix
                     cMD.Connection = dbConn;
                     cMD.CommandText = "select count(*) from tapilocations_table";
                     int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                    setCProgVal(rc);
+                    setCProgValMax(rc);
                     dbConn.Close();
                     dbConn.Open();
                     cMD.CommandText = "select location, startnum, endnum from tapilocations_table";
@@ -112,7 +112,7 @@ namespace SydaTix
                 cMD.Parameters.AddWithValue("@ext", ClassGlobals.BReg.GetKey("Extension") ?? "");
                 cMD.CommandText = "select count(*) from customphonebook_table where localuser=@ext and locationtype='LOCAL'";
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 dbConn.Open();
                 // Local groups are limited to the operator's own extension, while the global step
@@ -154,7 +154,7 @@ namespace SydaTix
                 cMD.Connection = dbConn;
                 cMD.CommandText = "select count(*) from customphonebook_table where locationtype='GLOBAL'";
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 dbConn.Open();
                 cMD.CommandText = "select ext, location, locationtype from customphonebook_table where locationtype='GLOBAL'";
@@ -213,7 +213,7 @@ dbConn.Dispose();
                     cMD.CommandText = "select count(*) from devices_table where devicetype='PHONE'";
                 }
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 dbConn.Open();
                 if (ClassGlobals.BReg.GetKey("ADSearching") == "1")
@@ -293,7 +293,7 @@ dbConn.Dispose();
                 cMD.Parameters.AddWithValue("@ext", ClassGlobals.BReg.GetKey("Extension") ?? "");
                 cMD.CommandText = "select count(*) from customorderloc_table where myext=@ext";
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 dbConn.Open();
                 cMD.CommandText = "select exten, location, sorder from customorderloc_table where myext=@ext";
@@ -336,7 +336,7 @@ dbConn.Dispose();
                 cMD.Parameters.AddWithValue("@ext", ClassGlobals.BReg.GetKey("Extension") ?? "");
                 cMD.CommandText = "select count(*) from speeddial_table where exten=@ext";
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 dbConn.Open();
                 cMD.CommandText = "select number,name,category,email,notes,rowguid from speeddial_table where exten=@ext";
@@ -378,7 +378,7 @@ dbConn.Dispose();
                 cMD.Connection = dbConn;
                 cMD.CommandText = "select count(*) from globalab_table";
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 // Above 10000 rows the global address book is not loaded into memory. Instead an
                 // index on category is requested, and isGABCache is set to false. At 10000 rows or
@@ -441,7 +441,7 @@ dbConn.Dispose();
                 // type in devices_table.
                 cMD.CommandText = "select count(*) from ad_table where ISNUMERIC(ad_table.ext)=1 and ad_table.ext not in (select number from devices_table)";
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 dbConn.Open();
                 cMD.CommandText = "select distinct ad_table.ext as number, ad_table.name, customorder_table.sorder, AD_table.title, AD_table.department, AD_table.email, AD_table.upn, AD_table.office from ad_table left outer join customorder_table on customorder_table.exten=ad_table.ext  and customorder_table.myext=@ext where ISNUMERIC(ad_table.ext)=1 and ad_table.ext not in (select number from devices_table)";
@@ -487,7 +487,7 @@ dbConn.Dispose();
                 cMD.Connection = dbConn;
                 cMD.CommandText = "select count(*) from ad_table where len(mobile) > 0";
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 dbConn.Open();
                 // Each AD mobile becomes a My Address Book entry with the fixed category 'Company
@@ -538,7 +538,7 @@ dbConn.Dispose();
                 cMD.Connection = dbConn;
                 cMD.CommandText = "select count(*) from ad_table where len(telephone) > 0";
                 int rc = Convert.ToInt32(cMD.ExecuteScalar());
-                setCProgVal(rc);
+                setCProgValMax(rc);
                 dbConn.Close();
                 dbConn.Open();
                 // This works like the mobile step, but uses the AD primary telephone with the
@@ -832,6 +832,7 @@ dbConn.Dispose();
                 ClassGlobals.Globals.cdExt.Clear();
                 ClassGlobals.Globals.cdGroup.Clear();
                 ClassGlobals.Globals.cdGroupRange.Clear();
+                ClassGlobals.Globals.cdGroupOrder.Clear();
                 ClassGlobals.Globals.cdMyAB.Clear();
                 ClassGlobals.Globals.cdGlobalAB.Clear();
                 ClassGlobals.Globals.ExcludedExts.Clear();
