@@ -21,7 +21,8 @@ namespace SydaTix
         string name = "";
         string reccount = "100";
         string searchtmp = "";
-        bool lookuprunning = false;
+        readonly object lookupLock = new object();
+        int lookupGen = 0;
 
          public CallHistory()
         {
@@ -71,18 +72,19 @@ namespace SydaTix
          /// </summary>
          void loadRecords(string search)
          {
+             int gen = Interlocked.Increment(ref lookupGen);
              this.Dispatcher.Invoke((Action)(() =>
                  {
                      setBusyControl.IsBusy = true;
                  }));
              try
              {
-                 // A call arriving while a lookup is already running is dropped rather than
-                 // queued, so a search typed during a slow query may not be reflected until the
-                 // next change.
-                 if (lookuprunning == false)
+                 // Lookups run one at a time; a call superseded by a newer one while waiting is
+                 // skipped, so the newest search and record count are always loaded.
+                 lock (lookupLock)
                  {
-                     lookuprunning = true;
+                 if (gen == lookupGen)
+                 {
                      string extmain = BReg.GetKey("Extension");
                      SqlConnection conn = new SqlConnection(BData.DBConnString);
                      try
@@ -125,15 +127,15 @@ namespace SydaTix
                          {
                              conn.Dispose();
                          }
-                         // Cleared in finally so a failed query does not block all later loads.
-                         lookuprunning = false;
                      }
+                 }
                  }
              }
              catch { }
 
-             // Runs even when the lookup was skipped, which can hide the busy indicator while
-             // another load is still going.
+             // Only the newest request clears the busy indicator, so it stays on while a newer
+             // load is still pending.
+             if (gen == Thread.VolatileRead(ref lookupGen))
              this.Dispatcher.Invoke((Action)(() =>
                     {
                         setBusyControl.IsBusy = false;
