@@ -168,6 +168,8 @@ namespace SydaTix
             {
                 // The list is cleared before the connection opens, so a failed query leaves the
                 // list empty.
+                lock (_chatLock)
+                {
                 myChat.ChatObjects.Clear();
                 conn.Open();
                 SqlCommand cmd = new SqlCommand();
@@ -201,6 +203,7 @@ namespace SydaTix
                         ClassGlobals.Globals.playSound("Sounds\\chat.wav");
                     }
                     myChat.ChatObjects.Add(new ClassCustom.chatData() { Toext = rdr.GetString(0).ToString(), Fromext = rdr.GetString(1).ToString(), Msg = rdr.GetString(3).ToString(), Msgtime = rdr.GetDateTime(2).ToString(), Photo = tempImage });
+                }
                 }
             }
             catch (Exception e)
