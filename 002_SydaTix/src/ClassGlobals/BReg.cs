@@ -37,7 +37,7 @@ namespace SydaTix.ClassGlobals {
 						try {
 							while ((line = reader.ReadLine()) != null) {
 								try {
-									string[] allkeyvalues = line.Split(',');
+									string[] allkeyvalues = line.Split(new char[] { ',' }, 2);
 									if (allkeyvalues[0].ToString() != "CustomFontSize") {
 										if (allkeyvalues[0].ToString() != "ExtColumnWidths") {
 											try {
@@ -371,15 +371,19 @@ namespace SydaTix.ClassGlobals {
 				if (GetKey("SQLPort") != "1433") {
 
 					ClassData.BData.DBConnString = "DATABASE=BOC;MAX POOL SIZE=10000;SERVER=tcp:" + serverip +
-						"," + GetKey("SQLPort") + ";Timeout=7;user id=" + GetKey("ServerUser") +
-						";password=" + Globals.base64Decode(GetKey("ServerPassword"));
+						"," + GetKey("SQLPort") + ";Timeout=7;user id=" + quoteConnValue(GetKey("ServerUser")) +
+						";password=" + quoteConnValue(Globals.base64Decode(GetKey("ServerPassword")));
 
 				} else {
 					ClassData.BData.DBConnString = "DATABASE=BOC;MAX POOL SIZE=10000;SERVER=tcp:" + serverip +
-						";Timeout=7;user id=" + GetKey("ServerUser") + ";password=" +
-						Globals.base64Decode(GetKey("ServerPassword"));
+						";Timeout=7;user id=" + quoteConnValue(GetKey("ServerUser")) + ";password=" +
+						quoteConnValue(Globals.base64Decode(GetKey("ServerPassword")));
 				}
 			}
+		}
+
+		private static string quoteConnValue(string v) {
+			return "\"" + v.Replace("\"", "\"\"") + "\"";
 		}
 
 
