@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Globalization;
 
 namespace SydaTix
 {
@@ -77,12 +78,24 @@ namespace SydaTix
                 // DropOptionsPos stores "Left,Top,Height,Width", the same order Window_Closing
                 // writes it. A missing or short value falls back to centering on the screen.
                 string[] tempRev = ClassGlobals.BReg.GetKey("DropOptionsPos").Split(',');
-                this.Left = Convert.ToDouble(tempRev[0]);
-                this.Top = Convert.ToDouble(tempRev[1]);
-                this.Height = Convert.ToDouble(tempRev[2]);
-                this.Width = Convert.ToDouble(tempRev[3]);
+                double tempLeft = Convert.ToDouble(tempRev[0], CultureInfo.InvariantCulture);
+                double tempTop = Convert.ToDouble(tempRev[1], CultureInfo.InvariantCulture);
+                double tempHeight = Convert.ToDouble(tempRev[2], CultureInfo.InvariantCulture);
+                double tempWidth = Convert.ToDouble(tempRev[3], CultureInfo.InvariantCulture);
+                this.Left = tempLeft;
+                this.Top = tempTop;
+                this.Height = tempHeight;
+                this.Width = tempWidth;
             }
-            catch { try { WindowStartupLocation = WindowStartupLocation.CenterScreen; } catch { } }
+            catch
+            {
+                try
+                {
+                    this.Left = SystemParameters.WorkArea.Left + (SystemParameters.WorkArea.Width - this.ActualWidth) / 2;
+                    this.Top = SystemParameters.WorkArea.Top + (SystemParameters.WorkArea.Height - this.ActualHeight) / 2;
+                }
+                catch { }
+            }
             // This runs outside the try blocks above, so the buttons are set up even if the
             // position or caller ID failed.
             setScreenItems();
@@ -369,10 +382,10 @@ namespace SydaTix
         {
             try
             {
-                string tempstore = Left.ToString() + ",";
-                tempstore = tempstore + Top.ToString() + ",";
-                tempstore = tempstore + this.Height.ToString() + ",";
-                tempstore += this.Width.ToString();
+                string tempstore = Left.ToString(CultureInfo.InvariantCulture) + ",";
+                tempstore = tempstore + Top.ToString(CultureInfo.InvariantCulture) + ",";
+                tempstore = tempstore + this.Height.ToString(CultureInfo.InvariantCulture) + ",";
+                tempstore += this.Width.ToString(CultureInfo.InvariantCulture);
                 ClassGlobals.BReg.SetKey("DropOptionsPos", tempstore);
             }
             catch { }
