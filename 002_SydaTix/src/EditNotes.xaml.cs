@@ -89,7 +89,7 @@ namespace SydaTix
             {
                 try
                 {
-                    string justsaved = "insert into notes_table(ext,notes) values ('" + SqlText(ext) + "','" + notesText.Text.Replace("'", "") + "')";                    
+                    string justsaved = "insert into notes_table(ext,notes) values ('" + SqlText(ext) + "','" + SqlText(notesText.Text) + "')";                    
                     ClassGlobals.Globals.RunSQLScript("delete from notes_table where ext='" + SqlText(ext) + "'", true);
                     try
                     {
@@ -108,7 +108,7 @@ namespace SydaTix
                 catch { }
                 try
                 {
-                    string justsaved = "insert into pnotes_table(myext,ext,notes) values ('" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "','" + SqlText(ext) + "','" + pnotesText.Text.Replace("'", "") + "')";
+                    string justsaved = "insert into pnotes_table(myext,ext,notes) values ('" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "','" + SqlText(ext) + "','" + SqlText(pnotesText.Text) + "')";
                     ClassGlobals.Globals.RunSQLScript("delete from pnotes_table where ext='" + SqlText(ext) + "' and myext='" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "'", true);
                     try
                     {
