@@ -245,7 +245,7 @@ namespace SydaTix
             {
                 foreach (string l in listExcludedPark.SelectedItems)
                 {
-                    MessageBox.Show(this, l.ToString());
+                    Debug.WriteLine(l.ToString());
                     // Each selected entry is removed from both the in-memory list and the
                     // database, so the current view updates without a reload from the database.
                     if (ClassGlobals.Globals.ExcludedExts.Contains(l.ToString()))
@@ -329,7 +329,10 @@ namespace SydaTix
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
+            }
 
             // Both lists are reloaded because an imported file may contain park numbers as well as
             // extensions.
