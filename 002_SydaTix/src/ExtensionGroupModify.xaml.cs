@@ -188,6 +188,8 @@ namespace SydaTix
                 // offered for deletion instead, so a group is never left with zero members.
                 if (extDG.Items.Count != extDG.SelectedItems.Count)
                 {
+                    try
+                    {
                     foreach (System.Data.DataRowView item in extDG.SelectedItems)
                     {
                         System.Data.DataRow row = item.Row;
@@ -197,14 +199,19 @@ namespace SydaTix
                         {
                             // The in-memory group cache is updated alongside the database so other
                             // views see the change without reloading.
-                            Globals.cdGroup.RemoveAll(item1 => item1.Location == name && item1.LocationType == "LOCAL" && item1.Ext == tmp);
                             Globals.RemoveLocalExt(tmp, name);
+                            Globals.cdGroup.RemoveAll(item1 => item1.Location == name && item1.LocationType == "LOCAL" && item1.Ext == tmp);
                         }
                         else
                         {
-                            Globals.cdGroup.RemoveAll(item1 => item1.Location == name && item1.LocationType == "GLOBAL" && item1.Ext == tmp);
                             Globals.RemoveGlobalExt(tmp, name);
+                            Globals.cdGroup.RemoveAll(item1 => item1.Location == name && item1.LocationType == "GLOBAL" && item1.Ext == tmp);
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Windows.MessageBox.Show(this, ex.Message);
                     }
                     
                     if (grouptype == "LOCAL")
