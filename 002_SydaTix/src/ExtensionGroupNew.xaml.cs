@@ -27,10 +27,10 @@ namespace SydaTix
             {
                 if (!string.IsNullOrEmpty(txtGroupName.Text))
                 {
-                    // The name is checked as typed, but it is saved with apostrophes removed. So
-                    // "O'Neil" passes this check even if a group named "ONeil" already exists.
-                    if ((!Globals.IsCustomGlobal(txtGroupName.Text) && !Globals.IsCustomLocalMine(txtGroupName.Text) &&
-                        !Globals.IsCustomGlobalTapi(txtGroupName.Text)))
+                    // The name is checked as it will be saved, with apostrophes removed. So
+                    // "O'Neil" fails this check if a group named "ONeil" already exists.
+                    if ((!Globals.IsCustomGlobal(txtGroupName.Text.Replace("'", "")) && !Globals.IsCustomLocalMine(txtGroupName.Text.Replace("'", "")) &&
+                        !Globals.IsCustomGlobalTapi(txtGroupName.Text.Replace("'", ""))))
                     {
                         // The group is written to storage first, then added to the cdGroup cache
                         // with the LOCAL scope, so later duplicate checks in this session see it.
