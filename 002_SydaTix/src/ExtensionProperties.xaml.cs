@@ -417,7 +417,24 @@ namespace SydaTix
         }
         private void TestB_Click(object sender, RoutedEventArgs e)
         {
-            loadCalendar(ext);
+            UIElement source = sender as UIElement;
+            if (source != null)
+            {
+                source.IsEnabled = false;
+            }
+            apps = new ObservableCollection<Telerik.Windows.Controls.ScheduleView.Appointment>();
+            Task.Factory.StartNew(() =>
+            {
+                loadCalendar(ext);
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    this.SchedView.AppointmentsSource = apps;
+                    if (source != null)
+                    {
+                        source.IsEnabled = true;
+                    }
+                }));
+            });
         }
 
         private void updateButton_Click(object sender, RoutedEventArgs e)
