@@ -105,12 +105,14 @@ namespace SydaTix
                     Globals.PMInsertMessage(ext, name, MyExt, MyName, "", "Phone Forwarded", "Your Phone has been forwarded", "From: " + MyName + "(" + MyExt + ")", "", "", "", "BOCFORWARD");
                 }
 
-                // Close is inside the try, so any failure above leaves the window open with no
-                // message.
+                // Close is inside the try, so any failure above leaves the window open and the
+                // error is shown.
                 this.Close();
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "The phone could not be forwarded: " + ex.Message, "Forward Phone", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
      }
