@@ -172,9 +172,8 @@ namespace SydaTix
                 {
                     var MyDateTime = "";
 
-                    // A null selection makes ToString throw, the outer catch swallows it, and
-                    // nothing is saved.
-                    if (tzCombo.SelectedItem.ToString() == "0")
+                    // No selection is treated the same as an offset of zero.
+                    if (tzCombo.SelectedItem == null || tzCombo.SelectedItem.ToString() == "0")
                     {
                         MyDateTime = (DateTime.Parse(dateSel.SelectedDate.Value.ToShortDateString() + " " + timeSel.Value.Value.ToShortTimeString(), System.Globalization.CultureInfo.InvariantCulture)).ToString();
                     }
@@ -182,14 +181,15 @@ namespace SydaTix
                     {
                         var newOffset = Convert.ToDouble(tzCombo.SelectedItem.ToString());
                         // The offset is written back into the time picker, so pressing Save twice
-                        // shifts the time twice. Only the time of day is used when rebuilding the
-                        // value, so 22:00 with +3 becomes 01:00 on the same date, not the next
+                        // shifts the time twice. The date and time are combined before the offset
+                        // is added, so 22:00 with +3 becomes 01:00 on the next
                         // day.
-                        timeSel.Value = timeSel.Value.Value.AddHours(newOffset);
+                        var shifted = DateTime.Parse(dateSel.SelectedDate.Value.ToShortDateString() + " " + timeSel.Value.Value.ToShortTimeString(), System.Globalization.CultureInfo.InvariantCulture).AddHours(newOffset);
+                        timeSel.Value = shifted;
 
                         // The expiry is turned into a string by the current culture's ToString, so
                         // its format depends on the machine's regional settings.
-                        MyDateTime = (DateTime.Parse(dateSel.SelectedDate.Value.ToShortDateString() + " " + timeSel.Value.Value.ToShortTimeString(), System.Globalization.CultureInfo.InvariantCulture)).ToString();
+                        MyDateTime = shifted.ToString();
                     }
 
                     // Deleting first keeps at most one forward row per extension; the insert then
@@ -244,9 +244,10 @@ namespace SydaTix
             try
             {
 
-                // The extension is taken from the first bracketed text of the item's string; a
-                // name containing brackets would yield the wrong text.
-                ext = Globals.GetStringInBetween("(", ")", phonesLB.SelectedItem.ToString(), false, false)[0];
+                // The extension is taken from the last bracketed text of the item's string, so
+                // brackets inside the name are skipped.
+                var itemText = phonesLB.SelectedItem.ToString();
+                ext = Globals.GetStringInBetween("(", ")", itemText.Substring(itemText.LastIndexOf("(")), false, false)[0];
                 name = Globals.getCachedExt(ext).Name;
 
                 Itempic.ImageSource = (ImageSource)Globals.getCachedImageExtended(ext, name, false);
