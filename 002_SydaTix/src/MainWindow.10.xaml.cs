@@ -143,7 +143,7 @@ namespace SydaTix
                 if (ClassGlobals.Globals.ConnectionType == "TAPI")
                 {
                     // Non-short-circuit "|" evaluates both comparisons. Any exception falls
-                    // through to the empty catch, so a transfer that fails gives no feedback.
+                    // through to the outer catch, which shows its message to the attendant.
                     if (mySelectedCall.State == "RING" | mySelectedCall.State == "HOLD")
                     {
                         ClassGlobals.Globals.redirectcall(mySelectedCall.Channel, mySelectedCall.Line, mySelectedExt.Ext);
@@ -188,8 +188,10 @@ namespace SydaTix
                 catch
                 { }
             }
-            catch
-            { }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
+            }
         }
 
         private void TransferCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -389,8 +391,10 @@ namespace SydaTix
                 catch
                 { }
             }
-            catch
-            { }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
+            }
         }
 
         private void FFTransferCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)
