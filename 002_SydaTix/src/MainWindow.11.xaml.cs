@@ -221,7 +221,10 @@ namespace SydaTix
                     searchBox.Text = "";
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show(this, ex.Message);
+            }
         }
 
         //Figures out if we can supervise transfer.
