@@ -250,7 +250,7 @@ namespace SydaTix
                     searchBox.Text = hack;
                 }
             }
-            catch {}
+            catch (Exception eX) { MessageBox.Show(this, eX.Message); }
             finally
             {
                 // This runs in finally, so the category list is reloaded whether the delete was
