@@ -501,7 +501,7 @@ namespace SydaTix
                             comm.Parameters.AddWithValue("@search", tosearch);
                         }
                         // TOP takes its row count as a parameter. Convert.ToInt32 throws on text
-                        // that is not a number, and the catch below swallows that.
+                        // that is not a number, and the catch below reports that and clears IsBusy.
                         comm.Parameters.AddWithValue("@reccount", Convert.ToInt32(reccount));
                         // A missing extension is sent as an empty string, because AddWithValue
                         // with a null value would not send the parameter.
@@ -521,7 +521,14 @@ namespace SydaTix
                         conn.Close();
 
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        BError.report_error(ex.Message);
+                        Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            gvCDR.IsBusy = false;
+                        }));
+                    }
                     finally
                     {
                         if (conn != null)
@@ -723,6 +730,8 @@ namespace SydaTix
 
             Task.Factory.StartNew(() =>
             {
+                lock (fndExtGuids)
+                {
                 try
                 {
 
@@ -813,6 +822,7 @@ namespace SydaTix
                 BError.report_info(fndExtGuids.Count.ToString());
 
                 getGlobalSearchExtended();
+                }
 
             });
            
