@@ -198,8 +198,8 @@ namespace SydaTix {
         /// nothing.
         /// </summary>
         private void SupTransferCallGlobalPrimaryCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e) {
-            // Any exception from the driver, socket, cast or dialog is swallowed by the empty
-            // catch. The steps after the failing one are skipped and no message is shown.
+            // Any exception from the driver, socket, cast or dialog is caught below. The steps
+            // after the failing one are skipped and the error message is shown to the operator.
             try {
                 if (Globals.ConnectionType == "TAPI") {
                     if (Globals.selectedCall.State == "TALK") {
@@ -259,7 +259,9 @@ namespace SydaTix {
                     }
                 }
             }
-            catch { }
+            catch (System.Exception ex) {
+                MessageBox.Show(this, ex.Message);
+            }
         }
 
         /// <summary>
