@@ -439,7 +439,7 @@ namespace SydaTix
 				{
 					if (Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance || Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance)
 					{
-						{ dobj = new DataObject(DataFormats.Serializable, this.mySelectedCall); DragDrop.DoDragDrop((DependencyObject)(e.Source), dobj, DragDropEffects.Copy); }
+						{ dobj = new DataObject("myFormat", this.mySelectedCall); DragDrop.DoDragDrop((DependencyObject)(e.Source), dobj, DragDropEffects.Copy); }
 					}
 				}
 			}
