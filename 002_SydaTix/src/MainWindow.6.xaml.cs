@@ -374,13 +374,13 @@ namespace SydaTix
                             // With TAPI selected but no phones visible, the console drops to
                             // socket mode. The block below can switch it back to TAPI and start
                             // TAPI once phones and lines appear and neither the ForceSocketMode
-                            // value "0" nor the local database file is present.
+                            // value "1" nor the local database file is present.
                             if (Globals.ConnectionType == "TAPI" && sbDataLive.Phones == "0 Phones")
                             {
                                 Globals.ConnectionType = "SOCKET";
                             }
 
-                            if (BReg.GetKey("ForceSocketMode") != "0" && Globals.ConnectionType == "SOCKET" && sbDataLive.Phones != "0 Phones" && sbDataLive.Lines != "0 Lines" && !System.IO.File.Exists(@"C:\BOCDATA\BOC.mdf"))
+                            if (BReg.GetKey("ForceSocketMode") != "1" && Globals.ConnectionType == "SOCKET" && sbDataLive.Phones != "0 Phones" && sbDataLive.Lines != "0 Lines" && !System.IO.File.Exists(@"C:\BOCDATA\BOC.mdf"))
                             {
                                 Globals.ConnectionType = "TAPI";
                                 Globals.StartTAPI();
