@@ -379,9 +379,9 @@ namespace SydaTix
             {
 
 
-                // The exception handler here only covers starting the task, not the navigation
+                // The exception handler here only covers queuing the work, not the navigation
                 // inside it.
-                System.Threading.Tasks.Task.Factory.StartNew(() =>
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     System.Windows.Controls.WebBrowser wb = new System.Windows.Controls.WebBrowser();
 
@@ -393,7 +393,7 @@ namespace SydaTix
 
                     wb.Navigate("https://vendor.example/boc8675/version.aspx");
 
-                });
+                }));
 
 
             }
