@@ -476,6 +476,7 @@ namespace SydaTix
                 sTmp = sTmp + trace.GetFrame(0).GetMethod().Name + "\r\n" + e.Message.ToString() + "\r\n";
                 sTmp = sTmp + "Line: " + trace.GetFrame(0).GetFileLineNumber().ToString();
                 sTmp = sTmp + "Column: " + trace.GetFrame(0).GetFileColumnNumber().ToString();
+                BError.report_error(sTmp);
             }
             finally
             {
@@ -571,18 +572,12 @@ namespace SydaTix
                     dl = "BOC3Setup-x86.exe";
                 }
 
-                int intVer = 0;
-                int intNew = 0;
-
 
                 try
                 {
                     BError.report_info("Checking for new version, " + ver.ToString() + " is running, " + Globals.getUpdateVersion(dl) + " is available");
 
-                    intVer = Convert.ToInt32(ver.ToString().Replace(".", ""));
-                    intNew = Convert.ToInt32(Globals.getUpdateVersion(dl).Replace(".", ""));
-
-                    if (intVer >= intNew)
+                    if (new Version(ver.ToString()) >= new Version(Globals.getUpdateVersion(dl)))
                     {
                         CheckForUpdate = false;
                     }
@@ -599,7 +594,7 @@ namespace SydaTix
                 {
                     if (System.IO.File.Exists(Globals.UpdateFileLocation))
                     {
-                        if (Convert.ToInt32(Globals.getFileVer(Globals.UpdateFileLocation).Replace(".", "")) == intVer)
+                        if (new Version(Globals.getFileVer(Globals.UpdateFileLocation)) == new Version(Globals.getUpdateVersion(dl)))
                         {
                             CheckForUpdate = false;
                         }
