@@ -734,7 +734,7 @@ namespace SydaTix
                System.Threading.Tasks.Task.Factory.StartNew(() =>
                {
                   System.Threading.Thread.Sleep(260);
-                  if (stopwatch.Elapsed.Milliseconds > 250)
+                  if (stopwatch.ElapsedMilliseconds > 250)
                   {
                      // The search touches controls, so it is marshalled back to the UI thread.
                      Dispatcher.Invoke(new Action(() =>
@@ -895,12 +895,12 @@ namespace SydaTix
       }
 
       /// <summary>
-      /// With no extension selected, SelectedItem is null and ToString() throws. This handler has
-      /// no try block, so that exception is not caught here.
+      /// With no extension selected, SelectedItem is null and the missing-destination message is
+      /// shown.
       /// </summary>
       private void copyButton_Click(object sender, RoutedEventArgs e)
       {
-         if (!String.IsNullOrEmpty(phonesLB.SelectedItem.ToString()))
+         if (!String.IsNullOrEmpty(Convert.ToString(phonesLB.SelectedItem)))
          {
             if (MessageBox.Show(this, SydaTix.Properties.Resources.lblCopyAllAB, SydaTix.Properties.Resources.lblConfirm, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
