@@ -318,13 +318,18 @@ namespace SydaTix
 
         /// <summary>
         /// Opens the system's default mail handler with a mailto: URI built from the entry's Email.
-        /// There is no try here, so a Process.Start failure is not caught in this method.
+        /// A Process.Start failure is caught and discarded in this method.
         /// </summary>
         private void EmailMYABCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             if (!string.IsNullOrEmpty(((Globals.cacheAB)myabLV.SelectedItems[0]).Email))
             {
-                Process.Start(@"mailto:" + ((Globals.cacheAB)myabLV.SelectedItems[0]).Email);
+                try
+                {
+                    Process.Start(@"mailto:" + ((Globals.cacheAB)myabLV.SelectedItems[0]).Email);
+                }
+                catch
+                { }
             }
         }
 
