@@ -60,7 +60,13 @@ namespace SydaTix
                     });
                     sqlConn.Close();
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        MessageBox.Show("Unable to load extension groups: " + ex.Message);
+                    });
+                }
                 finally
                 {
                     if (sqlConn != null)
