@@ -144,8 +144,9 @@ namespace SydaTix
 					loadRules();
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				MessageBox.Show(this, ex.Message.ToString());
 			}
 		}
 	}
