@@ -1581,6 +1581,7 @@ namespace SydaTix
                 }
 
                 //see if we have an alt name-Last, First
+                altname = man.Name;
                 if (man.Name.Contains(','))
                 {
                     // Reverses the manager's name by the same rules and overwrites the person's
@@ -1591,8 +1592,8 @@ namespace SydaTix
                 }
                 else
                 {
-                    // A one-word or empty manager name throws on slizer[1], and altname then keeps
-                    // the person's reversed name from the step above.
+                    // A one-word or empty manager name throws on slizer[1], and altname then stays
+                    // the manager's name as given, so loadTeam matches that form only.
                     string[] slizer = man.Name.Split(' ');
                     altname = slizer[1].Trim() + ", " + slizer[0].Trim();
                 }
@@ -2087,6 +2088,7 @@ namespace SydaTix
                     errmess = errmess + "Line: " + st.GetFrame(0).GetFileLineNumber().ToString() + "";
                     errmess = errmess + "Column: " + st.GetFrame(0).GetFileColumnNumber().ToString() +
                               "";
+                    ClassGlobals.BError.report_error(errmess);
                 }
                 finally { if (Con2 != null) { Con2.Dispose(); } }
             }
@@ -2149,6 +2151,7 @@ namespace SydaTix
                     errmess = errmess + "Line: " + st.GetFrame(0).GetFileLineNumber().ToString() + "";
                     errmess = errmess + "Column: " + st.GetFrame(0).GetFileColumnNumber().ToString() +
                               "";
+                    ClassGlobals.BError.report_error(errmess);
                 }
                 finally { if (Con2 != null) { Con2.Dispose(); } }
             }
