@@ -4,7 +4,7 @@
  * and name; Window_Loaded binds the collections, fills the row once through getExtsSearch, then
  * refreshes it through updateAllExt, and starts two System.Timers timers. CallTimer reruns
  * updateAllExt on a background task every second, while CalTimer first fires after 100 ms, then
- * every minute, and reloads appointments from SQL on the UI thread. The command handlers act on
+ * every minute, and reloads appointments from SQL on a background task. The command handlers act on
  * the shared ClassGlobals.Globals.selectedCall and on ext, choosing TAPI or socket calls by
  * ConnectionType.
  */
@@ -76,7 +76,7 @@ namespace SydaTix
         private double diffheight = 0;
         /// <summary>
         /// Extension this window is about; it is the target of every call, transfer, park, page and
-        /// message command, and a substring filter in getExtsSearch.
+        /// message command, and the extension filter in getExtsSearch.
         /// </summary>
         private string ext;
         /// <summary>
@@ -1214,19 +1214,18 @@ namespace SydaTix
 
             try
             {
-                // The task only marshals the work back: loadCalendar, including its database
-                // query, runs synchronously on the UI thread inside Invoke, which lets it clear
-                // and fill apps while SchedView is bound to it.
+                // loadCalendar, including its database query, runs on the task's pool thread and
+                // changes apps under _appLock; only the scrolling is marshalled to the UI thread.
                 Task.Factory.StartNew(() =>
                 {
+                    try
+                    {
+                        this.loadCalendar(ext);
+                    }
+                    catch {}
+
                     this.Dispatcher.Invoke((Action)(() =>
                     {
-                        try
-                        {
-                            this.loadCalendar(ext);
-                        }
-                        catch {}
-
                         try
                         {
                             SchedView.CurrentDate = DateTime.Now;
@@ -1270,7 +1269,7 @@ namespace SydaTix
             try
             {
                 //remove appts
-                apps.Clear();
+                lock (_appLock) { apps.Clear(); }
 
                 conData.Open();
                 SqlCommand cmd2 = new SqlCommand();
@@ -1385,9 +1384,12 @@ namespace SydaTix
                                 bodyText = "";
                             }
 
-                            if (!apps.Contains(appointment))
+                            lock (_appLock)
                             {
-                                apps.Add(appointment);
+                                if (!apps.Contains(appointment))
+                                {
+                                    apps.Add(appointment);
+                                }
                             }
                         }
                         catch (Exception ex)
@@ -1459,6 +1461,8 @@ namespace SydaTix
         {
             try
             {
+                if (!this.IsLoaded)
+                    return;
                 SchedView.Height = this.Height - diffheight - 20;
             }
             catch {}
@@ -1466,9 +1470,8 @@ namespace SydaTix
 
         /// <summary>
         /// Rebuilds the rows from the global extension directory, keeping entries whose name
-        /// contains the window's name, ignoring case, and whose extension contains ext as a
-        /// substring, ordered by Order. ext 20 also matches 120 and 200, so more than one row can
-        /// appear; row 0 is the lowest Order.
+        /// contains the window's name, ignoring case, and whose extension equals ext, ordered by
+        /// Order; row 0 is the lowest Order.
         /// </summary>
         private void getExtsSearch()
         {
@@ -1482,10 +1485,10 @@ namespace SydaTix
             try
             {
                 // The filter runs during enumeration, outside the per-row try; an entry with a
-                // null name or extension throws there and the outer catch stops the whole search.
+                // null name throws there and the outer catch stops the whole search.
                 foreach (var l in
                 from p in ClassGlobals.Globals.cdExt
-                where (p.Name.ToUpper().Contains(name.ToUpper()) && p.Ext.Contains(ext)) orderby p.Order ascending
+                where (p.Name.ToUpper().Contains(name.ToUpper()) && p.Ext == ext) orderby p.Order ascending
                 select p)
 
                     try
