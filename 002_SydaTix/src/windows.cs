@@ -81,15 +81,27 @@ namespace SydaTix
                         System.Data.SqlClient.SqlDataReader obReader = null;
                         obReader = objCommand.ExecuteReader();
                         while (obReader.Read())
-                            wrData += obReader.GetString(0) + "," + obReader.GetString(1) + "," + obReader.GetString(2) + "," + obReader.GetString(3) + "," + obReader.GetString(4) + "\r\n";
+                            wrData += Convert.ToString(obReader.GetValue(0)) + "," + Convert.ToString(obReader.GetValue(1)) + "," + Convert.ToString(obReader.GetValue(2)) + "," + Convert.ToString(obReader.GetValue(3)) + "," + Convert.ToString(obReader.GetValue(4)) + "\r\n";
+                        obReader.Close();
                         objConnection.Close();
                         objConnection.Dispose();
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(this, ex.Message);
+                        return;
+                    }
+                    finally
+                    {
+                        objConnection.Dispose();
+                    }
                     ClassGlobals.Globals.SaveTextToFile(wrData, dlg.FileName);
                     MessageBox.Show(this,Properties.Resources.lblFileSaved);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(this, ex.Message);
+                }
             }
         }
     }
