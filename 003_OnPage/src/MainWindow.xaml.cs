@@ -19,10 +19,11 @@ namespace OnPage
         public string _From = "";
         /// <summary>
         /// Holds "Failed" until sign-in sets it, and becomes "False" when the response reports no
-        /// success; the send builds its request from whatever value is here at that moment, so a
-        /// page sent before sign-in finishes carries "Failed".
+        /// success; the send waits for sign-in to finish and then builds its request from the
+        /// value here.
         /// </summary>
         public string _Token = "Failed";
+        private Task _tokenTask;
         public string _Permissions = "None";
         public string _ServiceURL = System.Configuration.ConfigurationManager.AppSettings["ServiceURL"] ?? "https://api.onpage.com/v1";
 
@@ -45,7 +46,7 @@ namespace OnPage
                 recipTXT.Text = _Recip;
                 subjTXT.Focus();
                 // Signs in off the UI thread so the window stays responsive.
-                Task.Factory.StartNew(() => getToken());
+                _tokenTask = Task.Factory.StartNew(() => getToken());
             }
             catch
             { }
@@ -63,8 +64,13 @@ namespace OnPage
                 IRestResponse response = client.Execute(request);
                 string content = response.Content;
                 // Takes the first text between ":[" and "]" in the whole response; when there is
-                // none, the exception ends the sign-in before the token is read.
-                _Permissions = Dlib.GetStringInBetween(":[", "]", content.ToString())[0];
+                // none, the permissions keep their previous value and the token is still read.
+                try
+                {
+                    _Permissions = Dlib.GetStringInBetween(":[", "]", content.ToString())[0];
+                }
+                catch
+                { }
 
                 // Splits the raw response on commas and checks each piece by substring, so any
                 // piece holding "success" is never checked for "token".
@@ -119,6 +125,9 @@ namespace OnPage
 
                 Console.WriteLine(DateTime.Now.Ticks.ToString());
 
+                if (_tokenTask != null)
+                    _tokenTask.Wait();
+
                 // Builds the message fields as escaped JSON text; the recipient box gives exactly
                 // one recipient.
                 string subj = "\"subject\": \"" + JsonEscape(subjTXT.Text) + "\",";
@@ -148,8 +157,10 @@ namespace OnPage
                     MessageBox.Show("Message Send Failed\r\n" + content, "MESSAGE SEND FAILED!", MessageBoxButton.OK);
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Message Send Failed\r\n" + ex.Message, "MESSAGE SEND FAILED!", MessageBoxButton.OK);
+            }
         }
     }
 }
