@@ -13,7 +13,7 @@ namespace outlookadd
     {
         static void Main(string[] args)
         {
-            if (args.Length == 0)
+            if (args.Length < 2)
             {
                 Console.WriteLine("Please enter a numeric argument.");
                 return;
@@ -60,7 +60,11 @@ namespace outlookadd
                 // closes it.
                 contactItem.Display(true);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Console.WriteLine("The contact could not be added. " + ex.Message);
+                Environment.ExitCode = 1;
+            }
         }
         private static void DisplayCalendar(string email)
         {
