@@ -18,6 +18,7 @@ namespace PRIDALIN.Win.SDK.Api
             MetadataResponseData responseData;
             // Disposing the response only after the body is read keeps the content stream open for
             // ReadAsStringAsync.
+            using (client)
             using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
             {
                 // A non-success status throws HttpRequestException here, so an error body is never
@@ -47,6 +48,7 @@ namespace PRIDALIN.Win.SDK.Api
             // The dictionary is sent as a flat JSON object of string keys to string values.
             tsk.Content = new StringContent(JsonConvert.SerializeObject(metadata));
             tsk.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            using (client)
             using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
             {
                 response.EnsureSuccessStatusCode();
