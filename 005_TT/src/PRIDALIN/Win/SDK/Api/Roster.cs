@@ -18,16 +18,18 @@ namespace PRIDALIN.Win.SDK.Api
 
         public static async Task<List<RosterData>> GetRosterDataAsync()
         {
-            var client = new HttpClient(new HttpClientHandler());
-            var tsk = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + "roster");
-            tsk.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
             RosterResponseData responseData;
-            using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
+            using (var client = new HttpClient(new HttpClientHandler()))
+            using (var tsk = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + "roster"))
             {
-                // No status check precedes the read, so error replies are parsed and judged by
-                // their status field below.
-                var jsonString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                responseData = JsonConvert.DeserializeObject<RosterResponseData>(jsonString);
+                tsk.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
+                using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
+                {
+                    // No status check precedes the read, so error replies are parsed and judged by
+                    // their status field below.
+                    var jsonString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    responseData = JsonConvert.DeserializeObject<RosterResponseData>(jsonString);
+                }
             }
             // A null status throws NullReferenceException before the error details are reached.
             if (responseData.status.ToLower() != "success")
