@@ -12,7 +12,8 @@ namespace PRIDALIN.Win.SDK.Api
     {
         public static async Task<SearchReplyData> ExecuteAsync(SearchParams searchParams)
         {            
-            var client = new HttpClient(new HttpClientHandler());            
+            using (var client = new HttpClient(new HttpClientHandler()))
+            {
             var tsk = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + "search");
             tsk.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);            
             // SearchParamsConverter decides the request JSON shape, not the default property
@@ -31,6 +32,7 @@ namespace PRIDALIN.Win.SDK.Api
             }
             // Only the reply part is returned; any other response fields are dropped.
             return searchresponse.reply;
+            }
         }
 
         public static SearchReplyData Execute(SearchParams searchParams)
