@@ -17,7 +17,8 @@ namespace PRIDALIN.Win.SDK.Api
         {
             try
             {
-                var client = new HttpClient(new HttpClientHandler());
+                using (var client = new HttpClient(new HttpClientHandler()))
+                {
                 // Backslash and plus are escaped so the address survives as one path segment; a
                 // plus would otherwise be read as a space.
                 var request = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + String.Format("user/{0}", userAddress.Replace("\\", "%5C").Replace("+", "%2B")));
@@ -45,6 +46,7 @@ namespace PRIDALIN.Win.SDK.Api
                 }
 
                 return result.reply;
+                }
             }
             catch (Exception)
             {
@@ -85,10 +87,17 @@ namespace PRIDALIN.Win.SDK.Api
                     }
                 }
 
-                // The check and the fetch run outside the lock, so two concurrent callers for the
+                // The fetch runs outside the lock, so two concurrent callers for the
                 // same address can both fetch it; the re-check under the lock keeps the first
                 // result and the later caller still returns its own copy.
-                if (!OtherUsers.ContainsKey(userAddress))
+                UserData cachedUser;
+                bool isCached;
+                lock (userListLock)
+                {
+                    isCached = OtherUsers.TryGetValue(userAddress, out cachedUser);
+                }
+
+                if (!isCached)
                 {
                     var user = await GetUserAsync(userAddress, org).ConfigureAwait(false);
 
@@ -108,7 +117,7 @@ namespace PRIDALIN.Win.SDK.Api
                     return user;
                 }
 
-                return OtherUsers[userAddress];
+                return cachedUser;
 
             }
             catch (Exception)
@@ -128,7 +137,8 @@ namespace PRIDALIN.Win.SDK.Api
         {
             try
             {
-                var client = new HttpClient(new HttpClientHandler());
+                using (var client = new HttpClient(new HttpClientHandler()))
+                {
                 var request = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + "user");
                 request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
 
@@ -221,6 +231,7 @@ namespace PRIDALIN.Win.SDK.Api
 
                     throw new Exception("Failed to update the user");
                 }
+                }
             }
             catch (Exception)
             {
@@ -241,7 +252,8 @@ namespace PRIDALIN.Win.SDK.Api
         {
             try
             {
-                var client = new HttpClient(new HttpClientHandler());
+                using (var client = new HttpClient(new HttpClientHandler()))
+                {
                 var request = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + "confirm_email");
                 request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
 
@@ -262,6 +274,7 @@ namespace PRIDALIN.Win.SDK.Api
                     response.EnsureSuccessStatusCode();
                     // Success means only a 2xx status; the response body is not inspected.
                     return true;
+                }
                 }
             }
             catch (Exception)
