@@ -72,8 +72,8 @@ namespace TT.Win.SDK.Api
             request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
             LoginResponseData tempResponse = null;
-            var response = await client.SendAsync(request).ConfigureAwait(false);
-            using (response)
+            using (client)
+            using (var response = await client.SendAsync(request).ConfigureAwait(false))
             {
                 // A non-2xx status throws HttpRequestException before the body is read.
                 response.EnsureSuccessStatusCode();
@@ -124,9 +124,11 @@ namespace TT.Win.SDK.Api
             // Relies on Global.AUTH_Token having been set by a prior successful login.
             request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
 
-            var response = await client.SendAsync(request).ConfigureAwait(false);
-
-            response.EnsureSuccessStatusCode();
+            using (client)
+            using (var response = await client.SendAsync(request).ConfigureAwait(false))
+            {
+                response.EnsureSuccessStatusCode();
+            }
         }
 
         public static void Logout()
