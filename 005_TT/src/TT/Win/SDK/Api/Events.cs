@@ -33,7 +33,8 @@ namespace TT.Win.SDK.Api
             // The loop reconnects whenever the stream ends or any exception is caught, including
             // cancellation, and stops only once the token has been cancelled. There is no delay
             // between attempts, so a failing connection is retried at once.
-            while (!tokenToCancel.IsCancellationRequested)
+            CancellationToken token = tokenToCancel;
+            while (!token.IsCancellationRequested)
             {
 
                 try
@@ -48,7 +49,8 @@ namespace TT.Win.SDK.Api
                     // ResponseHeadersRead returns as soon as the headers arrive, so the body can
                     // be read as an open stream instead of waiting for a response that never
                     // completes.
-                    using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, Events.tokenToCancel).ConfigureAwait(false))
+                    using (client)
+                    using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token).ConfigureAwait(false))
                     using (Stream stream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                     using (var sr = new StreamReader(stream))
                     {
@@ -59,9 +61,9 @@ namespace TT.Win.SDK.Api
                         // is only checked once a line arrives.
                         while (!sr.EndOfStream)
                         {
-                            if (tokenToCancel.IsCancellationRequested)
+                            if (token.IsCancellationRequested)
                             {
-                                tokenToCancel.ThrowIfCancellationRequested();
+                                token.ThrowIfCancellationRequested();
                             }
                             await ProcessReceivedEvent(sr.ReadLine()).ConfigureAwait(false);
                         }
@@ -177,8 +179,8 @@ namespace TT.Win.SDK.Api
             //Only one task should be running , cancel running task before starting new.
 
                 _tokenSource =  new CancellationTokenSource();
-                // A static field is read by GetEvents, so the next listener's token replaces the
-                // previous one here.
+                // GetEvents reads this static field once when it starts, so the next listener's
+                // token replaces the previous one here.
                 tokenToCancel = _tokenSource.Token;
 
                 //Start background processing
