@@ -15,7 +15,8 @@ namespace TT.Win.SDK.Api
 
         public static async System.Threading.Tasks.Task<string> SendMessageAsync(MessageEventData message)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler() {  });
+            using (HttpClient httpClient = new HttpClient(new HttpClientHandler() {  }))
+            {
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + "message");
             request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
 
@@ -102,6 +103,7 @@ namespace TT.Win.SDK.Api
                 }
                 else
                     throw new Exception("Failed to send the message");
+            }
             }
         }
 
@@ -242,7 +244,8 @@ namespace TT.Win.SDK.Api
 
         public static async System.Threading.Tasks.Task<MessageEventData> GetMessageAsync(string messageId)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler() { });
+            using (HttpClient httpClient = new HttpClient(new HttpClientHandler() { }))
+            {
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + "message/" + messageId);
             request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
             MessageResponseData responseObj = null;
@@ -260,6 +263,7 @@ namespace TT.Win.SDK.Api
                 throw new Exception(string.Format("Message:{0}; Type:{1}", responseObj.error.message, responseObj.error.type));
 
             return responseObj.reply;
+            }
         }
 
         public static MessageEventData GetMessage(string messageId)
@@ -270,7 +274,8 @@ namespace TT.Win.SDK.Api
 
         public static async System.Threading.Tasks.Task<byte[]> GetAttachmentAsync(string messageId)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler() { });
+            using (HttpClient httpClient = new HttpClient(new HttpClientHandler() { }))
+            {
             // Always asks for attachment number 1, so only a message's first attachment can be
             // fetched this way.
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, string.Format("{0}message/{1}/attachment/1", Global.API_Base_Url, messageId));
@@ -283,11 +288,13 @@ namespace TT.Win.SDK.Api
                 theBytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
             }
             return theBytes;
+            }
         }
 
         public static async System.Threading.Tasks.Task SetMessgesToReadAsync(List<string> messageIds)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler() { });
+            using (HttpClient httpClient = new HttpClient(new HttpClientHandler() { }))
+            {
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + "message/status");
             request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
             var bodyObj = new 
@@ -302,6 +309,7 @@ namespace TT.Win.SDK.Api
             using (var response = await httpClient.SendAsync(request).ConfigureAwait(false))
             {
                 response.EnsureSuccessStatusCode();
+            }
             }
         }
     }
