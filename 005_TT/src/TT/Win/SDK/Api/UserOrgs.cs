@@ -21,17 +21,19 @@ namespace TT.Win.SDK.Api
 
 		public static async Task<List<OrganizationData>> GetOrganizationsAsync(String userAddress)
 		{
-			// A new client and handler are created for each call.
-			var client = new HttpClient(new HttpClientHandler());
-			var request = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + String.Format("user/{0}/organization", userAddress));
-			request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
 			OrganizationResponseData result = null;
-			// ConfigureAwait(false) lets the continuation run off the caller's context, which
-			// keeps the blocking wrapper from deadlocking on a UI thread.
-			using (var response = await client.SendAsync(request).ConfigureAwait(false))
+			// A new client and handler are created for each call.
+			using (var client = new HttpClient(new HttpClientHandler()))
+			using (var request = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + String.Format("user/{0}/organization", userAddress)))
 			{
-				var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-				result = JsonConvert.DeserializeObject<OrganizationResponseData>(json);
+				request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
+				// ConfigureAwait(false) lets the continuation run off the caller's context, which
+				// keeps the blocking wrapper from deadlocking on a UI thread.
+				using (var response = await client.SendAsync(request).ConfigureAwait(false))
+				{
+					var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+					result = JsonConvert.DeserializeObject<OrganizationResponseData>(json);
+				}
 			}
 			// The body is parsed whatever the HTTP status is; only a status other than "success"
 			// (compared without case) becomes an exception.
@@ -52,14 +54,16 @@ namespace TT.Win.SDK.Api
 
 		public static async Task<Boolean> RemoveUserFromOrganizationAsync(String userAddress, String organizationToken)
 		{
-			var client = new HttpClient(new HttpClientHandler());
-			var request = new HttpRequestMessage(HttpMethod.Delete, Global.API_Base_Url + String.Format("user/{0}/organization/{1}", userAddress, organizationToken));
-			request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
-			// A non-success HTTP status throws, so this method never returns false.
-			using (var response = await client.SendAsync(request).ConfigureAwait(false))
+			using (var client = new HttpClient(new HttpClientHandler()))
+			using (var request = new HttpRequestMessage(HttpMethod.Delete, Global.API_Base_Url + String.Format("user/{0}/organization/{1}", userAddress, organizationToken)))
 			{
-				response.EnsureSuccessStatusCode();
-				return true;
+				request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
+				// A non-success HTTP status throws, so this method never returns false.
+				using (var response = await client.SendAsync(request).ConfigureAwait(false))
+				{
+					response.EnsureSuccessStatusCode();
+					return true;
+				}
 			}
 		}
 	}
