@@ -26,14 +26,14 @@ namespace TT.Win.SDK.Converters
         {
             serializer.NullValueHandling = NullValueHandling.Ignore;
 
-            // if unique_id is not populated - use the token
-            if (String.IsNullOrEmpty(((UserData)value).unique_id))
-            {
-                ((UserData)value).unique_id = ((UserData)value).token;
-            }
-
             JObject jsonObject;
             jsonObject = JObject.FromObject(value);
+
+            // if unique_id is not populated - use the token
+            if (String.IsNullOrEmpty(((UserData)value).unique_id) && ((UserData)value).token != null)
+            {
+                jsonObject["unique_id"] = ((UserData)value).token;
+            }
 
 
             // clean up email list
