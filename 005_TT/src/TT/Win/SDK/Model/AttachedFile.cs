@@ -132,15 +132,16 @@ namespace TT.Win.SDK.Model
             if (cacheFileContents && this._fileContents != null)
                 return this._fileContents;
 
-            var client = new HttpClient(new HttpClientHandler());
             var request = new HttpRequestMessage(HttpMethod.Get, this.Url);
             // The shared auth token is sent as-is as the Basic credential, so it must already be
             // in header form.
             request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
 
+            using (var client = new HttpClient(new HttpClientHandler()))
             using (var response = await client.SendAsync(request).ConfigureAwait(continueOnCapturedContext: false)){
-                // The status code is not checked, so an error response body is returned as file
-                // contents.
+                // A non-success status code throws, so an error response body is never returned
+                // as file contents.
+                response.EnsureSuccessStatusCode();
                 byte[] result = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 if (cacheFileContents)
                 {
