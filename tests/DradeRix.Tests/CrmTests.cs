@@ -54,6 +54,16 @@ public class CrmTests
     }
 
     [Fact]
+    public void HistoryCallPutsTheCallerInFrom()
+    {
+        Guid contact = Put("contact", "firstname", "Jane", "telephone1", "+15555550100");
+        crm.SetConfigXML();
+        new ServerConnectionEx().DoInOrganizationServiceProxyContext(DradeRixClass.SampleCrmConfiguration, proxy => DradeRixClass.AddPhoneHistoryContact("+15555550100", proxy));
+        PhoneCall call = crm.getPhoneCallAll().Single();
+        Assert.Equal(new[] { ServerConnection.CurrentUserId, contact }, new[] { Party(call, true), Party(call, false) });
+    }
+
+    [Fact]
     public void CallMinutesAndCompletionAreSaved()
     {
         Guid contact = Put("contact", "fullname", "Jane Doe");
