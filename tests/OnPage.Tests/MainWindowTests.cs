@@ -46,6 +46,20 @@ public class MainWindowTests
     }
 
     [Fact]
+    public void SendRightAfterOpeningWaitsForSignIn()
+    {
+        using (PagingServer server = new PagingServer("ops", "s3cret"))
+        {
+            MainWindow w = new MainWindow("ops", "s3cret", "4711", "Front Desk") { _ServiceURL = server.Url };
+            Call(w, "Window_Loaded");
+            w.subjTXT.Text = "hello";
+            Call(w, "sendButton_Click");
+
+            Assert.Equal("hello", (string)Assert.Single(server.Pages)["subject"]);
+        }
+    }
+
+    [Fact]
     public void RefusedSignInSendsNothing()
     {
         using (PagingServer server = new PagingServer("ops", "s3cret"))
