@@ -256,8 +256,9 @@ namespace DradeRix
 				_lpc = lpc;
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				report_error("getPhoneCallByActivityId: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 			return _lpc;
 		}
@@ -288,8 +289,9 @@ namespace DradeRix
 				_lpc = lpc;
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				report_error("getPhoneCallByActivityId: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 			return _lpc;
 		}
@@ -315,8 +317,9 @@ namespace DradeRix
 				_lpc = lpc;
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				report_error("getPhoneCallByOpportunityId: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 			return _lpc;
 		}
@@ -343,8 +346,9 @@ namespace DradeRix
 				_lpc = lpc;
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				report_error("getPhoneCallByIncidentId: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 			return _lpc;
 		}
@@ -374,8 +378,9 @@ namespace DradeRix
 				_lpc = lpc;
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				report_error("getPhoneCallByContactId: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 			return _lpc;
 		}
@@ -742,8 +747,8 @@ namespace DradeRix
 			}
 		}
 		/// <summary>
-		/// Marks the call Completed and leaves its duration unchanged. A missing id is only written
-		/// to the console.
+		/// Marks the call Completed and leaves its duration unchanged. A missing id is written to the
+		/// console and to the event log.
 		/// </summary>
 		public void updatePhoneCallCompleted(Guid _id)
 		{
@@ -770,6 +775,7 @@ namespace DradeRix
 			catch (Exception ex)
 			{
 				Console.WriteLine(ex.Message);
+				report_error("updatePhoneCallCompleted: An Error was trapped in RALTAVIO CRM Library.\r\n" + ex.Message);
 			}
 		}
 		/// <summary>
