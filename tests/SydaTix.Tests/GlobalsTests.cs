@@ -105,6 +105,21 @@ public class GlobalsTests : IDisposable
     }
 
     [Fact]
+    public void AnExportedListSettingIsImportedWhole()
+    {
+        string file = System.IO.Path.GetTempFileName();
+        try
+        {
+            BReg.SetKey("ParkColumnWidths", "120,50,80");
+            BReg.exportReg(file);
+            BReg.SetKey("ParkColumnWidths", "");
+            BReg.importReg(file);
+            Assert.Equal("120,50,80", BReg.GetKey("ParkColumnWidths"));
+        }
+        finally { System.IO.File.Delete(file); }
+    }
+
+    [Fact]
     public void TaggedExtensionsAreSavedAndReadBackAfterNilEntriesAreRepaired()
     {
         string file = System.IO.Path.GetTempFileName();
