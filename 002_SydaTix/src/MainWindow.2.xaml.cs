@@ -332,7 +332,9 @@ namespace SydaTix {
                     }
                 }
             }
-            catch { }
+            catch (System.Exception ex) {
+                MessageBox.Show(this, ex.Message);
+            }
         }
 
         /// <summary>
