@@ -88,7 +88,7 @@ namespace SydaTix
                     }
                 }
             }
-            catch { }
+            catch (Exception eX) { MessageBox.Show(this, eX.Message); }
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace SydaTix
                     }
                 }
             }
-            catch { }
+            catch (Exception eX) { MessageBox.Show(this, eX.Message); }
         }
 
         /// <summary>
