@@ -296,12 +296,7 @@ namespace SydaTix
 
                 try
                 {
-                    int amb = 0;
-                    int rough = 0;
-                    amb = Convert.ToInt32(ver.ToString().Replace(".", ""));
-                    rough = Convert.ToInt32(ClassGlobals.Globals.getUpdateVersion("BOC3Setup-x64.exe").Replace(".", ""));
-
-                    if (amb < rough)
+                    if (ver < new Version(ClassGlobals.Globals.getUpdateVersion("BOC3Setup-x64.exe")))
                     {
                         // This flag is only ever set to true here, never cleared.
                         ClassGlobals.Globals.UpdateAvailable = true;
