@@ -220,7 +220,11 @@ namespace SydaTix
       {
          if (!String.IsNullOrEmpty(((ClassGlobals.Globals.cacheAB)myabLV.SelectedItems[0]).Email))
          {
-            Process.Start("mailto:" + ((ClassGlobals.Globals.cacheAB)myabLV.SelectedItems[0]).Email);
+            try
+            {
+               Process.Start("mailto:" + ((ClassGlobals.Globals.cacheAB)myabLV.SelectedItems[0]).Email);
+            }
+            catch { }
          }
       }
 
