@@ -70,8 +70,8 @@ namespace SydaTix
             {
                 if (!string.IsNullOrEmpty(txtGroupName.Text))
                 {
-                    if (!Globals.IsCustomGlobal(txtGroupName.Text) && !Globals.IsCustomLocalMine(txtGroupName.Text) &&
-                        !Globals.IsCustomGlobalTapi(txtGroupName.Text))
+                    if (!Globals.IsCustomGlobal(txtGroupName.Text.Replace("'", "")) && !Globals.IsCustomLocalMine(txtGroupName.Text.Replace("'", "")) &&
+                        !Globals.IsCustomGlobalTapi(txtGroupName.Text.Replace("'", "")))
                     {
                         Globals.InsertGlobalExt(BReg.GetKey("Extension"), txtGroupName.Text.Replace("'", ""));
                         Globals.cdGroup.Add(new Globals.cacheGroup(BReg.GetKey("Extension"),
