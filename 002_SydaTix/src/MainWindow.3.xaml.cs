@@ -323,7 +323,7 @@ namespace SydaTix
 					if (this.searchBox.Text.Length > 0 && !(string.IsNullOrEmpty(this.searchBox.Text.Trim())))
 					{ Task.Factory.StartNew(() =>
 						{ Thread.Sleep(this.searchSleepwait);
-							if (this.stopwatch.Elapsed.Milliseconds > this.searchSleep)
+							if (this.stopwatch.ElapsedMilliseconds > this.searchSleep)
 							{ this.Dispatcher.Invoke(() =>
 								{ this.getExtsSearch(this.searchBox.Text.Replace("'", ""));
 									this.getMyABSearch(this.searchBox.Text.Replace("'", ""));
