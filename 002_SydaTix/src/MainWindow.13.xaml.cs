@@ -187,7 +187,7 @@ namespace SydaTix
             // Process.Start with a "mailto:" URI opens the user's default mail handler with the
             // address filled in.
             if (!String.IsNullOrEmpty(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Email))
-            { Process.Start("mailto:" + ((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Email); }
+            { try { Process.Start("mailto:" + ((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Email); } catch { } }
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace SydaTix
         {
             // This is the same as the primary email command, but uses Email2.
             if (!String.IsNullOrEmpty(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Email2))
-            { Process.Start("mailto:" + ((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Email2); }
+            { try { Process.Start("mailto:" + ((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Email2); } catch { } }
         }
 
         private void EmailGlobalSecondaryCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)
