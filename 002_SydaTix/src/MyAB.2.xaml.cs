@@ -883,9 +883,10 @@ namespace SydaTix
             {
                if (MessageBox.Show(this, SydaTix.Properties.Resources.lblCopyCat, SydaTix.Properties.Resources.lblConfirm, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                {
-                  // The extension is taken from between the parentheses of the "Name (Ext)" item
-                  // text built in loadext.
-                  string[] sparse = Globals.GetStringInBetween("(", ")", phonesLB.SelectedItem.ToString(), false, false);
+                  // The extension is taken from between the last parentheses of the "Name (Ext)"
+                  // item text built in loadext, so brackets inside the name are skipped.
+                  string itemText = phonesLB.SelectedItem.ToString();
+                  string[] sparse = Globals.GetStringInBetween("(", ")", itemText.Substring(itemText.LastIndexOf("(")), false, false);
                   exportToUser(sparse[0]);
                   MessageBox.Show(this, SydaTix.Properties.Resources.lblCopyComplete);
                }
@@ -908,7 +909,8 @@ namespace SydaTix
          {
             if (MessageBox.Show(this, SydaTix.Properties.Resources.lblCopyAllAB, SydaTix.Properties.Resources.lblConfirm, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
-               string[] sparse = Globals.GetStringInBetween("(", ")", phonesLB.SelectedItem.ToString(), false, false);
+               string itemText = phonesLB.SelectedItem.ToString();
+               string[] sparse = Globals.GetStringInBetween("(", ")", itemText.Substring(itemText.LastIndexOf("(")), false, false);
                exportAllToUser(sparse[0]);
                MessageBox.Show(this, SydaTix.Properties.Resources.lblCopyComplete);
             }
