@@ -17,6 +17,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
+using System.Globalization;
 using static SydaTix.ClassGlobals.Globals;
 
 namespace SydaTix
@@ -147,10 +148,10 @@ namespace SydaTix
                 // The saved value is "Top,Left,Height,Width", e.g. "100,200,450,600". A missing or
                 // malformed value leaves the XAML size in place.
                 var sReg = BReg.GetKey("BLFLast").Split(',');
-                Top = Convert.ToDouble(sReg[0]);
-                Left = Convert.ToDouble(sReg[1]);
-                Height = Convert.ToDouble(sReg[2]);
-                Width = Convert.ToDouble(sReg[3]);
+                Top = Convert.ToDouble(sReg[0], CultureInfo.InvariantCulture);
+                Left = Convert.ToDouble(sReg[1], CultureInfo.InvariantCulture);
+                Height = Convert.ToDouble(sReg[2], CultureInfo.InvariantCulture);
+                Width = Convert.ToDouble(sReg[3], CultureInfo.InvariantCulture);
             }
             catch { }
             #endregion
@@ -625,7 +626,7 @@ namespace SydaTix
                 maintimer.Dispose();
 
                 // Written in the same Top,Left,Height,Width order that Window_Loaded reads back.
-                string WindowSize = Top.ToString() + "," + Left.ToString() + "," + Height.ToString() + "," + Width.ToString();
+                string WindowSize = Top.ToString(CultureInfo.InvariantCulture) + "," + Left.ToString(CultureInfo.InvariantCulture) + "," + Height.ToString(CultureInfo.InvariantCulture) + "," + Width.ToString(CultureInfo.InvariantCulture);
                 ClassGlobals.BReg.SetKey("BLFLast", WindowSize);
             }
             catch { }
