@@ -30,6 +30,7 @@ using System.Text.RegularExpressions;
 
 
 using System.Net.Mime;
+using System.Globalization;
 
 namespace SydaTix
 {
@@ -216,10 +217,10 @@ namespace SydaTix
                             // applied only after loading finishes and replaces the centre-screen
                             // start.
                             String[] position_array = ClassGlobals.BReg.GetKey("ExtPropPos").Split(',');
-                            this.Left = Convert.ToDouble(position_array[0]);
-                            this.Top = Convert.ToDouble(position_array[1]);
-                            this.Height = Convert.ToDouble(position_array[2]);
-                            this.Width = Convert.ToDouble(position_array[3]);
+                            this.Left = Convert.ToDouble(position_array[0], CultureInfo.InvariantCulture);
+                            this.Top = Convert.ToDouble(position_array[1], CultureInfo.InvariantCulture);
+                            this.Height = Convert.ToDouble(position_array[2], CultureInfo.InvariantCulture);
+                            this.Width = Convert.ToDouble(position_array[3], CultureInfo.InvariantCulture);
                         }
                         catch
                         {
@@ -279,9 +280,9 @@ namespace SydaTix
                             // offset of -5 shows as 05:00. A missing or non-numeric offset throws
                             // and drops the row.
                             NewApp.Start = DateTime.Parse(rdr.GetString(4).ToString(),
-                                                System.Globalization.CultureInfo.InvariantCulture).AddHours(Convert.ToDouble(ClassGlobals.BReg.GetKey("TimeZoneOffset")));
+                                                CultureInfo.InvariantCulture).AddHours(Convert.ToDouble(ClassGlobals.BReg.GetKey("TimeZoneOffset")));
                             NewApp.End = DateTime.Parse(rdr.GetString(5).ToString(),
-                                                System.Globalization.CultureInfo.InvariantCulture).AddHours(Convert.ToDouble(ClassGlobals.BReg.GetKey("TimeZoneOffset")));
+                                                CultureInfo.InvariantCulture).AddHours(Convert.ToDouble(ClassGlobals.BReg.GetKey("TimeZoneOffset")));
                             NewApp.Subject = rdr.GetString(2).ToString().Replace("MSEXC:", "");
                             NewApp.Location = rdr.GetString(3).ToString();
                             NewApp.IsAllDayEvent = Convert.ToBoolean(rdr.GetString(7).ToString());
@@ -404,10 +405,10 @@ namespace SydaTix
         {
             try
             {
-                string position = this.Left.ToString() + ",";
-                position = position + this.Top.ToString() + ",";
-                position = position + this.Height.ToString() + ",";
-                position = position + this.Width.ToString();
+                string position = this.Left.ToString(CultureInfo.InvariantCulture) + ",";
+                position = position + this.Top.ToString(CultureInfo.InvariantCulture) + ",";
+                position = position + this.Height.ToString(CultureInfo.InvariantCulture) + ",";
+                position = position + this.Width.ToString(CultureInfo.InvariantCulture);
                 ClassGlobals.BReg.SetKey("ExtPropPos", position);
             }
             catch
