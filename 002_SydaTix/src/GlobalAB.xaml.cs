@@ -157,7 +157,7 @@ namespace SydaTix
                }
             }
          }
-         catch { }
+         catch (Exception ex) { MessageBox.Show(owner, ex.Message); }
       }
 
       /// <summary>

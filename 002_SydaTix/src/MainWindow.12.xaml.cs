@@ -849,6 +849,7 @@ namespace SydaTix
             }
             catch (Exception ex)
             {
+                MessageBox.Show(this, ex.Message);
             }
         }
 

@@ -196,7 +196,7 @@ namespace SydaTix
                }
             }
          }
-         catch { }
+         catch (Exception ex) { MessageBox.Show(this, ex.Message); }
       }
 
       private void SupTransferCallMYABCommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)

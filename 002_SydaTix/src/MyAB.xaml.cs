@@ -294,8 +294,8 @@ namespace SydaTix
 
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            { MessageBox.Show(this, ex.Message); }
         }
 
         /// <summary>

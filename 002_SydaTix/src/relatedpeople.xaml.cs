@@ -330,7 +330,7 @@ namespace SydaTix
                     }
                 }
             }
-            catch { }
+            catch (Exception ex) { MessageBox.Show(this, ex.Message); }
         }
 
         /// <summary>
