@@ -142,6 +142,7 @@ namespace SydaTix.ClassData
                 er = er + st.GetFrame(0).GetMethod().Name + "\r\n" + ex.Message.ToString() + "\r\n";
                 er = er + "Line: " + st.GetFrame(0).GetFileLineNumber().ToString();
                 er = er + "Column: " + st.GetFrame(0).GetFileColumnNumber().ToString();
+                ClassGlobals.BError.report_error(er);
                 readresult = true;
                 
             }
