@@ -120,6 +120,18 @@ public class GlobalsTests : IDisposable
     }
 
     [Fact]
+    public void APasswordWithASemicolonStaysWholeInTheConnectionString()
+    {
+        BReg.SetKey("SQLIntegratedSecurity", "0");
+        BReg.SetKey("SQLPort", "1433");
+        BReg.SetKey("ServerUser", "operator");
+        BReg.SetKey("ServerPassword", Globals.base64Encode("pa;ss=word"));
+        BReg.buildSQLConnectionString("localhost");
+        var built = new System.Data.SqlClient.SqlConnectionStringBuilder(SydaTix.ClassData.BData.DBConnString);
+        Assert.Equal("pa;ss=word", built.Password);
+    }
+
+    [Fact]
     public void TaggedExtensionsAreSavedAndReadBackAfterNilEntriesAreRepaired()
     {
         string file = System.IO.Path.GetTempFileName();
