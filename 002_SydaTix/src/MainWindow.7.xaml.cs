@@ -16,6 +16,7 @@ using SydaTix.ClassGlobals;
 using DradeRix;
 using DR;
 using Telerik.Windows.Controls;
+using System.Globalization;
 
 
 
@@ -199,7 +200,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[0].Width = Convert.ToDouble(colWidths[0].ToString());
+                            this.extensionGV.Columns[0].Width = Convert.ToDouble(colWidths[0].ToString(), CultureInfo.InvariantCulture);
                             // Ignore previous column widths that may not apply to small pictures.
                             if (Convert.ToInt32(colWidths[0].ToString()) < 50 && Globals.smallImages == false)
                             {
@@ -221,7 +222,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[1].Width = Convert.ToDouble(colWidths[1].ToString());
+                            this.extensionGV.Columns[1].Width = Convert.ToDouble(colWidths[1].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtCallStatusPic") == "1")
@@ -236,7 +237,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[2].Width = Convert.ToDouble(colWidths[2].ToString());
+                            this.extensionGV.Columns[2].Width = Convert.ToDouble(colWidths[2].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtOtherStatus") == "1")
@@ -251,7 +252,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[3].Width = Convert.ToDouble(colWidths[3].ToString());
+                            this.extensionGV.Columns[3].Width = Convert.ToDouble(colWidths[3].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtHuntGroupStatus") == "1")
@@ -266,7 +267,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[4].Width = Convert.ToDouble(colWidths[4].ToString());
+                            this.extensionGV.Columns[4].Width = Convert.ToDouble(colWidths[4].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtChatStatus") == "1")
@@ -281,7 +282,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[5].Width = Convert.ToDouble(colWidths[5].ToString());
+                            this.extensionGV.Columns[5].Width = Convert.ToDouble(colWidths[5].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtExtension") == "1")
@@ -296,7 +297,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[6].Width = Convert.ToDouble(colWidths[6].ToString());
+                            this.extensionGV.Columns[6].Width = Convert.ToDouble(colWidths[6].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtCallStatus") == "1")
@@ -311,7 +312,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[7].Width = Convert.ToDouble(colWidths[7].ToString());
+                            this.extensionGV.Columns[7].Width = Convert.ToDouble(colWidths[7].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtTime") == "1")
@@ -326,7 +327,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[8].Width = Convert.ToDouble(colWidths[8].ToString());
+                            this.extensionGV.Columns[8].Width = Convert.ToDouble(colWidths[8].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtTitle") == "1")
@@ -341,7 +342,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[9].Width = Convert.ToDouble(colWidths[9].ToString());
+                            this.extensionGV.Columns[9].Width = Convert.ToDouble(colWidths[9].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtDepartment") == "1")
@@ -356,7 +357,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[10].Width = Convert.ToDouble(colWidths[10].ToString());
+                            this.extensionGV.Columns[10].Width = Convert.ToDouble(colWidths[10].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColOffice") == "1")
@@ -371,7 +372,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[11].Width = Convert.ToDouble(colWidths[11].ToString());
+                            this.extensionGV.Columns[11].Width = Convert.ToDouble(colWidths[11].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtNotes") == "1")
@@ -386,7 +387,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[12].Width = Convert.ToDouble(colWidths[12].ToString());
+                            this.extensionGV.Columns[12].Width = Convert.ToDouble(colWidths[12].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColExtVM") == "1")
@@ -401,7 +402,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[13].Width = Convert.ToDouble(colWidths[13].ToString());
+                            this.extensionGV.Columns[13].Width = Convert.ToDouble(colWidths[13].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                     if (BReg.GetKey("ExclColTextNotes") == "1")
@@ -416,7 +417,7 @@ namespace SydaTix
                         }
                         else
                         {
-                            this.extensionGV.Columns[14].Width = Convert.ToDouble(colWidths[14].ToString());
+                            this.extensionGV.Columns[14].Width = Convert.ToDouble(colWidths[14].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -447,7 +448,7 @@ namespace SydaTix
                             globalGV.Columns[j].Width = Double.NaN;
                         else
                         {
-                            globalGV.Columns[j].Width = Convert.ToDouble(colWidths1[j].ToString());
+                            globalGV.Columns[j].Width = Convert.ToDouble(colWidths1[j].ToString(), CultureInfo.InvariantCulture);
                         }
                     }
 
@@ -474,7 +475,7 @@ namespace SydaTix
                         parkingLotGV.Columns[i].Width = Double.NaN;
                     else
                     {
-                        parkingLotGV.Columns[i].Width = Convert.ToDouble(parkColWidths[i].ToString());
+                        parkingLotGV.Columns[i].Width = Convert.ToDouble(parkColWidths[i].ToString(), CultureInfo.InvariantCulture);
                     }
                 }
 

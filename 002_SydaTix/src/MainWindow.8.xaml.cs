@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System.Globalization;
 
 namespace SydaTix
 {
@@ -258,7 +259,7 @@ namespace SydaTix
                     {
                         // Each column is wrapped separately, so a bad value or a stored list
                         // longer than the grid skips only that column.
-                        extensionGV.Columns[i].Width = Convert.ToDouble(columns[i]);
+                        extensionGV.Columns[i].Width = Convert.ToDouble(columns[i], CultureInfo.InvariantCulture);
                     } catch
                     {
 
@@ -312,7 +313,7 @@ namespace SydaTix
                 {
                     foreach (GridViewColumn column in extensionGV.Columns)
                     {
-                        columns += column.Width.ToString() + ",";
+                        columns += column.Width.ToString(CultureInfo.InvariantCulture) + ",";
                     }
 
                     columns = columns.TrimEnd(',');
@@ -335,7 +336,7 @@ namespace SydaTix
 
                 foreach (GridViewColumn column in parkingLotGV.Columns)
                 {
-                    columns += column.Width.ToString() + ",";
+                    columns += column.Width.ToString(CultureInfo.InvariantCulture) + ",";
                 }
 
                 columns = columns.TrimEnd(',');
@@ -356,7 +357,7 @@ namespace SydaTix
 
                 foreach (GridViewColumn column in globalGV.Columns)
                 {
-                    columns += column.Width.ToString() + ",";
+                    columns += column.Width.ToString(CultureInfo.InvariantCulture) + ",";
                 }
 
                 columns = columns.TrimEnd(',');
