@@ -13,13 +13,13 @@ namespace PRIDALIN.Win.SDK.Api
         public static async Task<Dictionary<string, string>> GetMetadataAsync(String entityToken)
         {
             var client = new HttpClient(new HttpClientHandler());
-            var tsk = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + String.Format("metadata/{0}", entityToken));
-            tsk.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
+            var request = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + String.Format("metadata/{0}", entityToken));
+            request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
             MetadataResponseData responseData;
             // Disposing the response only after the body is read keeps the content stream open for
             // ReadAsStringAsync.
             using (client)
-            using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
+            using (var response = await client.SendAsync(request).ConfigureAwait(false))
             {
                 // A non-success status throws HttpRequestException here, so an error body is never
                 // deserialized into metadata.
@@ -43,13 +43,13 @@ namespace PRIDALIN.Win.SDK.Api
         public static async Task<Boolean> UpdateMetadataAsync(String entityToken, Dictionary<string, string> metadata)
         {
             var client = new HttpClient(new HttpClientHandler());
-            var tsk = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + String.Format("metadata/{0}", entityToken));
-            tsk.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
+            var request = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + String.Format("metadata/{0}", entityToken));
+            request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
             // The dictionary is sent as a flat JSON object of string keys to string values.
-            tsk.Content = new StringContent(JsonConvert.SerializeObject(metadata));
-            tsk.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            request.Content = new StringContent(JsonConvert.SerializeObject(metadata));
+            request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             using (client)
-            using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
+            using (var response = await client.SendAsync(request).ConfigureAwait(false))
             {
                 response.EnsureSuccessStatusCode();
                 // Returns true only on success; any failure status throws instead of returning

@@ -20,10 +20,10 @@ namespace PRIDALIN.Win.SDK.Api
         {
             RosterResponseData responseData;
             using (var client = new HttpClient(new HttpClientHandler()))
-            using (var tsk = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + "roster"))
+            using (var request = new HttpRequestMessage(HttpMethod.Get, Global.API_Base_Url + "roster"))
             {
-                tsk.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
-                using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
+                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);
+                using (var response = await client.SendAsync(request).ConfigureAwait(false))
                 {
                     // No status check precedes the read, so error replies are parsed and judged by
                     // their status field below.

@@ -14,15 +14,15 @@ namespace PRIDALIN.Win.SDK.Api
         {            
             using (var client = new HttpClient(new HttpClientHandler()))
             {
-            var tsk = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + "search");
-            tsk.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);            
+            var request = new HttpRequestMessage(HttpMethod.Post, Global.API_Base_Url + "search");
+            request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Global.AUTH_Token);            
             // SearchParamsConverter decides the request JSON shape, not the default property
             // serialization.
-            tsk.Content = new StringContent( JsonConvert.SerializeObject(searchParams,Formatting.None,new SearchParamsConverter()) );
-            tsk.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
+            request.Content = new StringContent( JsonConvert.SerializeObject(searchParams,Formatting.None,new SearchParamsConverter()) );
+            request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
             SearchResponseData searchresponse;
-            using (var response = await client.SendAsync(tsk).ConfigureAwait(false))
+            using (var response = await client.SendAsync(request).ConfigureAwait(false))
             {
                 // Non-success statuses throw before parsing, so searchresponse is always assigned
                 // when reached.

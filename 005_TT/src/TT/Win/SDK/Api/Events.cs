@@ -110,9 +110,9 @@ namespace TT.Win.SDK.Api
 
                             String status = jObject["event"].First.First["status"].ToString();
                             String messageId = jObject["event"].First.First["client_id"].ToString();
-                            String recpient = jObject["event"].First.First["account_id"].ToString();
+                            String recipient = jObject["event"].First.First["account_id"].ToString();
 
-                            OnMessageStatusChangedEvent(new MessageEventArgs( new MessageEventData(){client_id = messageId,message_id = messageId, status = status, recipient = recpient}));
+                            OnMessageStatusChangedEvent(new MessageEventArgs( new MessageEventData(){client_id = messageId,message_id = messageId, status = status, recipient = recipient}));
 
                             break;
 
