@@ -477,7 +477,7 @@ dbConn.Dispose();
             }
         }
 
-        private void getMyAB2()
+        private void addADMobilesToMyAB()
         {
             SqlConnection dbConn = new SqlConnection(ClassData.BData.DBConnString);
             try
@@ -528,7 +528,7 @@ dbConn.Dispose();
 }
         }
 
-        private void getMyAB3()
+        private void addADPrimaryPhonesToMyAB()
         {
             SqlConnection dbConn = new SqlConnection(ClassData.BData.DBConnString);
             try
@@ -576,7 +576,7 @@ dbConn.Dispose();
             }
         }
 
-        private void loadexcluded()
+        private void loadExcludedExts()
         {
             SqlConnection dbConn = new SqlConnection(ClassData.BData.DBConnString);
 
@@ -613,7 +613,7 @@ dbConn.Dispose();
 
         }
 
-        private void loadexcluded2()
+        private void loadExcludedObjects()
         {
             SqlConnection dbConn = new SqlConnection(ClassData.BData.DBConnString);
 
@@ -648,7 +648,7 @@ dbConn.Dispose();
 
         }
 
-        private void loadexcluded3()
+        private void loadExcludedGroups()
         {
             SqlConnection dbConn = new SqlConnection(ClassData.BData.DBConnString);
 
@@ -739,11 +739,11 @@ dbConn.Dispose();
 
         }
 
-        private void setTaskText(String vtalue)
+        private void setTaskText(String text)
         {
             ThreadStart ts = delegate()
             {
-                ptxtCurrentTask.Text = vtalue;
+                ptxtCurrentTask.Text = text;
             };
         dispatcher.BeginInvoke(ts);
         }
@@ -854,7 +854,7 @@ dbConn.Dispose();
                     // normally.
                     setCProgVal(0);
                     setTaskText("Getting Excluded Extensions");
-                    loadexcluded();
+                    loadExcludedExts();
                     setTProgTick();
                 }
                 catch { ;}
@@ -864,7 +864,7 @@ dbConn.Dispose();
                 {
                     setCProgVal(0);
                     setTaskText("Getting Excluded EG");
-                    loadexcluded2();
+                    loadExcludedObjects();
                     setTProgTick();
                 }
                 catch { ;}
@@ -874,7 +874,7 @@ dbConn.Dispose();
                 {
                     setCProgVal(0);
                     setTaskText("Getting Excluded LO");
-                    loadexcluded3();
+                    loadExcludedGroups();
                     setTProgTick();
                 }
                 catch { ;}
@@ -970,7 +970,7 @@ dbConn.Dispose();
                     {
                         setCProgVal(0);
                         setTaskText("Add AD Mobiles to My Address Book");
-                        getMyAB2();
+                        addADMobilesToMyAB();
                         setTProgTick();
                     }
                     catch { ;}
@@ -983,7 +983,7 @@ dbConn.Dispose();
                     {
                         setCProgVal(0);
                         setTaskText("Add AD Primary to My Address Book");
-                        getMyAB3();
+                        addADPrimaryPhonesToMyAB();
                         setTProgTick();
                     }
                     catch { ;}

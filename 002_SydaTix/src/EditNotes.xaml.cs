@@ -132,13 +132,13 @@ namespace SydaTix
         private string getNotes(string ext)
         {
             string retval = "";
-            ClassGlobals.Globals.UserNotes theren = null;
+            ClassGlobals.Globals.UserNotes userNotes = null;
             try
             {
-                theren = ClassGlobals.Globals.arrayNotes.FirstOrDefault(r => r.Ext == ext);
-                if (theren != null)
+                userNotes = ClassGlobals.Globals.arrayNotes.FirstOrDefault(r => r.Ext == ext);
+                if (userNotes != null)
                 {
-                    retval = theren.Notes;
+                    retval = userNotes.Notes;
                 }
             }
             catch 
@@ -150,13 +150,13 @@ namespace SydaTix
         private string getPNotes(string ext)
         {
             string retval = "";
-            ClassGlobals.Globals.UserNotes theren = null;
+            ClassGlobals.Globals.UserNotes userNotes = null;
             try
             {
-                theren = ClassGlobals.Globals.arrayPNotes.FirstOrDefault(r => r.Ext == ext);
-                if (theren != null)
+                userNotes = ClassGlobals.Globals.arrayPNotes.FirstOrDefault(r => r.Ext == ext);
+                if (userNotes != null)
                 {
-                    retval = theren.Notes;
+                    retval = userNotes.Notes;
                 }
             }
             catch

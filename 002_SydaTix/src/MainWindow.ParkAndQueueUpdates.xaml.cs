@@ -485,16 +485,16 @@ namespace SydaTix {
         /// false, which would make the caller add a duplicate.
         /// </summary>
         Boolean isParkActive(String channel) {
-            Boolean didwefindit = false;
+            Boolean found = false;
 
             try {
                 foreach (parkData myp in myPark.ParkObjects.Where(x => x.Channel == channel)) {
                     Console.Write(myp.Slot.ToString());
-                    didwefindit = true;
+                    found = true;
                 }
             } catch { }
 
-            return didwefindit;
+            return found;
 
         }
 
@@ -503,48 +503,48 @@ namespace SydaTix {
         /// search also counts as missing, so a failed lookup leads to the park being removed.
         /// </summary>
         bool isParkMissing(String channel) {
-            Boolean didwefindit = true;
+            Boolean missing = true;
 
             try {
 
 
                 foreach (Globals.CallsClass myc in Globals.allCalls.Where(x => x.Channel == channel)) {
                     Console.Write(myc.Channel.ToString());
-                    didwefindit = false;
+                    missing = false;
                 }
             } catch { }
 
-            return didwefindit;
+            return missing;
         }
 
         Boolean isCallActive(String channel, String line) {
 
-            Boolean didwefindit = false;
+            Boolean found = false;
 
             try {
 
                 foreach (Globals.CallsClass myc in Globals.myCalls.Where(x => x.Channel == channel && x.Line == line)) {
                     Console.Write(myc.Channel.ToString());
-                    didwefindit = true;
+                    found = true;
                 }
             } catch { }
 
-            return didwefindit;
+            return found;
         }
 
         Boolean isCallMissing(String channel, String line) {
-            Boolean didwefindit = true;
+            Boolean missing = true;
 
             try {
 
 
                 foreach (mycallData myc in myCalls.MyCallObjects.Where(x => x.Channel == channel && x.Line == line)) {
                     Console.Write(myc.Channel.ToString());
-                    didwefindit = false;
+                    missing = false;
                 }
             } catch { }
 
-            return didwefindit;
+            return missing;
         }
 
         /// <summary>
@@ -565,20 +565,20 @@ namespace SydaTix {
 
         Globals.cacheExt getSelectedExt(string ext, string name) {
 
-            Globals.cacheExt foofoo = null;
+            Globals.cacheExt found = null;
 
             try {
-                foreach (Globals.cacheExt myx in Globals.cdExt) {
+                foreach (Globals.cacheExt entry in Globals.cdExt) {
 
                     // Matches on extension OR name, and the last matching cache entry wins, so a
                     // shared name can return a different extension.
-                    if (myx.Ext == ext | myx.Name == name) {
-                        foofoo = myx;
+                    if (entry.Ext == ext | entry.Name == name) {
+                        found = entry;
                     }
                 }
             } catch {
             }
-            return foofoo;
+            return found;
         }
 
         /// <summary>

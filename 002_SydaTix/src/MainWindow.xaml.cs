@@ -902,27 +902,27 @@ namespace SydaTix
                 if (BReg.GetKey("SettingsLocked") == "1")
                 {
                     Globals.settingPWGood = false;
-                    SettingsLogin frm_1004_2 = new SettingsLogin();
-                    frm_1004_2.ShowDialog();
+                    SettingsLogin settingsLogin = new SettingsLogin();
+                    settingsLogin.ShowDialog();
 
                     if (Globals.settingPWGood)
                     {
-                        Settings frm_1004 = new Settings();
-                        frm_1004.ShowDialog();
+                        Settings settingsWindow = new Settings();
+                        settingsWindow.ShowDialog();
                         this.setScreenObjects();
-                        CachData frm_r1008 = new CachData();
-                        frm_r1008.ShowDialog();
+                        CachData cacheWindow = new CachData();
+                        cacheWindow.ShowDialog();
                         this.loadEG();
                         this.loadLO("");
                     }
                 }
                 else
                 {
-                    Settings frm_1004 = new Settings();
-                    frm_1004.ShowDialog();
+                    Settings settingsWindow = new Settings();
+                    settingsWindow.ShowDialog();
                     this.setScreenObjects();
-                    CachData frm_r1008 = new CachData();
-                    frm_r1008.ShowDialog();
+                    CachData cacheWindow = new CachData();
+                    cacheWindow.ShowDialog();
                     this.loadEG();
                     this.loadLO("");
                 }

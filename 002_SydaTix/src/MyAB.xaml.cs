@@ -780,11 +780,11 @@ namespace SydaTix
             cmd.CommandText = "select * from speeddial_table where exten=@exten and category=@category";
             cmd.Parameters.AddWithValue("@exten", BReg.GetKey("Extension") ?? "");
             cmd.Parameters.AddWithValue("@category", myabCat.SelectedItem.ToString());
-            SqlDataReader Cataract = null;
-            Cataract = cmd.ExecuteReader();
-            while (Cataract.Read())
+            SqlDataReader reader = null;
+            reader = cmd.ExecuteReader();
+            while (reader.Read())
             {
-               inserttoOther(ext, Cataract.GetString(2).ToString(), Cataract.GetString(3).ToString(), Cataract.GetString(5).ToString(), Cataract.GetString(4).ToString(), Cataract.GetString(6).ToString());
+               inserttoOther(ext, reader.GetString(2).ToString(), reader.GetString(3).ToString(), reader.GetString(5).ToString(), reader.GetString(4).ToString(), reader.GetString(6).ToString());
             }
             thisConnection.Close();
          }
@@ -814,11 +814,11 @@ namespace SydaTix
             // Copies every category except "Exchange Contacts".
             cmd.CommandText = "select * from speeddial_table where exten=@exten and category<>'Exchange Contacts'";
             cmd.Parameters.AddWithValue("@exten", BReg.GetKey("Extension") ?? "");
-            SqlDataReader Cataract = null;
-            Cataract = cmd.ExecuteReader();
-            while (Cataract.Read())
+            SqlDataReader reader = null;
+            reader = cmd.ExecuteReader();
+            while (reader.Read())
             {
-               inserttoOther(ext, Cataract.GetString(2).ToString(), Cataract.GetString(3).ToString(), Cataract.GetString(5).ToString(), Cataract.GetString(4).ToString(), Cataract.GetString(6).ToString());
+               inserttoOther(ext, reader.GetString(2).ToString(), reader.GetString(3).ToString(), reader.GetString(5).ToString(), reader.GetString(4).ToString(), reader.GetString(6).ToString());
             }
             thisConnection.Close();
          }

@@ -1510,17 +1510,17 @@ namespace SydaTix
             {
                 // Builds the other name order for the person: "Lee, Ann" gives "Ann Lee" and "Ann
                 // Lee" gives "Lee, Ann". A name with neither comma nor space splits into one part,
-                // slizer[1] throws and altname stays empty; with three words such as "Ann Marie
+                // nameParts[1] throws and altname stays empty; with three words such as "Ann Marie
                 // Lee" only the first two are used, giving "Marie, Ann".
                 if (name.Contains(','))
                 {
-                    string[] slizer = name.Split(',');
-                    altname = slizer[1].Trim() + " " + slizer[0].Trim();
+                    string[] nameParts = name.Split(',');
+                    altname = nameParts[1].Trim() + " " + nameParts[0].Trim();
                 }
                 else
                 {
-                    string[] slizer = name.Split(' ');
-                    altname = slizer[1].Trim() + ", " + slizer[0].Trim();
+                    string[] nameParts = name.Split(' ');
+                    altname = nameParts[1].Trim() + ", " + nameParts[0].Trim();
                 }
             }
             catch { }
@@ -1587,15 +1587,15 @@ namespace SydaTix
                     // Reverses the manager's name by the same rules and overwrites the person's
                     // altname, so loadTeam also matches team members whose manager is stored in
                     // the other order, e.g. "Lee, Ann" also finds rows holding "Ann Lee".
-                    string[] slizer = man.Name.Split(',');
-                    altname = slizer[1].Trim() + " " + slizer[0].Trim();
+                    string[] nameParts = man.Name.Split(',');
+                    altname = nameParts[1].Trim() + " " + nameParts[0].Trim();
                 }
                 else
                 {
-                    // A one-word or empty manager name throws on slizer[1], and altname then stays
+                    // A one-word or empty manager name throws on nameParts[1], and altname then stays
                     // the manager's name as given, so loadTeam matches that form only.
-                    string[] slizer = man.Name.Split(' ');
-                    altname = slizer[1].Trim() + ", " + slizer[0].Trim();
+                    string[] nameParts = man.Name.Split(' ');
+                    altname = nameParts[1].Trim() + ", " + nameParts[0].Trim();
                 }
             }
             catch { }
