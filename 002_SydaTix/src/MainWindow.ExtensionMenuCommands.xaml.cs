@@ -204,40 +204,40 @@ namespace SydaTix
             //'SHARE PHONE WITH OTHER APP
             try
             {
-                string mySEUelimit = "";
-                string mySEUparam = "";
-                string pNO = mySelectedCall.Callerid;
-                string pNA = mySelectedCall.Calleridname;
+                string sendToTarget = "";
+                string sendToParams = "";
+                string callerNumber = mySelectedCall.Callerid;
+                string callerName = mySelectedCall.Calleridname;
 
                 // Nothing runs when the call has no caller ID number.
-                if (!string.IsNullOrEmpty(pNO))
+                if (!string.IsNullOrEmpty(callerNumber))
                 {
-                    mySEUelimit = ClassGlobals.BReg.GetKey("SendToEXEorURL")?.ToString();
-                    mySEUparam = ClassGlobals.BReg.GetKey("SendToEXEorURLParams")?.ToString();
+                    sendToTarget = ClassGlobals.BReg.GetKey("SendToEXEorURL")?.ToString();
+                    sendToParams = ClassGlobals.BReg.GetKey("SendToEXEorURLParams")?.ToString();
 
                     // Double quotes and backslashes are stripped from the caller ID before it is
                     // placed into the command line, so a value cannot close a quoted argument.
-                    pNO = pNO.Replace("\"", "").Replace("\\", "");
-                    pNA = pNA?.Replace("\"", "").Replace("\\", "");
+                    callerNumber = callerNumber.Replace("\"", "").Replace("\\", "");
+                    callerName = callerName?.Replace("\"", "").Replace("\\", "");
 
                     // Both the program path and its parameters accept the ||THENUMBER|| and
                     // ||THENAME|| placeholders; e.g. "tool.exe" with params "/n ||THENUMBER||" and
                     // number 5551234 starts tool.exe with "/n 5551234".
-                    mySEUelimit = mySEUelimit.Replace("||THENUMBER||", pNO);
-                    mySEUelimit = mySEUelimit.Replace("||THENAME||", pNA);
+                    sendToTarget = sendToTarget.Replace("||THENUMBER||", callerNumber);
+                    sendToTarget = sendToTarget.Replace("||THENAME||", callerName);
 
-                    mySEUparam = mySEUparam.Replace("||THENUMBER||", pNO);
-                    mySEUparam = mySEUparam.Replace("||THENAME||", pNA);
+                    sendToParams = sendToParams.Replace("||THENUMBER||", callerNumber);
+                    sendToParams = sendToParams.Replace("||THENAME||", callerName);
 
                     // An empty parameter string starts the target alone, which also lets a URL be
                     // opened directly.
-                    if (string.IsNullOrEmpty(mySEUparam))
+                    if (string.IsNullOrEmpty(sendToParams))
                     {
-                        Process.Start(mySEUelimit);
+                        Process.Start(sendToTarget);
                     }
                     else
                     {
-                        Process.Start(mySEUelimit, mySEUparam);
+                        Process.Start(sendToTarget, sendToParams);
                     }
                 }
             }

@@ -245,9 +245,9 @@ namespace SydaTix
                     // plain reassignment of the same text does not count as a change, so this
                     // makes the text-change handling run again and refresh the list without the
                     // deleted rows.
-                    var hack = searchBox.Text;
+                    var searchText = searchBox.Text;
                     searchBox.Text = "20398432908423";
-                    searchBox.Text = hack;
+                    searchBox.Text = searchText;
                 }
             }
             catch (Exception eX) { MessageBox.Show(this, eX.Message); }

@@ -484,7 +484,7 @@ namespace SydaTix
             {
                 // The picture reload starts on a thread pool thread while the modal cache window
                 // is shown, so the two overlap.
-                string tsb = searchBox.Text;
+                string searchText = searchBox.Text;
                 System.Threading.ThreadPool.QueueUserWorkItem(delegate
                 {
                     Globals.getAllPictures();
@@ -495,7 +495,7 @@ namespace SydaTix
                 // The text changes twice, so anything reacting to text changes runs again for the
                 // same search.
                 searchBox.Text = "3424232342";
-                searchBox.Text = tsb;
+                searchBox.Text = searchText;
             }
             catch { }
         }

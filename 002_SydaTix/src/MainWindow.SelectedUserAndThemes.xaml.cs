@@ -703,8 +703,8 @@ namespace SydaTix
         {
             try
             {
-                var mg = Globals.getCacheADfromExt(mySelectedExt.Ext).Manager;
-                searchBox.Text = mg;
+                var manager = Globals.getCacheADfromExt(mySelectedExt.Ext).Manager;
+                searchBox.Text = manager;
             }
             catch
             {
@@ -907,17 +907,16 @@ namespace SydaTix
         /// Compares guids ignoring case and surrounding whitespace. It returns on the first match
         /// and gives false for an empty list.
         /// </summary>
-        private bool containsExtGuid(string mg)
+        private bool containsExtGuid(string guid)
         {
-            var found = false;
-            foreach (var cq in fndExtGuids)
+            foreach (var foundGuid in fndExtGuids)
             {
-                if (cq.ToUpper().Trim() == mg.ToUpper().Trim())
+                if (foundGuid.ToUpper().Trim() == guid.ToUpper().Trim())
                 {
                     return true;
                 }
             }
-            return found;
+            return false;
         }
 
         private void NewFeatButton_Click(object sender, RoutedEventArgs e)
