@@ -70,7 +70,7 @@ namespace SydaTix
             {
                 this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
-                Itempic.ImageSource = (ImageSource)Globals.getCachedImageExtended(ext, name, false);
+                Itempic.ImageSource = Globals.getCachedImageExtended(ext, name, false);
                 Itemtext.VerticalAlignment = VerticalAlignment.Center;
                 // With an empty ext, "Name ()" becomes "Name" because the empty brackets are
                 // removed.

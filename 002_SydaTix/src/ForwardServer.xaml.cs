@@ -75,7 +75,7 @@ namespace SydaTix
             {
                 this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
-                Itempic.ImageSource = (ImageSource)Globals.getCachedImageExtended(ext, name, false);
+                Itempic.ImageSource = Globals.getCachedImageExtended(ext, name, false);
                 Itemtext.VerticalAlignment = VerticalAlignment.Center;
                 Itemtext.Text = (name + " (" + ext + ")").Replace("()", "");
 
@@ -250,7 +250,7 @@ namespace SydaTix
                 ext = Globals.GetStringInBetween("(", ")", itemText.Substring(itemText.LastIndexOf("(")), false, false)[0];
                 name = Globals.getCachedExt(ext).Name;
 
-                Itempic.ImageSource = (ImageSource)Globals.getCachedImageExtended(ext, name, false);
+                Itempic.ImageSource = Globals.getCachedImageExtended(ext, name, false);
                 Itemtext.Text = (name + " (" + ext + ")").Replace("()", "");
 
             }

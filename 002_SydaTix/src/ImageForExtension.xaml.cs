@@ -43,7 +43,7 @@ namespace SydaTix
             {
                 bkPanel.Background = Globals.themeBrush;
                 Itemtext.Text = key;
-                Itempic.ImageSource = (ImageSource)Globals.getCachedImageExtended(key, key, false);
+                Itempic.ImageSource = Globals.getCachedImageExtended(key, key, false);
             }
             catch { }
             browseButton.IsEnabled = allowChange;

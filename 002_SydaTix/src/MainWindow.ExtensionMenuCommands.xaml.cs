@@ -212,8 +212,8 @@ namespace SydaTix
                 // Nothing runs when the call has no caller ID number.
                 if (!string.IsNullOrEmpty(callerNumber))
                 {
-                    sendToTarget = ClassGlobals.BReg.GetKey("SendToEXEorURL")?.ToString();
-                    sendToParams = ClassGlobals.BReg.GetKey("SendToEXEorURLParams")?.ToString();
+                    sendToTarget = ClassGlobals.BReg.GetKey("SendToEXEorURL");
+                    sendToParams = ClassGlobals.BReg.GetKey("SendToEXEorURLParams");
 
                     // Double quotes and backslashes are stripped from the caller ID before it is
                     // placed into the command line, so a value cannot close a quoted argument.

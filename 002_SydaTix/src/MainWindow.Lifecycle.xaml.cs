@@ -620,14 +620,14 @@ namespace SydaTix
                                     string Domain = "";
                                     try
                                     {
-                                        UserName = BReg.GetKey("DomainUser").ToString();
+                                        UserName = BReg.GetKey("DomainUser");
 
-                                        Domain = BReg.GetKey("DomainName").ToString();
+                                        Domain = BReg.GetKey("DomainName");
 
                                         // The domain password is stored base64-encoded and is
                                         // copied character by character into a SecureString. A
                                         // failure here leaves the user, domain or password empty.
-                                        char[] eapwChars = Globals.base64Decode(BReg.GetKey("DomainPassword").ToString()).ToCharArray();
+                                        char[] eapwChars = Globals.base64Decode(BReg.GetKey("DomainPassword")).ToCharArray();
                                         foreach (char c in eapwChars)
                                         {
                                             Password.AppendChar(c);

@@ -548,7 +548,7 @@ namespace SydaTix
                                     });
 
                                 }
-                                else if (BReg.GetKey("HideAllGroup").ToString() == "1" | (hideallgroup) && sqlRead.GetString(0).ToString().ToUpper() == "ALL")
+                                else if (BReg.GetKey("HideAllGroup") == "1" | (hideallgroup) && sqlRead.GetString(0).ToString().ToUpper() == "ALL")
                                 {
 
                                     ClassGlobals.BError.report_info("Skipping Group All");

@@ -80,13 +80,13 @@ namespace SydaTix
                                             //domain login, need that
                                             try
                                             {
-                                                user = ClassGlobals.BReg.GetKey("DomainUser").ToString();
-                                                domain = ClassGlobals.BReg.GetKey("DomainName").ToString();
+                                                user = ClassGlobals.BReg.GetKey("DomainUser");
+                                                domain = ClassGlobals.BReg.GetKey("DomainName");
                                                 // The password is fed into the SecureString one
                                                 // character at a time. If any of these registry
                                                 // reads throws, user, domain and pass keep whatever
                                                 // was read before the failure.
-                                                foreach (char c in ClassGlobals.Globals.base64Decode(ClassGlobals.BReg.GetKey("DomainPassword").ToString()).ToArray()) { pass.AppendChar(c); }
+                                                foreach (char c in ClassGlobals.Globals.base64Decode(ClassGlobals.BReg.GetKey("DomainPassword")).ToArray()) { pass.AppendChar(c); }
                                             }
                                             catch
                                             { }

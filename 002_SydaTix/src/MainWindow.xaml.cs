@@ -503,10 +503,10 @@ namespace SydaTix
 
                         try
                         {
-                            duser = (string)BReg.GetKey("DomainUser");
-                            dm = (string)BReg.GetKey("DomainName");
+                            duser = BReg.GetKey("DomainUser");
+                            dm = BReg.GetKey("DomainName");
 
-                            string tmpString = (string)Globals.base64Decode((string)BReg.GetKey("DomainPassword"));
+                            string tmpString = Globals.base64Decode(BReg.GetKey("DomainPassword"));
 
                             for (int i = 0; i < tmpString.Length; i++)
                             {

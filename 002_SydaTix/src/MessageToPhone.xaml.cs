@@ -71,7 +71,7 @@ namespace SydaTix
                 else
                 {
                     Itemtext.Text = (name + " (" + ext + ")").Replace("()", "");
-                    Itempic.ImageSource = (ImageSource)Globals.getCachedImageExtended(ext, name, false);
+                    Itempic.ImageSource = Globals.getCachedImageExtended(ext, name, false);
                 }
                 msgText.Focus();
             }

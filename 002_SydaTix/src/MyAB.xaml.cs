@@ -931,7 +931,7 @@ namespace SydaTix
             if (MessageBox.Show(this, SydaTix.Properties.Resources.lblConfirmDelete, SydaTix.Properties.Resources.lblConfirm, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                Globals.cdMyAB.Clear();
-               executeSpeeddialCommand("delete from speeddial_table where exten=@exten", new SqlParameter("@exten", BReg.GetKey("Extension").ToString()));
+               executeSpeeddialCommand("delete from speeddial_table where exten=@exten", new SqlParameter("@exten", BReg.GetKey("Extension")));
                loadMyABCategories();
                loadext("");
             }

@@ -54,7 +54,7 @@ namespace SydaTix
                 StopButton.Content = Properties.Resources.lblStopPaging;
 
                 Itemtext.Text = (name + " (" + ext + ")").Replace("()", "");
-                Itempic.ImageSource = (ImageSource)Globals.getCachedImageExtended(ext, name, false);
+                Itempic.ImageSource = Globals.getCachedImageExtended(ext, name, false);
             }
             catch
             { }

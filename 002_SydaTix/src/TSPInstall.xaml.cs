@@ -347,9 +347,9 @@ namespace SydaTix
 
                         try
                         {
-                            dUser = BReg.GetKey("DomainUser").ToString();
-                            dDomain = BReg.GetKey("DomainName").ToString();
-                            foreach (char c in Globals.base64Decode(BReg.GetKey("DomainPassword").ToString()).ToCharArray())
+                            dUser = BReg.GetKey("DomainUser");
+                            dDomain = BReg.GetKey("DomainName");
+                            foreach (char c in Globals.base64Decode(BReg.GetKey("DomainPassword")).ToCharArray())
                             {
                                 ss.AppendChar(c);
                             }

@@ -274,7 +274,7 @@ namespace SydaTix
 
                 // The cached image is cast to ImageSource for the header ellipse brush; a failure
                 // here skips the heading text and title as well.
-                Itempic.ImageSource = (ImageSource)ClassGlobals.Globals.getCachedImageExtended(ext, name, false);
+                Itempic.ImageSource = ClassGlobals.Globals.getCachedImageExtended(ext, name, false);
 
                 Itemtext.VerticalAlignment = VerticalAlignment.Center;
                 // Removes empty brackets when there is no extension: name Ann with ext empty gives
