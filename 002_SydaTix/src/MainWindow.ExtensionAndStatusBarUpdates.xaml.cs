@@ -76,10 +76,9 @@ namespace SydaTix
                 // extension object, but reads shared Globals state.
                 Parallel.ForEach(myExt.ExtObjects.AsEnumerable(), new ParallelOptions { MaxDegreeOfParallelism = 8 }, e =>
                 {
-                    string phstring = "";
-                    string cstime = "";
-                    string ist = "";
-                    ist = "";
+                    string phoneDesc = "";
+                    string callTime = "";
+                    string notes = "";
 
                     try
                     {
@@ -87,8 +86,8 @@ namespace SydaTix
                         // being updated while items already running finish.
                         if (Globals.IsClosing)
                             return;
-                        phstring = "";
-                        cstime = "";
+                        phoneDesc = "";
+                        callTime = "";
                         var userStat = Globals.getUserStatus(e.Ext);
                         var objCalls = Globals.getExtensionMainCall(e.Ext);
                         if (objCalls.State != "IDLE")
@@ -97,11 +96,11 @@ namespace SydaTix
                             // than the extension itself, for example "RINGING [301]  : 5551234".
                             if (objCalls.Line != objCalls.Extension)
                             {
-                                phstring = objCalls.State + " [" + objCalls.Line + "]  : " + objCalls.Callerid + Environment.NewLine + objCalls.Calleridname;
+                                phoneDesc = objCalls.State + " [" + objCalls.Line + "]  : " + objCalls.Callerid + Environment.NewLine + objCalls.Calleridname;
                             }
                             else
                             {
-                                phstring = objCalls.State + " : " + objCalls.Callerid + Environment.NewLine + objCalls.Calleridname;
+                                phoneDesc = objCalls.State + " : " + objCalls.Callerid + Environment.NewLine + objCalls.Calleridname;
                             }
                             try
                             {
@@ -112,7 +111,7 @@ namespace SydaTix
                                 // as "4411". Only the call state stays visible.
                                 if (BReg.GetKey("DisableCIDVisibility") == "1" | Globals.DisableCID | Globals.noCIDext.Contains(e.Ext) | Globals.noCIDext.Contains(objCalls.Callerid.Replace(e.Ext, "").Replace("-", "").Replace(" ", "")))
                                 {
-                                    phstring = objCalls.State;
+                                    phoneDesc = objCalls.State;
                                 }
                             }
                             catch (Exception ex)
@@ -121,7 +120,7 @@ namespace SydaTix
 
                             // The call time is truncated to whole seconds by Convert.ToInt32
                             // before it is formatted.
-                            cstime = Globals.timestringconv(Convert.ToInt32(Globals.getCallTimeSeconds(objCalls.Channel)));
+                            callTime = Globals.timestringconv(Convert.ToInt32(Globals.getCallTimeSeconds(objCalls.Channel)));
                         }
 
                         if (istime)
@@ -160,16 +159,16 @@ namespace SydaTix
                             {
                                 if (BReg.GetKey("HideRightClickNotes") == "0")
                                 {
-                                    ist = getNotes(e.Ext) + "\r\n" + getPNotes(e.Ext) + "\r\n(" + Properties.Resources.lblRightClickToEdit + ")";
+                                    notes = getNotes(e.Ext) + "\r\n" + getPNotes(e.Ext) + "\r\n(" + Properties.Resources.lblRightClickToEdit + ")";
                                 }
                                 else
                                 {
-                                    ist = getNotes(e.Ext) + "\r\n" + getPNotes(e.Ext);
+                                    notes = getNotes(e.Ext) + "\r\n" + getPNotes(e.Ext);
                                 }
 
-                                ist = ist.TrimStart('\r');
-                                ist = ist.TrimStart('\n');
-                                ist = ist.Replace("\r\n\r\n", "\r\n");
+                                notes = notes.TrimStart('\r');
+                                notes = notes.TrimStart('\n');
+                                notes = notes.Replace("\r\n\r\n", "\r\n");
                             }
 
                             try
@@ -189,7 +188,7 @@ namespace SydaTix
                         {
                         }
 
-                        e.Notes = ist;
+                        e.Notes = notes;
                         e.Notesicon = getNotesIcon(e.Ext, Globals.smallImages);
                         e.Statusdesc = "Status: " + userStat.Status + "\r\nNotes: " + userStat.Notes + "\r\nReturn: " + userStat.ReturnDate;
 
@@ -280,7 +279,7 @@ namespace SydaTix
                         {
                         }
 
-                        e.Phonedesc = phstring;
+                        e.Phonedesc = phoneDesc;
                         e.Phoneicon = getPhoneIcon(objCalls.State, Globals.smallImages);
 
                         // The offline check runs after the phone, status and background values are
@@ -296,7 +295,7 @@ namespace SydaTix
                                 e.Statusbackground = Globals.grayBrush;
                             }
                         }
-                        e.Time = cstime;
+                        e.Time = callTime;
                     }
                     catch (Exception ex)
                     {
