@@ -15,7 +15,7 @@ namespace SydaTix
     {
         public BNotify(string myTitle, string myMsg)
         {
-            tT = myTitle; tM = myMsg;
+            title = myTitle; message = myMsg;
             InitializeComponent();
       
             // Queued so it runs after the caller has shown the window. Before that there is no
@@ -24,8 +24,8 @@ namespace SydaTix
             {
                 WindowStyle = WindowStyle.None;
                 Background = System.Windows.Media.Brushes.Transparent;
-                NTitle.Text = tT;
-                NMsg.Text = tM;
+                NTitle.Text = title;
+                NMsg.Text = message;
 
                 var r = System.Windows.SystemParameters.WorkArea;
                 // The work-area corner is converted through the window's device transform before
@@ -43,8 +43,8 @@ namespace SydaTix
 
 
         #region Form
-        string tT = "";
-        string tM = "";
+        string title = "";
+        string message = "";
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
 
@@ -67,8 +67,8 @@ namespace SydaTix
                 mtimer.Elapsed += mtimer_Elapsed;
                 dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
 
-                NTitle.Text = tT;
-                NMsg.Text = tM;
+                NTitle.Text = title;
+                NMsg.Text = message;
 
             }
             catch { }

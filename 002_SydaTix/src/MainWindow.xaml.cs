@@ -34,7 +34,6 @@ using Microsoft.Xrm.Sdk.WebServiceClient;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Navigation;
 using SydaTix.ClassGlobals;
-using DR = Blynclight.DeviceResult;
 using System.Windows.Markup;
 using System.DirectoryServices.AccountManagement;
 using System.Diagnostics;
