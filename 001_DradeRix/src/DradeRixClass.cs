@@ -109,14 +109,14 @@ namespace DradeRix
 			IQueryable<Contact> ti = new OrganizationServiceContext(proxy).CreateQuery<Contact>().Where(c => c.Telephone1 == tel);
 
 
-			List<Contact> Conts = ti.Select(c => new Contact() { ContactId = c.ContactId, FirstName = c.FirstName, Telephone1 = c.Telephone1, LastName = c.LastName }).ToList();
+			List<Contact> contacts = ti.Select(c => new Contact() { ContactId = c.ContactId, FirstName = c.FirstName, Telephone1 = c.Telephone1, LastName = c.LastName }).ToList();
 
 			Console.Write("Contacts retrieved, ");
-			// Conts[0] throws when no contact has this Telephone1, and nothing here catches it.
+			// contacts[0] throws when no contact has this Telephone1, and nothing here catches it.
 			// The caller must pass a number that exists.
-			Console.Write(Conts[0].FirstName);
+			Console.Write(contacts[0].FirstName);
 
-			Guid telContact = (Guid)Conts[0].ContactId;
+			Guid telContact = (Guid)contacts[0].ContactId;
 			Guid telUser;
 			var request = new WhoAmIRequest();
 			telUser = ((WhoAmIResponse)proxy.Execute(request)).UserId;
