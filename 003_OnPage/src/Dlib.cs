@@ -1,4 +1,4 @@
-// The project's own helper library DR.Dlib is not in the first commit; this holds the members that the paging window
+// The project's own helper library DR.Dlib: this file holds the members that the paging window
 // and the main program (002, which references this part) call.
 using System;
 using System.Collections.Generic;

@@ -130,16 +130,16 @@ namespace OnPage
 
                 // Builds the message fields as escaped JSON text; the recipient box gives exactly
                 // one recipient.
-                string subj = "\"subject\": \"" + JsonEscape(subjTXT.Text) + "\",";
-                subj += "\"body\": \"" + JsonEscape(msgText.Text) + "\",";
-                subj += "\"priority\": \"" + JsonEscape(cbPriority.SelectedItem.ToString()) + "\",";
-                subj += "\"from\": \"" + JsonEscape(_From) + "\",";
-                subj += "\"recipients\": [\"" + JsonEscape(recipTXT.Text) + "\"]";
+                string messageFields = "\"subject\": \"" + JsonEscape(subjTXT.Text) + "\",";
+                messageFields += "\"body\": \"" + JsonEscape(msgText.Text) + "\",";
+                messageFields += "\"priority\": \"" + JsonEscape(cbPriority.SelectedItem.ToString()) + "\",";
+                messageFields += "\"from\": \"" + JsonEscape(_From) + "\",";
+                messageFields += "\"recipients\": [\"" + JsonEscape(recipTXT.Text) + "\"]";
 
-                string json_wrapped = "{\"token\": \"" + JsonEscape(_Token) + "\", \"message\": {" + subj + "}}";
+                string json_wrapped = "{\"token\": \"" + JsonEscape(_Token) + "\", \"message\": {" + messageFields + "}}";
 
                 // Logs the body with the token masked.
-                Console.WriteLine("{\"token\": \"***\", \"message\": {" + subj + "}}");
+                Console.WriteLine("{\"token\": \"***\", \"message\": {" + messageFields + "}}");
 
                 request.AddParameter("application/json", json_wrapped, ParameterType.RequestBody);
                 IRestResponse response = client.Execute(request);
