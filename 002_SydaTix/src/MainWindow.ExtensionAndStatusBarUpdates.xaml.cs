@@ -46,14 +46,14 @@ namespace SydaTix
 
             Globals.ExtUpdateRunning = true;
 
-            bool istime = false;
+            bool refreshNames = false;
 
             // Names are refreshed from the extension cache only during the first two seconds of a
             // minute, so a name change appears within about a minute without a cache lookup on
             // every pass. Photos are refreshed on every pass regardless.
             if (DateTime.Now.Second < 2)
             {
-                istime = true;
+                refreshNames = true;
             }
 
             try
@@ -123,7 +123,7 @@ namespace SydaTix
                             callTime = Globals.timestringconv(Convert.ToInt32(Globals.getCallTimeSeconds(objCalls.Channel)));
                         }
 
-                        if (istime)
+                        if (refreshNames)
                         {
                             // Extensions listed in dups keep their existing name and are not
                             // overwritten from the cache.
@@ -344,20 +344,20 @@ namespace SydaTix
                         sbDataLive.Update = ii;
                     }
 
-                    BitmapImage ii2;
+                    BitmapImage hybridIcon;
 
                     if (Globals.ConnectionType == "TAPI")
                     {
-                        ii2 = new BitmapImage(new Uri("pack://application:,,,/Images/Status/hybrid-small.png", UriKind.RelativeOrAbsolute));
-                        ii2.Freeze();
-                        sbDataLive.Hybrid = ii2;
+                        hybridIcon = new BitmapImage(new Uri("pack://application:,,,/Images/Status/hybrid-small.png", UriKind.RelativeOrAbsolute));
+                        hybridIcon.Freeze();
+                        sbDataLive.Hybrid = hybridIcon;
                         sbDataLive.Hybridtip = Properties.Resources.lblHybridMode;
                     }
                     else
                     {
-                        ii2 = new BitmapImage(new Uri("pack://application:,,,/Images/Status/socket-small.png", UriKind.RelativeOrAbsolute));
-                        ii2.Freeze();
-                        sbDataLive.Hybrid = ii2;
+                        hybridIcon = new BitmapImage(new Uri("pack://application:,,,/Images/Status/socket-small.png", UriKind.RelativeOrAbsolute));
+                        hybridIcon.Freeze();
+                        sbDataLive.Hybrid = hybridIcon;
                         sbDataLive.Hybridtip = Properties.Resources.lblSocketMode;
                     }
 
@@ -422,9 +422,9 @@ namespace SydaTix
                     {
                         if (Globals.HAFailover)
                         {
-                            var ii7 = new BitmapImage(new Uri("pack://application:,,,/Images/Menus/ha-small.png", UriKind.RelativeOrAbsolute));
-                            ii7.Freeze();
-                            sbDataLive.Failover = ii7;
+                            var failoverIcon = new BitmapImage(new Uri("pack://application:,,,/Images/Menus/ha-small.png", UriKind.RelativeOrAbsolute));
+                            failoverIcon.Freeze();
+                            sbDataLive.Failover = failoverIcon;
                         }
                         else
                         {
@@ -439,9 +439,9 @@ namespace SydaTix
                     {
                         if (Globals.SQLBroken)
                         {
-                            var ii8 = new BitmapImage(new Uri("pack://application:,,,/Images/Menus/sqlbroken-small.png", UriKind.RelativeOrAbsolute));
-                            ii8.Freeze();
-                            sbDataLive.Sqlbroken = ii8;
+                            var sqlBrokenIcon = new BitmapImage(new Uri("pack://application:,,,/Images/Menus/sqlbroken-small.png", UriKind.RelativeOrAbsolute));
+                            sqlBrokenIcon.Freeze();
+                            sbDataLive.Sqlbroken = sqlBrokenIcon;
                         }
                         else
                         {
@@ -456,9 +456,9 @@ namespace SydaTix
                     {
                         if (Globals.SocketBroken)
                         {
-                            var ii9 = new BitmapImage(new Uri("pack://application:,,,/Images/Status/socketbroken-small.png", UriKind.RelativeOrAbsolute));
-                            ii9.Freeze();
-                            sbDataLive.Socketbroken = ii9;
+                            var socketBrokenIcon = new BitmapImage(new Uri("pack://application:,,,/Images/Status/socketbroken-small.png", UriKind.RelativeOrAbsolute));
+                            socketBrokenIcon.Freeze();
+                            sbDataLive.Socketbroken = socketBrokenIcon;
                         }
                         else
                         {

@@ -50,14 +50,14 @@ namespace SydaTix
                     {
                         // The service reply is read as lines and only the first is used; a leading
                         // '+' is stripped from the number before it is sent.
-                        string[] gret = DR.Dlib.GetPageContent("https://reseller.example/bocreseller/GetGEOFromNum.aspx?phone=" + cid.TrimStart(new char[] { '+' })).Split(new char[] { '\n' });
-                        var gr = gret[0];
+                        string[] geoLines = DR.Dlib.GetPageContent("https://reseller.example/bocreseller/GetGEOFromNum.aspx?phone=" + cid.TrimStart(new char[] { '+' })).Split(new char[] { '\n' });
+                        var geoLine = geoLines[0];
 
                         // The first line is expected as "lat,long,location". A short or empty
                         // reply throws here and leaves all three values empty.
-                        location = gr.Split(new char[] { ',' })[2];
-                        lat = gr.Split(new char[] { ',' })[0];
-                        longi = gr.Split(new char[] { ',' })[1];
+                        location = geoLine.Split(new char[] { ',' })[2];
+                        lat = geoLine.Split(new char[] { ',' })[0];
+                        longi = geoLine.Split(new char[] { ',' })[1];
                     }
                     catch { }
 
@@ -74,23 +74,23 @@ namespace SydaTix
                                 // Invariant culture keeps '.' as the decimal separator whatever
                                 // the user's regional settings are.
                                 Location location1 = new Location(Convert.ToDouble (lat, System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble (longi, System.Globalization.CultureInfo.InvariantCulture));
-                                MapPinPoint pwt = new MapPinPoint();
-                                pwt.ImageSource = new BitmapImage(new Uri("pack://application:,,,/Images/glymph-large.png", UriKind.RelativeOrAbsolute));
+                                MapPinPoint pin = new MapPinPoint();
+                                pin.ImageSource = new BitmapImage(new Uri("pack://application:,,,/Images/glymph-large.png", UriKind.RelativeOrAbsolute));
                                 // Each '-' becomes a line break, so "123 - Ann - Paris" shows on
                                 // three lines; a hyphen inside the name or number splits it too.
-                                pwt.Text = cidText.Text.Replace("-", "\r\n");
-                                pwt.Foreground = System.Windows.Media.Brushes.Red;
-                                pwt.FontSize = 8;
-                                pwt.FontWeight = FontWeights.Bold;
-                                pwt.BalloonData = cidText.Text.Replace("-", "\r\n");
+                                pin.Text = cidText.Text.Replace("-", "\r\n");
+                                pin.Foreground = System.Windows.Media.Brushes.Red;
+                                pin.FontSize = 8;
+                                pin.FontWeight = FontWeights.Bold;
+                                pin.BalloonData = cidText.Text.Replace("-", "\r\n");
                                 
-                                MapLayer.SetLocation(pwt, location1);
+                                MapLayer.SetLocation(pin, location1);
                                 // With no upper scale limit the pin stays visible at every zoom
                                 // level.
-                                MapLayer.SetMaxScale(pwt,double.PositiveInfinity);
-                                MapLayer.SetBaseZoomLevel(pwt,10);
+                                MapLayer.SetMaxScale(pin,double.PositiveInfinity);
+                                MapLayer.SetBaseZoomLevel(pin,10);
                                 
-                                iLayer.Items.Add(pwt);
+                                iLayer.Items.Add(pin);
                                 rMap.Center = location1;
                                 rMap.ZoomLevel = 10;
                                 this.Title = location;

@@ -886,8 +886,8 @@ namespace SydaTix
                   // The extension is taken from between the last parentheses of the "Name (Ext)"
                   // item text built in loadext, so brackets inside the name are skipped.
                   string itemText = phonesLB.SelectedItem.ToString();
-                  string[] sparse = Globals.GetStringInBetween("(", ")", itemText.Substring(itemText.LastIndexOf("(")), false, false);
-                  exportToUser(sparse[0]);
+                  string[] extParts = Globals.GetStringInBetween("(", ")", itemText.Substring(itemText.LastIndexOf("(")), false, false);
+                  exportToUser(extParts[0]);
                   MessageBox.Show(this, SydaTix.Properties.Resources.lblCopyComplete);
                }
             }
@@ -910,8 +910,8 @@ namespace SydaTix
             if (MessageBox.Show(this, SydaTix.Properties.Resources.lblCopyAllAB, SydaTix.Properties.Resources.lblConfirm, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                string itemText = phonesLB.SelectedItem.ToString();
-               string[] sparse = Globals.GetStringInBetween("(", ")", itemText.Substring(itemText.LastIndexOf("(")), false, false);
-               exportAllToUser(sparse[0]);
+               string[] extParts = Globals.GetStringInBetween("(", ")", itemText.Substring(itemText.LastIndexOf("(")), false, false);
+               exportAllToUser(extParts[0]);
                MessageBox.Show(this, SydaTix.Properties.Resources.lblCopyComplete);
             }
          }
