@@ -377,16 +377,16 @@ namespace SydaTix
         private bool recExists(string ext)
         {
             extData myrec = new extData();
-            bool ttRet = false;
+            bool found = false;
             try
             {
                 if (myExt.ExtObjects.FirstOrDefault(r => r.Ext == ext) != null)
                 {
-                    ttRet = true;
+                    found = true;
                 }
             }
             catch { }
-            return ttRet;
+            return found;
         }
 
 
@@ -397,7 +397,7 @@ namespace SydaTix
         private System.Windows.Media.Imaging.BitmapImage getPhoneIcon(string status, bool small)
         {
 
-            System.Windows.Media.Imaging.BitmapImage ttRet = null;
+            System.Windows.Media.Imaging.BitmapImage icon = null;
             try
             {
                 // A null status is treated as empty. No case matches it, so the result stays null.
@@ -405,18 +405,18 @@ namespace SydaTix
                 {
                     case "IDLE":
                         {
-                            ttRet = null;
+                            icon = null;
                             break;
                         }
                     case "RING":
                         {
                             if (small)
                             {
-                                ttRet = iconPhoneRingSmall;
+                                icon = iconPhoneRingSmall;
                             }
                             else
                             {
-                                ttRet = iconPhoneRing;
+                                icon = iconPhoneRing;
                             }
                             break;
                         }
@@ -424,11 +424,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconPhoneTalkSmall;
+                                icon = iconPhoneTalkSmall;
                             }
                             else
                             {
-                                ttRet = iconPhoneTalk;
+                                icon = iconPhoneTalk;
                             }
                             break;
                         }
@@ -438,11 +438,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconPhoneIdleSmall;
+                                icon = iconPhoneIdleSmall;
                             }
                             else
                             {
-                                ttRet = iconPhoneIdle;
+                                icon = iconPhoneIdle;
                             }
                             break;
                         }
@@ -450,27 +450,27 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconPhoneHoldSmall;
+                                icon = iconPhoneHoldSmall;
                             }
                             else
                             {
-                                ttRet = iconPhoneHold;
+                                icon = iconPhoneHold;
                             }
                             break;
                         }
                 }
-                // IDLE and any unmatched state leave ttRet null. Freeze then throws, the catch
+                // IDLE and any unmatched state leave icon null. Freeze then throws, the catch
                 // swallows it, and null is returned, so the row shows no phone icon.
-                ttRet.Freeze();
+                icon.Freeze();
             }
             catch { }
-            return ttRet;
+            return icon;
         }
 
         private System.Windows.Media.Imaging.BitmapImage getStatusIcon(string status, bool small)
         {
 
-            System.Windows.Media.Imaging.BitmapImage ttRet = null;
+            System.Windows.Media.Imaging.BitmapImage icon = null;
             try
             {
                 switch (status ?? "")
@@ -479,11 +479,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconStatusAwaySmall;
+                                icon = iconStatusAwaySmall;
                             }
                             else
                             {
-                                ttRet = iconStatusAway;
+                                icon = iconStatusAway;
                             }
                             break;
                         }
@@ -492,11 +492,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconChatAwaySmall;
+                                icon = iconChatAwaySmall;
                             }
                             else
                             {
-                                ttRet = iconChatAway;
+                                icon = iconChatAway;
                             }
                             break;
                         }
@@ -505,11 +505,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconStatusOutSmall;
+                                icon = iconStatusOutSmall;
                             }
                             else
                             {
-                                ttRet = iconStatusOut;
+                                icon = iconStatusOut;
                             }
                             break;
                         }
@@ -518,11 +518,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconStatusPhoneDndSmall;
+                                icon = iconStatusPhoneDndSmall;
                             }
                             else
                             {
-                                ttRet = iconStatusPhoneDnd;
+                                icon = iconStatusPhoneDnd;
                             }
                             break;
                         }
@@ -530,11 +530,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconStatusDndSmall;
+                                icon = iconStatusDndSmall;
                             }
                             else
                             {
-                                ttRet = iconStatusDnd;
+                                icon = iconStatusDnd;
                             }
                             break;
                         }
@@ -544,11 +544,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconStatusDndSmall;
+                                icon = iconStatusDndSmall;
                             }
                             else
                             {
-                                ttRet = iconStatusDnd;
+                                icon = iconStatusDnd;
                             }
                             break;
                         }
@@ -556,11 +556,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconChatDndSmall;
+                                icon = iconChatDndSmall;
                             }
                             else
                             {
-                                ttRet = iconChatDnd;
+                                icon = iconChatDnd;
                             }
                             break;
                         }
@@ -568,11 +568,11 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconStatusPhoneFwdSmall;
+                                icon = iconStatusPhoneFwdSmall;
                             }
                             else
                             {
-                                ttRet = iconStatusPhoneFwd;
+                                icon = iconStatusPhoneFwd;
                             }
                             break;
                         }
@@ -580,21 +580,21 @@ namespace SydaTix
                         {
                             if (small)
                             {
-                                ttRet = iconStatusOnCallSmall;
+                                icon = iconStatusOnCallSmall;
                             }
                             else
                             {
-                                ttRet = iconStatusOnCall;
+                                icon = iconStatusOnCall;
                             }
                             break;
                         }
                 }
                 // An unmatched status, including IN, returns null through the same caught
                 // exception, so no status icon is shown.
-                ttRet.Freeze();
+                icon.Freeze();
             }
             catch { }
-            return ttRet;
+            return icon;
         }
 
         #endregion

@@ -382,7 +382,7 @@ namespace SydaTix {
                                                 // Window creation must run on the UI thread, so it
                                                 // is posted through the dispatcher rather than
                                                 // called from this worker.
-                                                dispatcher.BeginInvoke(new ThreadStart(delegate { ParkForPopup ppp = new ParkForPopup(myp); ppp.Show(); }));
+                                                dispatcher.BeginInvoke(new ThreadStart(delegate { ParkForPopup popup = new ParkForPopup(myp); popup.Show(); }));
                                             }
                                         }
                                     }

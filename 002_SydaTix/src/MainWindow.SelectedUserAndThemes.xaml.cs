@@ -586,16 +586,16 @@ namespace SydaTix
                         // The presence text can arrive with trailing and embedded line breaks. All
                         // of them are removed so that getStatusBrush can match exact words such as
                         // "IN" or "NONE".
-                        var stra = getChatDesc(mySelectedExt.Ext, mySelectedExt.Email, mySelectedExt.Upn).TrimEnd('\r').TrimEnd('\n').TrimEnd('\r').TrimEnd('\n').TrimEnd('\r').TrimEnd('\n');
+                        var availability = getChatDesc(mySelectedExt.Ext, mySelectedExt.Email, mySelectedExt.Upn).TrimEnd('\r').TrimEnd('\n').TrimEnd('\r').TrimEnd('\n').TrimEnd('\r').TrimEnd('\n');
 
-                        stra = stra.Replace("\r\n", "");
-                        stra = stra.Replace("\r", "");
-                        stra = stra.Replace("\n", "");
+                        availability = availability.Replace("\r\n", "");
+                        availability = availability.Replace("\r", "");
+                        availability = availability.Replace("\n", "");
 
-                        stra = stra.Trim();
+                        availability = availability.Trim();
 
-                        selUD.Statusphoto = getStatusBrush(stra);
-                        selUD.Avail = "Availability: " + stra;
+                        selUD.Statusphoto = getStatusBrush(availability);
+                        selUD.Avail = "Availability: " + availability;
                     }
                     catch { }
 
@@ -839,29 +839,29 @@ namespace SydaTix
                 var myGlobal = new List<Globals.cachGlobalAB>();
                 var myGlobalTemp = new List<Globals.cachGlobalAB>();
 
-                foreach (var cag in Globals.cdGlobalAB)
+                foreach (var entry in Globals.cdGlobalAB)
                 {
                     // Contains here is an exact, case-sensitive string match. containsExtGuid
                     // below compares ignoring case and surrounding spaces.
-                    if (fndExtGuids.Contains(cag.Rowguid))
+                    if (fndExtGuids.Contains(entry.Rowguid))
                     {
-                        myGlobalTemp.Add(cag);
+                        myGlobalTemp.Add(entry);
                     }
                 }
 
-                foreach (var cag in myGlobalTemp)
+                foreach (var entry in myGlobalTemp)
                 {
                     try
                     {
-                        myGlobal.Add(new Globals.cachGlobalAB(cag.Rowguid,
-                            cag.Primayphone, cag.Name, cag.Category, cag.Company, cag.Email,
-                            cag.Email2, cag.Address1, cag.Address2, cag.City, cag.State, cag.Zip,
-                            cag.Country, cag.Firstname, cag.Lastname, cag.Title,
-                            cag.Department, cag.Ipphone, cag.Mobile, cag.Home, cag.Pager, cag.Fax,
-                            cag.Manager, cag.Office, cag.Location, cag.Notes,
-                            cag.Custom1, cag.Custom2, cag.Custom3, cag.Custom4, cag.Custom5,
-                            cag.Custom6, cag.Custom7, cag.Custom8, cag.Custom9, cag.Custom10,
-                            Globals.getCachedImageExtended(cag.Primayphone, cag.Name, Globals.smallImages)));
+                        myGlobal.Add(new Globals.cachGlobalAB(entry.Rowguid,
+                            entry.Primayphone, entry.Name, entry.Category, entry.Company, entry.Email,
+                            entry.Email2, entry.Address1, entry.Address2, entry.City, entry.State, entry.Zip,
+                            entry.Country, entry.Firstname, entry.Lastname, entry.Title,
+                            entry.Department, entry.Ipphone, entry.Mobile, entry.Home, entry.Pager, entry.Fax,
+                            entry.Manager, entry.Office, entry.Location, entry.Notes,
+                            entry.Custom1, entry.Custom2, entry.Custom3, entry.Custom4, entry.Custom5,
+                            entry.Custom6, entry.Custom7, entry.Custom8, entry.Custom9, entry.Custom10,
+                            Globals.getCachedImageExtended(entry.Primayphone, entry.Name, Globals.smallImages)));
                     }
                     catch { }
                 }

@@ -486,9 +486,9 @@ namespace SydaTix
 
                 this.myExtGroups.ExtGroups.Clear();
 
-                BitmapImage obiglobal = new BitmapImage(new Uri("pack://application:,,,/Images/Status/global-small.png", UriKind.RelativeOrAbsolute));
+                BitmapImage globalIcon = new BitmapImage(new Uri("pack://application:,,,/Images/Status/global-small.png", UriKind.RelativeOrAbsolute));
                 // Frozen images can be shared by every group row and used across threads.
-                obiglobal.Freeze();
+                globalIcon.Freeze();
 
                 BitmapImage biLocal = new BitmapImage(new Uri("pack://application:,,,/Images/Status/local-small.png", UriKind.RelativeOrAbsolute));
                 biLocal.Freeze();
@@ -560,7 +560,7 @@ namespace SydaTix
                                     {
                                         Description = sqlRead.GetString(0).ToString(),
                                         Etype = "GLOBAL",
-                                        Photo = obiglobal
+                                        Photo = globalIcon
                                     });
                                 }
                             }
@@ -663,16 +663,16 @@ namespace SydaTix
                         if (!String.IsNullOrEmpty(sqlRead.GetString(0)) && !Globals.ExcludedExts.Contains(sqlRead.GetString(0).ToString()) && !Globals.ExcludedObjects.Contains(sqlRead.GetString(0)))
                         {
 
-                            BitmapImage obi = null;
+                            BitmapImage loIcon = null;
 
-                            obi = getLOIcon(sqlRead.GetString(2).ToString());
+                            loIcon = getLOIcon(sqlRead.GetString(2).ToString());
 
                             this.myLO.LObjects.Add(new loData
                             {
                                 Number = sqlRead.GetString(0).ToString(),
                                 Name = sqlRead.GetString(1).ToString(),
                                 Ltype = sqlRead.GetString(2).ToString(),
-                                Photo = obi
+                                Photo = loIcon
 
                             });
 
