@@ -20,13 +20,13 @@ namespace outlookadd
             }
 
             // The keyword match is exact and case-sensitive.
-            if (args[0].ToString() == "CALENDAR")
+            if (args[0] == "CALENDAR")
             {
-                DisplayCalendar(args[1].ToString());
+                DisplayCalendar(args[1]);
                 return;
             }
             
-            AddContact(args[0].ToString(), args[1].ToString());
+            AddContact(args[0], args[1]);
         }
 
         private static void AddContact(string name, string number)
