@@ -98,8 +98,7 @@ namespace TT.Win.SDK.Api
                 var headerValues = response.Headers.Where(p => p.Key == "TT-X-Message-Id").SingleOrDefault();
                 if (headerValues.Value != null && headerValues.Value.Count() > 0)
                 {
-                    var messageIdHeader = headerValues.Value.FirstOrDefault();
-                    return messageIdHeader;
+                    return headerValues.Value.FirstOrDefault();
                 }
                 else
                     throw new Exception("Failed to send the message");
