@@ -84,7 +84,7 @@ namespace SydaTix
                 System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand();
                 cmd.Connection = connection;
                 cmd.CommandText = "select ext as Extension from customphonebook_table where location=@location and localuser=@localuser order by ext";
-                cmd.Parameters.AddWithValue("@location", (object)name ?? "");
+                cmd.Parameters.AddWithValue("@location", name ?? "");
                 // Local groups are scoped to this console's own extension from the registry; the
                 // global query omits this filter and shows every user's rows for the location.
                 cmd.Parameters.AddWithValue("@localuser", (object)ext ?? "");
@@ -119,7 +119,7 @@ namespace SydaTix
                 System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand();
                 cmd.Connection = connection;
                 cmd.CommandText = "select ext as Extension from customphonebook_table where location=@location order by ext";
-                cmd.Parameters.AddWithValue("@location", (object)name ?? "");
+                cmd.Parameters.AddWithValue("@location", name ?? "");
 
                 System.Data.SqlClient.SqlDataAdapter sqladapter = new System.Data.SqlClient.SqlDataAdapter(cmd);
                 System.Data.DataTable messages = new System.Data.DataTable("HGIn");
