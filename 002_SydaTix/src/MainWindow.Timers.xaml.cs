@@ -459,7 +459,7 @@ namespace SydaTix
                         {
                             try
                             {
-                                updateOnNewCall();
+                                lock (_mycallLock) { updateOnNewCall(); }
                             }
                             catch { }
                         });
@@ -504,7 +504,7 @@ namespace SydaTix
                     {
                         try
                         {
-                            updateOnNewCall();
+                            lock (_mycallLock) { updateOnNewCall(); }
                         }
                         catch { }
                     });
@@ -674,7 +674,7 @@ namespace SydaTix
 
             Task.Factory.StartNew(() =>
             {
-                updateOnNewCall();
+                lock (_mycallLock) { updateOnNewCall(); }
             });
 
 
@@ -741,7 +741,8 @@ namespace SydaTix
         /// <summary>
         /// Rebuilds the operator's own calls, drives the desk lights and picks the selected call.
         /// It then syncs the bound MyCallObjects list and refreshes the UI. Any failure stops the
-        /// remaining steps but still allows the UI refresh at the end.
+        /// remaining steps but still allows the UI refresh at the end. Callers hold _mycallLock, so
+        /// only one rebuild runs at a time.
         /// </summary>
         private void updateOnNewCall()
         {
