@@ -64,27 +64,27 @@ namespace SydaTix
                 }
 
                 // The edit is stored as a remove plus an add, both in the in-memory list and in
-                // the table. Because this happens before the insert, a failure after it leaves the
-                // entry missing from both until the insert succeeds.
+                // the table, under the same rowguid. If the insert fails, the entry is missing
+                // from the table until a later save succeeds.
+                if (!Globals.RunSQLScript("delete from globalab_table where rowguid='" + SqlLiteral(gab.Rowguid) + "'", true))
+                { MessageBox.Show(this, Properties.Resources.lblSQLFail); return; }
                 Globals.cdGlobalAB.RemoveAll(a => a.Rowguid == gab.Rowguid);
-                Globals.RunSQLScript("delete from globalab_table where rowguid='" + SqlLiteral(gab.Rowguid) + "'", true);
                 // The cache copy is built from the same box values as the insert below, so the two
                 // stay in step. Its argument order follows the constructor, not the column list of
                 // the insert.
                 Globals.cdGlobalAB.Add(new Globals.cachGlobalAB(gab.Rowguid, txtPrimaryPhone.Text, txtName.Text, newcat, txtCompany.Text, txtEmail1.Text, txtEmail2.Text, txtAddress1.Text, txtAddress2.Text, txtCity.Text, txtState.Text, txtZip.Text, txtCountry.Text, txtFirstName.Text, txtLastName.Text, txtTitle.Text, txtDepartment.Text, txtIPPhone.Text, txtMobile.Text, txtHome.Text, txtPager.Text, txtFax.Text, txtManager.Text, txtOffice.Text, txtLocation.Text, txtNotes.Text, txtCustom1.Text, txtCustom2.Text, txtCustom3.Text, txtCustom4.Text, txtCustom5.Text, txtCustom6.Text, txtCustom7.Text, txtCustom8.Text, txtCustom9.Text, txtCustom10.Text, null));
-                // Every column value goes through SqlLiteral, so any quote still present after the
+                // Every text value goes through SqlLiteral, so any quote still present after the
                 // stripping above is doubled rather than closing the literal. The updated flag is
                 // always written as 1.
-                Globals.RunSQLScript("insert into globalab_table(primaryphone,name,category,company,email,email2,addr1,addr2,city,state,zip,country,firstname,lastname,title,department,ipphone,mobile,home,pager,fax,manager,office,location,notes,custom1,custom2,custom3,custom4,custom5,custom6,custom7,custom8,custom9,custom10,updated) values \r\n                                ('" + SqlLiteral(txtPrimaryPhone.Text) + "','" + SqlLiteral(txtName.Text) + "','" + SqlLiteral(newcat) + "','" + SqlLiteral(txtCompany.Text) + "','" + SqlLiteral(txtEmail1.Text) + "','" + SqlLiteral(txtEmail2.Text) + "','" + SqlLiteral(txtAddress1.Text) + "','" + SqlLiteral(txtAddress2.Text) + "','" + SqlLiteral(txtCity.Text) + "','" + SqlLiteral(txtState.Text) + "','" + SqlLiteral(txtZip.Text) + "','" + SqlLiteral(txtCountry.Text) + "','" + SqlLiteral(txtFirstName.Text) + "','" + SqlLiteral(txtLastName.Text) + "','" + SqlLiteral(txtTitle.Text) + "','" + SqlLiteral(txtDepartment.Text) + "','" + SqlLiteral(txtIPPhone.Text) + "','" + SqlLiteral(txtMobile.Text) + "','" + SqlLiteral(txtHome.Text) + "','" + SqlLiteral(txtPager.Text) + "','" + SqlLiteral(txtFax.Text) + "','" + SqlLiteral(txtManager.Text) + "','" + SqlLiteral(txtOffice.Text) + "','" + SqlLiteral(txtLocation.Text) + "','" + SqlLiteral(txtNotes.Text) + "','" + SqlLiteral(txtCustom1.Text) + "','" + SqlLiteral(txtCustom2.Text) + "','" + SqlLiteral(txtCustom3.Text) + "','" + SqlLiteral(txtCustom4.Text) + "','" + SqlLiteral(txtCustom5.Text) + "','" + SqlLiteral(txtCustom6.Text) + "','" + SqlLiteral(txtCustom7.Text) + "','" + SqlLiteral(txtCustom8.Text) + "','" + SqlLiteral(txtCustom9.Text) + "','" + SqlLiteral(txtCustom10.Text) + "',1)", true);
-                // The window closes only when both scripts ran without throwing. Any exception
-                // above instead keeps the window open.
+                if (!Globals.Execute("insert into globalab_table(rowguid,primaryphone,name,category,company,email,email2,addr1,addr2,city,state,zip,country,firstname,lastname,title,department,ipphone,mobile,home,pager,fax,manager,office,location,notes,custom1,custom2,custom3,custom4,custom5,custom6,custom7,custom8,custom9,custom10,updated) values \r\n                                (@rowguid,'" + SqlLiteral(txtPrimaryPhone.Text) + "','" + SqlLiteral(txtName.Text) + "','" + SqlLiteral(newcat) + "','" + SqlLiteral(txtCompany.Text) + "','" + SqlLiteral(txtEmail1.Text) + "','" + SqlLiteral(txtEmail2.Text) + "','" + SqlLiteral(txtAddress1.Text) + "','" + SqlLiteral(txtAddress2.Text) + "','" + SqlLiteral(txtCity.Text) + "','" + SqlLiteral(txtState.Text) + "','" + SqlLiteral(txtZip.Text) + "','" + SqlLiteral(txtCountry.Text) + "','" + SqlLiteral(txtFirstName.Text) + "','" + SqlLiteral(txtLastName.Text) + "','" + SqlLiteral(txtTitle.Text) + "','" + SqlLiteral(txtDepartment.Text) + "','" + SqlLiteral(txtIPPhone.Text) + "','" + SqlLiteral(txtMobile.Text) + "','" + SqlLiteral(txtHome.Text) + "','" + SqlLiteral(txtPager.Text) + "','" + SqlLiteral(txtFax.Text) + "','" + SqlLiteral(txtManager.Text) + "','" + SqlLiteral(txtOffice.Text) + "','" + SqlLiteral(txtLocation.Text) + "','" + SqlLiteral(txtNotes.Text) + "','" + SqlLiteral(txtCustom1.Text) + "','" + SqlLiteral(txtCustom2.Text) + "','" + SqlLiteral(txtCustom3.Text) + "','" + SqlLiteral(txtCustom4.Text) + "','" + SqlLiteral(txtCustom5.Text) + "','" + SqlLiteral(txtCustom6.Text) + "','" + SqlLiteral(txtCustom7.Text) + "','" + SqlLiteral(txtCustom8.Text) + "','" + SqlLiteral(txtCustom9.Text) + "','" + SqlLiteral(txtCustom10.Text) + "',1)", "@rowguid", gab.Rowguid))
+                { MessageBox.Show(this, Properties.Resources.lblSQLFail); return; }
+                // The window closes only when both scripts succeeded.
                 this.Close();
             }
             catch
             {
-                // Every failure in the save is shown the same way, by turning the New Category box
-                // red. This happens even when the cause was the database and not a missing
-                // category.
+                // An exception in the save, such as a missing category, is shown by turning the
+                // New Category box red.
                 txtNewCategory.Focus();
                 txtNewCategory.Background = Brushes.Red;
             }

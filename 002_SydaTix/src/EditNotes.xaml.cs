@@ -87,10 +87,11 @@ namespace SydaTix
         {
             try
             {
+                bool saved = true;
                 try
                 {
                     string justsaved = "insert into notes_table(ext,notes) values ('" + SqlText(ext) + "','" + SqlText(notesText.Text) + "')";                    
-                    ClassGlobals.Globals.RunSQLScript("delete from notes_table where ext='" + SqlText(ext) + "'", true);
+                    saved = saved && ClassGlobals.Globals.RunSQLScript("delete from notes_table where ext='" + SqlText(ext) + "'", true);
                     try
                     {
                         ClassGlobals.Globals.arrayNotes.RemoveAll(item => item.Ext == ext);
@@ -98,18 +99,18 @@ namespace SydaTix
                     catch { }
                     if (!string.IsNullOrEmpty(notesText.Text))
                     {
-                        ClassGlobals.Globals.RunSQLScript(justsaved, true);
+                        saved = saved && ClassGlobals.Globals.RunSQLScript(justsaved, true);
                     }
                     else
                     {
-                        ClassGlobals.Globals.RunSQLScript("delete from notes_table where ext='" + SqlText(ext) + "'", true);
+                        saved = saved && ClassGlobals.Globals.RunSQLScript("delete from notes_table where ext='" + SqlText(ext) + "'", true);
                     }
                 }
                 catch { }
                 try
                 {
                     string justsaved = "insert into pnotes_table(myext,ext,notes) values ('" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "','" + SqlText(ext) + "','" + SqlText(pnotesText.Text) + "')";
-                    ClassGlobals.Globals.RunSQLScript("delete from pnotes_table where ext='" + SqlText(ext) + "' and myext='" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "'", true);
+                    saved = saved && ClassGlobals.Globals.RunSQLScript("delete from pnotes_table where ext='" + SqlText(ext) + "' and myext='" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "'", true);
                     try
                     {
                         ClassGlobals.Globals.arrayPNotes.RemoveAll(item => item.Ext == ext);
@@ -117,14 +118,15 @@ namespace SydaTix
                     catch { }
                     if (!string.IsNullOrEmpty(pnotesText.Text))
                     {
-                        ClassGlobals.Globals.RunSQLScript(justsaved, true);
+                        saved = saved && ClassGlobals.Globals.RunSQLScript(justsaved, true);
                     }
                     else
                     {
-                        ClassGlobals.Globals.RunSQLScript("delete from pnotes_table where ext='" + SqlText(ext) + "' and myext='" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "'", true);
+                        saved = saved && ClassGlobals.Globals.RunSQLScript("delete from pnotes_table where ext='" + SqlText(ext) + "' and myext='" + SqlText(ClassGlobals.BReg.GetKey("Extension")) + "'", true);
                     }
                 }
                 catch { }
+                if (!saved) { MessageBox.Show(this, Properties.Resources.lblSQLFail); return; }
                 this.Close();
             }
             catch { }

@@ -91,7 +91,7 @@ namespace SydaTix
 
       /// <summary>
       /// Starts a consultation to the number and asks whether to complete it. A held call is taken
-      /// off hold first (waiting up to about 2 seconds for TALK). On TAPI, No hangs up the
+      /// off hold first (waiting up to about 2 seconds for TALK). No hangs up the
       /// consultation and resumes the original call.
       /// </summary>
       void supTransferNumber(Func<Globals.cachGlobalAB, string> number)
@@ -154,6 +154,11 @@ namespace SydaTix
                if (MessageBox.Show(owner, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                {
                   Globals.SocketendsupervisedtransferCall(target, Globals.selectedCall.Channel);
+               }
+               else
+               {
+                  Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                  Globals.SocketunholdCall(Globals.selectedCall.Channel);
                }
             }
          }
@@ -359,7 +364,8 @@ namespace SydaTix
             {
                foreach (Globals.cachGlobalAB item in globalLV.SelectedItems)
                {
-                  Globals.Execute("delete from globalab_table where rowguid=@rowguid", "@rowguid", item.Rowguid);
+                  if (!Globals.Execute("delete from globalab_table where rowguid=@rowguid", "@rowguid", item.Rowguid))
+                  { MessageBox.Show(this, Properties.Resources.lblSQLFail); break; }
                   Globals.cdGlobalAB.RemoveAll(delegate (Globals.cachGlobalAB item2) { return item2.Rowguid == item.Rowguid; });
                }
                loadGABCat();

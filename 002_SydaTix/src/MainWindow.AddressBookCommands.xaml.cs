@@ -211,9 +211,8 @@ namespace SydaTix
 
         /// <summary>
         /// Runs a supervised transfer. It starts the consultation leg, then blocks on a modal
-        /// MessageBox until the operator answers. Yes completes the transfer to the same entry. On
-        /// TAPI, No hangs up the consultation leg and takes the original call off hold. On the
-        /// socket path, No does nothing further here.
+        /// MessageBox until the operator answers. Yes completes the transfer to the same entry.
+        /// No hangs up the consultation leg and takes the original call off hold.
         /// </summary>
         private void SupTransferCallMYABCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
@@ -265,14 +264,17 @@ namespace SydaTix
                 }
                 else
                 {
-                    // Socket path: there is no handling for a No answer, so the consultation leg
-                    // is left as the socket server holds it.
                     if (Globals.selectedCall.State == "TALK")
                     {
                         Globals.SocketstartsupervisedtransferCall(((Globals.cacheAB)myabLV.SelectedItems[0]).Number, Globals.selectedCall.Channel);
                         if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             Globals.SocketendsupervisedtransferCall(((Globals.cacheAB)myabLV.SelectedItems[0]).Number, Globals.selectedCall.Channel);
+                        }
+                        else
+                        {
+                            Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                            Globals.SocketunholdCall(Globals.selectedCall.Channel);
                         }
                     }
                     else if (Globals.selectedCall.State == "HOLD")
@@ -289,6 +291,11 @@ namespace SydaTix
                         if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             Globals.SocketendsupervisedtransferCall(((Globals.cacheAB)myabLV.SelectedItems[0]).Number, Globals.selectedCall.Channel);
+                        }
+                        else
+                        {
+                            Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                            Globals.SocketunholdCall(Globals.selectedCall.Channel);
                         }
                     }
 

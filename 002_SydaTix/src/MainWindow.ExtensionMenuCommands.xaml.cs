@@ -813,12 +813,15 @@ namespace SydaTix
                 {
                     if (mySelectedCall.State == "TALK")
                     {
-                        // The socket path has no cancel branch: answering No leaves the supervised
-                        // transfer as it stands.
                         ClassGlobals.Globals.SocketstartsupervisedtransferCall(mySelectedLO.Number, mySelectedCall.Channel);
                         if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             ClassGlobals.Globals.SocketendsupervisedtransferCall(mySelectedLO.Number, mySelectedCall.Channel);
+                        }
+                        else
+                        {
+                            ClassGlobals.Globals.SockethangupCall(ClassGlobals.Globals.AttendedTransferChannel);
+                            ClassGlobals.Globals.SocketunholdCall(mySelectedCall.Channel);
                         }
                     }
                     else if (mySelectedCall.State == "HOLD")
@@ -839,6 +842,11 @@ namespace SydaTix
                         if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             ClassGlobals.Globals.SocketendsupervisedtransferCall(mySelectedLO.Number, mySelectedCall.Channel);
+                        }
+                        else
+                        {
+                            ClassGlobals.Globals.SockethangupCall(ClassGlobals.Globals.AttendedTransferChannel);
+                            ClassGlobals.Globals.SocketunholdCall(mySelectedCall.Channel);
                         }
                     }
                 }

@@ -73,6 +73,11 @@ namespace SydaTix
                         {
                             ClassGlobals.Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Mobile, ClassGlobals.Globals.selectedCall.Channel);
                         }
+                        else
+                        {
+                            ClassGlobals.Globals.SockethangupCall(ClassGlobals.Globals.AttendedTransferChannel);
+                            ClassGlobals.Globals.SocketunholdCall(ClassGlobals.Globals.selectedCall.Channel);
+                        }
                     }
                     else if (ClassGlobals.Globals.selectedCall.State == "HOLD")
                     {
@@ -84,6 +89,11 @@ namespace SydaTix
                         if (MessageBox.Show(this, SydaTix.Properties.Resources.lblSupTransferQuestion, SydaTix.Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             ClassGlobals.Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Mobile, ClassGlobals.Globals.selectedCall.Channel);
+                        }
+                        else
+                        {
+                            ClassGlobals.Globals.SockethangupCall(ClassGlobals.Globals.AttendedTransferChannel);
+                            ClassGlobals.Globals.SocketunholdCall(ClassGlobals.Globals.selectedCall.Channel);
                         }
                     }
                 }
@@ -153,6 +163,11 @@ namespace SydaTix
                         {
                             ClassGlobals.Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Home, ClassGlobals.Globals.selectedCall.Channel);
                         }
+                        else
+                        {
+                            ClassGlobals.Globals.SockethangupCall(ClassGlobals.Globals.AttendedTransferChannel);
+                            ClassGlobals.Globals.SocketunholdCall(ClassGlobals.Globals.selectedCall.Channel);
+                        }
                     }
                     else if (ClassGlobals.Globals.selectedCall.State == "HOLD")
                     {
@@ -162,6 +177,11 @@ namespace SydaTix
                         if (MessageBox.Show(this, SydaTix.Properties.Resources.lblSupTransferQuestion, SydaTix.Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             ClassGlobals.Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Home, ClassGlobals.Globals.selectedCall.Channel);
+                        }
+                        else
+                        {
+                            ClassGlobals.Globals.SockethangupCall(ClassGlobals.Globals.AttendedTransferChannel);
+                            ClassGlobals.Globals.SocketunholdCall(ClassGlobals.Globals.selectedCall.Channel);
                         }
                     }
                 }
@@ -237,7 +257,8 @@ namespace SydaTix
                     {
                         // Single quotes are doubled so the value stays inside the SQL string
                         // literal. A null Rowguid becomes an empty string.
-                        ClassGlobals.Globals.RunSQLScript("delete from globalab_table where rowguid='" + (item.Rowguid ?? "").Replace("'", "''") + "'", true);
+                        if (!ClassGlobals.Globals.RunSQLScript("delete from globalab_table where rowguid='" + (item.Rowguid ?? "").Replace("'", "''") + "'", true))
+                        { MessageBox.Show(this, SydaTix.Properties.Resources.lblSQLFail); break; }
                         ClassGlobals.Globals.cdGlobalAB.RemoveAll(delegate (ClassGlobals.Globals.cachGlobalAB item2) { return item2.Rowguid == item.Rowguid; });
                     }
                     if (!String.IsNullOrEmpty(searchBox.Text)) { getGlobalSearch(searchBox.Text.Replace("'","")); }

@@ -239,11 +239,13 @@ namespace SydaTix {
                     }
                 } else {
                     // Over the socket link, start and end take only the number and the channel.
-                    // Answering No sends nothing further from this handler.
                     if (Globals.selectedCall.State == "TALK") {
                         Globals.SocketstartsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Primayphone, Globals.selectedCall.Channel);
                         if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes) {
                             Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Primayphone, Globals.selectedCall.Channel);
+                        } else {
+                            Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                            Globals.SocketunholdCall(Globals.selectedCall.Channel);
                         }
                     } else if (Globals.selectedCall.State == "HOLD") {
                         // The socket path also unholds first and then uses the same 2-second poll
@@ -255,6 +257,9 @@ namespace SydaTix {
                         Globals.SocketstartsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Primayphone, Globals.selectedCall.Channel);
                         if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes) {
                             Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Primayphone, Globals.selectedCall.Channel);
+                        } else {
+                            Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                            Globals.SocketunholdCall(Globals.selectedCall.Channel);
                         }
                     }
                 }
@@ -317,6 +322,9 @@ namespace SydaTix {
                         Globals.SocketstartsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Ipphone, Globals.selectedCall.Channel);
                         if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes) {
                             Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Ipphone, Globals.selectedCall.Channel);
+                        } else {
+                            Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                            Globals.SocketunholdCall(Globals.selectedCall.Channel);
                         }
                     } else if (Globals.selectedCall.State == "HOLD") {
                         // Socket unhold followed by the same bounded wait; on timeout the
@@ -328,6 +336,9 @@ namespace SydaTix {
                         Globals.SocketstartsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Ipphone, Globals.selectedCall.Channel);
                         if (MessageBox.Show(this, Properties.Resources.lblSupTransferQuestion, Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes) {
                             Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cachGlobalAB)globalLV.SelectedItems[0]).Ipphone, Globals.selectedCall.Channel);
+                        } else {
+                            Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                            Globals.SocketunholdCall(Globals.selectedCall.Channel);
                         }
                     }
                 }

@@ -126,7 +126,7 @@ namespace SydaTix
 
       /// <summary>
       /// Starts a consultation call to the contact and asks the operator whether to complete it.
-      /// Yes joins the parties. On TAPI, No hangs up the consultation channel and resumes the
+      /// Yes joins the parties. No hangs up the consultation channel and resumes the
       /// original call.
       /// </summary>
       private void SupTransferCallMYABCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -180,6 +180,11 @@ namespace SydaTix
                   {
                      Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cacheAB)myabLV.SelectedItems[0]).Number, Globals.selectedCall.Channel);
                   }
+                  else
+                  {
+                     Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                     Globals.SocketunholdCall(Globals.selectedCall.Channel);
+                  }
                }
                else if (Globals.selectedCall.State == "HOLD")
                {
@@ -192,6 +197,11 @@ namespace SydaTix
                   if (MessageBox.Show(this, SydaTix.Properties.Resources.lblSupTransferQuestion, SydaTix.Properties.Resources.lblSupTransferStarted, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                   {
                      Globals.SocketendsupervisedtransferCall(((ClassGlobals.Globals.cacheAB)myabLV.SelectedItems[0]).Number, Globals.selectedCall.Channel);
+                  }
+                  else
+                  {
+                     Globals.SockethangupCall(Globals.AttendedTransferChannel);
+                     Globals.SocketunholdCall(Globals.selectedCall.Channel);
                   }
                }
             }

@@ -12,7 +12,10 @@ namespace SydaTix;
 public partial class ImportData : Window
 {
     string DataType = "CISCO";
+    string DataTypeEG = "CISCO";
+    string DataTypeGAB = "CSV";
     List<CiscoData> tCiscoData = new List<CiscoData>();
+    List<CiscoData> tCiscoDataEG = new List<CiscoData>();
     List<CSVDataMyAB> tCSVDataMyAB = new List<CSVDataMyAB>();
     List<Globals.cachGlobalAB> tGlobalAB = new List<Globals.cachGlobalAB>();
 
@@ -65,6 +68,7 @@ public partial class ImportData : Window
     }
     private void addMyAB()
     {
+        bool saved = true;
         // Each row gets a new GUID, used both as the cache key and as rowguid in the insert, so
         // the cache and the table refer to the same row.
         Guid g = new Guid();
@@ -79,10 +83,10 @@ public partial class ImportData : Window
                     try
                     {
                         g = Guid.NewGuid();
-                        // The row is added to the cache before the insert runs; if the insert
-                        // throws, the cached row remains and the catch hides the failure.
-                        Globals.cdMyAB.Add(new Globals.cacheAB(i.Phone, i.Name, i.Category, "", i.Notes, g.ToString(), null));
-                        Globals.RunSQLScript("insert into speeddial_table(rowguid,exten,number,category,name,notes,email) values ('" + g.ToString() + "','" + SqlText(BReg.GetKey("Extension")) + "','" + SqlText(i.Phone) + "','" + SqlText(i.Category) + "','" + SqlText(i.Name) + "','" + SqlText(i.Notes) + "','')", true);
+                        // The row is added to the cache only when its insert succeeded.
+                        if (Globals.RunSQLScript("insert into speeddial_table(rowguid,exten,number,category,name,notes,email) values ('" + g.ToString() + "','" + SqlText(BReg.GetKey("Extension")) + "','" + SqlText(i.Phone) + "','" + SqlText(i.Category) + "','" + SqlText(i.Name) + "','" + SqlText(i.Notes) + "','')", true))
+                        { Globals.cdMyAB.Add(new Globals.cacheAB(i.Phone, i.Name, i.Category, "", i.Notes, g.ToString(), null)); }
+                        else { saved = false; }
                     }
                     catch { }
                 }
@@ -95,8 +99,9 @@ public partial class ImportData : Window
                     try
                     {
                         g = Guid.NewGuid();
-                        Globals.cdMyAB.Add(new Globals.cacheAB(i.Phone, i.Name, i.Category, i.Email, i.Notes, g.ToString(), null));
-                        Globals.RunSQLScript("insert into speeddial_table(rowguid,exten,number,category,name,notes,email) values ('" + g.ToString() + "','" + SqlText(BReg.GetKey("Extension")) + "','" + SqlText(i.Phone) + "','" + SqlText(i.Category) + "','" + SqlText(i.Name) + "','" + SqlText(i.Notes) + "','" + SqlText(i.Email) + "')", true);
+                        if (Globals.RunSQLScript("insert into speeddial_table(rowguid,exten,number,category,name,notes,email) values ('" + g.ToString() + "','" + SqlText(BReg.GetKey("Extension")) + "','" + SqlText(i.Phone) + "','" + SqlText(i.Category) + "','" + SqlText(i.Name) + "','" + SqlText(i.Notes) + "','" + SqlText(i.Email) + "')", true))
+                        { Globals.cdMyAB.Add(new Globals.cacheAB(i.Phone, i.Name, i.Category, i.Email, i.Notes, g.ToString(), null)); }
+                        else { saved = false; }
                     }
                     catch { }
                 }
@@ -104,16 +109,16 @@ public partial class ImportData : Window
             }
         }
         catch { }
-        // The success message and Close run even when rows failed, because every failure is caught
-        // above.
-        System.Windows.MessageBox.Show(this, Properties.Resources.lblImportSuccessful);
+        // The window closes either way; the message tells whether every insert succeeded.
+        System.Windows.MessageBox.Show(this, saved ? Properties.Resources.lblImportSuccessful : Properties.Resources.lblSQLFail);
         this.Close();
     }
     private void addEG()
     {
+        bool saved = true;
         try
         {
-            if (DataType == "CISCO")
+            if (DataTypeEG == "CISCO")
             {
                 foreach (CiscoData i in dbEG.Items)
                 {
@@ -124,8 +129,9 @@ public partial class ImportData : Window
                         // loaders for this tab already filter on the same check.
                         if (Globals.isExt(i.Phone))
                         {
-                            Globals.InsertLocalExt(i.Phone, i.Category);
-                            Globals.cdGroup.Add(new Globals.cacheGroup(i.Phone, i.Category, "LOCAL"));
+                            if (Globals.InsertLocalExt(i.Phone, i.Category))
+                            { Globals.cdGroup.Add(new Globals.cacheGroup(i.Phone, i.Category, "LOCAL")); }
+                            else { saved = false; }
                         }
                     }
                     catch { }
@@ -134,26 +140,28 @@ public partial class ImportData : Window
             }
         }
         catch { }
-        System.Windows.MessageBox.Show(this, Properties.Resources.lblImportSuccessful);
+        System.Windows.MessageBox.Show(this, saved ? Properties.Resources.lblImportSuccessful : Properties.Resources.lblSQLFail);
         this.Close();
     }
     private void addGAB()
     {
+        bool saved = true;
         try
         {
-            if (DataType == "CSV")
+            if (DataTypeGAB == "CSV")
             {
                 foreach (Globals.cachGlobalAB i in dbGAB.Items)
                 {
                     try
                     {
-                        // The row object from the grid goes into the cache as is, with its own
-                        // Rowguid.
-                        Globals.cdGlobalAB.Add(i);
                         // The updated column is always written as 1. Fields using Replace("'", "")
                         // lose their quotes, while SqlText fields keep them doubled. A null field
-                        // throws, and that row is skipped after being cached.
-                        Globals.RunSQLScript("insert into globalab_table(rowguid,primaryphone,name,category,company,email,email2,addr1,addr2,city,state,zip,country,firstname,lastname,title,department,ipphone,mobile,home,pager,fax,manager,office,location,notes,custom1,custom2,custom3,custom4,custom5,custom6,custom7,custom8,custom9,custom10,updated) values \r\n                                ('" + SqlText(i.Rowguid) + "','" + i.Primayphone.Replace("'", "") + "','" + i.Name.Replace("'", "") + "','" + i.Category.Replace("'", "") + "','" + i.Company.Replace("'", "") + "','" + SqlText(i.Email) + "','" + SqlText(i.Email2) + "','" + i.Address1.Replace("'", "") + "','" + i.Address2.Replace("'", "") + "','" + i.City.Replace("'", "") + "','" + SqlText(i.State) + "','" + SqlText(i.Zip) + "','" + SqlText(i.Country) + "','" + i.Firstname.Replace("'", "") + "','" + i.Lastname.Replace("'", "") + "','" + i.Title.Replace("'", "") + "','" + i.Department.Replace("'", "") + "','" + SqlText(i.Ipphone) + "','" + SqlText(i.Mobile) + "','" + SqlText(i.Home) + "','" + SqlText(i.Pager) + "','" + SqlText(i.Fax) + "','" + i.Manager.Replace("'", "") + "','" + i.Office.Replace("'", "") + "','" + i.Location.Replace("'", "") + "','" + i.Notes.Replace("'", "") + "','" + i.Custom1.Replace("'", "") + "','" + i.Custom2.Replace("'", "") + "','" + i.Custom3.Replace("'", "") + "','" + i.Custom4.Replace("'", "") + "','" + i.Custom5.Replace("'", "") + "','" + i.Custom6.Replace("'", "") + "','" + i.Custom7.Replace("'", "") + "','" + i.Custom8.Replace("'", "") + "','" + i.Custom9.Replace("'", "") + "','" + i.Custom10.Replace("'", "") + "',1)", true);
+                        // throws, and that row is skipped.
+                        if (Globals.RunSQLScript("insert into globalab_table(rowguid,primaryphone,name,category,company,email,email2,addr1,addr2,city,state,zip,country,firstname,lastname,title,department,ipphone,mobile,home,pager,fax,manager,office,location,notes,custom1,custom2,custom3,custom4,custom5,custom6,custom7,custom8,custom9,custom10,updated) values \r\n                                ('" + SqlText(i.Rowguid) + "','" + i.Primayphone.Replace("'", "") + "','" + i.Name.Replace("'", "") + "','" + i.Category.Replace("'", "") + "','" + i.Company.Replace("'", "") + "','" + SqlText(i.Email) + "','" + SqlText(i.Email2) + "','" + i.Address1.Replace("'", "") + "','" + i.Address2.Replace("'", "") + "','" + i.City.Replace("'", "") + "','" + SqlText(i.State) + "','" + SqlText(i.Zip) + "','" + SqlText(i.Country) + "','" + i.Firstname.Replace("'", "") + "','" + i.Lastname.Replace("'", "") + "','" + i.Title.Replace("'", "") + "','" + i.Department.Replace("'", "") + "','" + SqlText(i.Ipphone) + "','" + SqlText(i.Mobile) + "','" + SqlText(i.Home) + "','" + SqlText(i.Pager) + "','" + SqlText(i.Fax) + "','" + i.Manager.Replace("'", "") + "','" + i.Office.Replace("'", "") + "','" + i.Location.Replace("'", "") + "','" + i.Notes.Replace("'", "") + "','" + i.Custom1.Replace("'", "") + "','" + i.Custom2.Replace("'", "") + "','" + i.Custom3.Replace("'", "") + "','" + i.Custom4.Replace("'", "") + "','" + i.Custom5.Replace("'", "") + "','" + i.Custom6.Replace("'", "") + "','" + i.Custom7.Replace("'", "") + "','" + i.Custom8.Replace("'", "") + "','" + i.Custom9.Replace("'", "") + "','" + i.Custom10.Replace("'", "") + "',1)", true))
+                        // The row object from the grid goes into the cache as is, with its own
+                        // Rowguid.
+                        { Globals.cdGlobalAB.Add(i); }
+                        else { saved = false; }
                     }
                     catch { }
                 }
@@ -161,7 +169,7 @@ public partial class ImportData : Window
             }
         }
         catch { }
-        System.Windows.MessageBox.Show(this, Properties.Resources.lblImportSuccessful);
+        System.Windows.MessageBox.Show(this, saved ? Properties.Resources.lblImportSuccessful : Properties.Resources.lblSQLFail);
         this.Close();
     }
     private void Button_Click(object sender, RoutedEventArgs e)
@@ -172,14 +180,14 @@ public partial class ImportData : Window
             if (b == null) { return; }
             switch (b.Name)
             {
-                // DataType is shared by all tabs and is set by whichever load ran last, so the add
-                // and delete methods on another tab read the last loaded format, not their own.
-                case "xml4Button1": DataType = "CISCO"; load4xmlMyAB(); break;
-                case "xml7Button1": DataType = "CISCO"; load7xmlMyAB(); break;
-                case "csvButton1": DataType = "CSV"; loadCSVMyAB(); break;
-                case "csvButton2": DataType = "CSV"; loadCSVGAB(); break;
-                case "xml4Button2": DataType = "CISCO"; load4xmlEG(); break;
-                case "xml7Button2": DataType = "CISCO"; load7xmlEG(); break;
+                // Each tab has its own format flag. The personal tab's, DataType, is set where its
+                // grid is filled, so a cancelled load leaves it as it was.
+                case "xml4Button1": load4xmlMyAB(); break;
+                case "xml7Button1": load7xmlMyAB(); break;
+                case "csvButton1": loadCSVMyAB(); break;
+                case "csvButton2": DataTypeGAB = "CSV"; loadCSVGAB(); break;
+                case "xml4Button2": DataTypeEG = "CISCO"; load4xmlEG(); break;
+                case "xml7Button2": DataTypeEG = "CISCO"; load7xmlEG(); break;
             }
         }
         catch { }
@@ -238,8 +246,9 @@ public partial class ImportData : Window
                     }
                     catch { }
                 }
+                DataType = "CISCO";
+                dbMyAB.ItemsSource = tCiscoData;
             }
-            dbMyAB.ItemsSource = tCiscoData;
         }
         catch { }
     }
@@ -291,6 +300,7 @@ public partial class ImportData : Window
                     }
                 }
                 catch { }
+                DataType = "CISCO";
                 dbMyAB.ItemsSource = tCiscoData;
             }
         }
@@ -322,6 +332,7 @@ public partial class ImportData : Window
                     }
                     catch { }
                 }
+                DataType = "CSV";
                 dbMyAB.ItemsSource = tCSVDataMyAB;
             }
         }
@@ -380,7 +391,7 @@ public partial class ImportData : Window
             dg.Filter = "Cisco 4x XML File|*.xml";
             if (dg.ShowDialog() == true)
             {
-                tCiscoData = new List<CiscoData>();
+                tCiscoDataEG = new List<CiscoData>();
                 XmlDocument d = new XmlDocument();
                 d.LoadXml(Globals.GetFileContents(dg.FileName));
                 foreach (XmlNode a in d.SelectNodes("/AttendantConsoleUserSettings/SpeedDialGroup"))
@@ -402,7 +413,7 @@ public partial class ImportData : Window
                                 try { phone = b["TelephoneNumber"].InnerText; } catch { phone = ""; }
                                 // Only entries whose number isExt accepts are kept, so the group
                                 // grid shows extensions only.
-                                if (Globals.isExt(phone)) tCiscoData.Add(new CiscoData(category, name, notes, phone));
+                                if (Globals.isExt(phone)) tCiscoDataEG.Add(new CiscoData(category, name, notes, phone));
                             }
                             catch { }
                         }
@@ -410,7 +421,7 @@ public partial class ImportData : Window
                     catch { }
                 }
             }
-            dbEG.ItemsSource = tCiscoData;
+            dbEG.ItemsSource = tCiscoDataEG;
         }
         catch { }
     }
@@ -427,7 +438,7 @@ public partial class ImportData : Window
             dg.Filter = "Cisco 7x XML File|*.xml";
             if (dg.ShowDialog() == true)
             {
-                tCiscoData = new List<CiscoData>();
+                tCiscoDataEG = new List<CiscoData>();
                 XmlDocument d = new XmlDocument();
                 d.LoadXml(Globals.GetFileContents(dg.FileName).Replace("SpeedDialUsers", "AttendantConsoleUserSettings"));
                 try
@@ -449,7 +460,7 @@ public partial class ImportData : Window
                                     try { name = b["N"].InnerText; } catch { name = "None Found"; }
                                     try { notes = b["O"].InnerText; } catch { notes = ""; }
                                     try { phone = b["T"].InnerText; } catch { phone = ""; }
-                                    if (Globals.isExt(phone)) tCiscoData.Add(new CiscoData(category, name, notes, phone));
+                                    if (Globals.isExt(phone)) tCiscoDataEG.Add(new CiscoData(category, name, notes, phone));
                                 }
                                 catch { }
                             }
@@ -458,7 +469,7 @@ public partial class ImportData : Window
                     }
                 }
                 catch { }
-                dbEG.ItemsSource = tCiscoData;
+                dbEG.ItemsSource = tCiscoDataEG;
             }
         }
         catch { }
@@ -469,20 +480,20 @@ public partial class ImportData : Window
         {
             if (dbEG.SelectedItems.Count > 0 && System.Windows.MessageBox.Show(this, Properties.Resources.lblDeleteItemQuestion, Properties.Resources.lblConfirmDelete, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
-                if (DataType == "CISCO")
+                if (DataTypeEG == "CISCO")
                 {
                     foreach (CiscoData a in dbEG.SelectedItems)
                     {
                         try
                         {
-                            if (tCiscoData.Contains(a)) tCiscoData.Remove(a);
+                            if (tCiscoDataEG.Contains(a)) tCiscoDataEG.Remove(a);
                         }
                         catch { }
                     }
                     dbEG.ItemsSource = null;
-                    dbEG.ItemsSource = tCiscoData;
+                    dbEG.ItemsSource = tCiscoDataEG;
                 }
-                if (DataType == "CSV")
+                if (DataTypeEG == "CSV")
                 {
                     foreach (CSVDataMyAB a in dbEG.SelectedItems)
                     {
@@ -519,14 +530,13 @@ public partial class ImportData : Window
                         // the key, so re-importing the same file makes duplicate rows rather than
                         // updates.
                         g = Guid.NewGuid();
-                        // Column 19 of the CSV is passed fifth, ahead of columns 3 to 18, and
-                        // columns 20 to 24 follow column 18, so CSV order and constructor order
-                        // differ. Per the format text, column 19 is Homephone and 17 is Company. A
+                        // Column 17 of the CSV, Company, is passed fifth, ahead of columns 3 to 16
+                        // and 18 to 24, so CSV order and constructor order differ. A
                         // line with fewer than 25 fields throws and is skipped by the catch, so
                         // short rows vanish without notice.
-                        tGlobalAB.Add(new Globals.cachGlobalAB(g.ToString(), a[0].Trim(), a[1].Trim(), a[2].Trim(), a[19].Trim(), a[3].Trim(), a[4].Trim(), a[5].Trim(), a[6].Trim(),
+                        tGlobalAB.Add(new Globals.cachGlobalAB(g.ToString(), a[0].Trim(), a[1].Trim(), a[2].Trim(), a[17].Trim(), a[3].Trim(), a[4].Trim(), a[5].Trim(), a[6].Trim(),
                             a[7].Trim(), a[8].Trim(), a[9].Trim(), a[10].Trim(), a[11].Trim(), a[12].Trim(), a[13].Trim(), a[14].Trim(), a[15].Trim(), a[16].Trim(),
-                            a[17].Trim(), a[18].Trim(), a[20].Trim(), a[21].Trim(), a[22].Trim(), a[23].Trim(), a[24].Trim(), "", "", "", "", "", "", "", "", "", "", null));
+                            a[18].Trim(), a[19].Trim(), a[20].Trim(), a[21].Trim(), a[22].Trim(), a[23].Trim(), a[24].Trim(), "", "", "", "", "", "", "", "", "", "", null));
                     }
                     catch { }
                 }
@@ -541,7 +551,7 @@ public partial class ImportData : Window
         {
             if (dbGAB.SelectedItems.Count > 0 && System.Windows.MessageBox.Show(this, Properties.Resources.lblDeleteItemQuestion, Properties.Resources.lblConfirmDelete, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
-                if (DataType == "CSV")
+                if (DataTypeGAB == "CSV")
                 {
                     foreach (Globals.cachGlobalAB a in dbGAB.SelectedItems)
                     {

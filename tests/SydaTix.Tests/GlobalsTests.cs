@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
+using System.Windows;
 using PhoneServer;
 using SydaTix.ClassGlobals;
 using Xunit;
 
 // Call control through Globals as the windows call it, against the phone server stand-in on this machine.
+[Collection("Globals")]
 public class GlobalsTests : IDisposable
 {
     private readonly PbxServer pbx = new PbxServer();
@@ -68,6 +70,23 @@ public class GlobalsTests : IDisposable
         Assert.Equal("", Globals.AttendedTransferChannel);
         Globals.CallsClass moved = Only();
         Assert.Equal(new[] { channel, "305", "TALK" }, new[] { moved.Channel, moved.Extension, moved.State });
+    }
+
+    [Theory]
+    [InlineData(MessageBoxResult.No, "201")]
+    [InlineData(MessageBoxResult.Yes, "305")]
+    public void SupervisedTransferToAContactLeavesOnlyTheCallerTalking(MessageBoxResult answer, string talkingTo)
+    {
+        Globals.makecall("0201");
+        Globals.SocketanswerCall(Only().Channel);
+        Globals.selectedCall = Only();
+        Globals.AttendedTransferChannel = "";
+        var window = new SydaTix.MainWindow();
+        window.globalLV.SelectedItems.Add(AddressBookTests.Contact("305"));
+        MessageBox.Answer = answer;
+        window.Raise("SupTransferCallGlobalMobileCommandBinding_Executed");
+        Globals.CallsClass call = Only();
+        Assert.Equal(new[] { Globals.selectedCall.Channel, talkingTo, "TALK" }, new[] { call.Channel, call.Extension, call.State });
     }
 
     [Fact]

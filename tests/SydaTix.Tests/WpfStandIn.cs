@@ -29,6 +29,4 @@ namespace System.Windows
     public static class SystemParameters { public static bool IsRemoteSession => false; }
 }
 
-namespace System.Windows.Controls { internal class Namespace { } }
-namespace System.Windows.Threading { internal class Namespace { } }
 namespace Telerik.Windows.Controls { internal class Namespace { } }

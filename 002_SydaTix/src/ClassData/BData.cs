@@ -60,7 +60,7 @@ namespace SydaTix.ClassData
         }
 
         // run sql scripts
-        public static void RunSQLScript(string script, bool logerror)
+        public static bool RunSQLScript(string script, bool logerror)
         {
             SqlConnection RunSQLScriptConn = new SqlConnection(DBConnString);
             try
@@ -77,7 +77,7 @@ namespace SydaTix.ClassData
                 RunSQLScriptConn.Dispose();
                 runner.Dispose();
                 scriptadapter.Dispose();
-                return;
+                return true;
    
             }
             catch (Exception ex)
@@ -89,11 +89,12 @@ namespace SydaTix.ClassData
                 er = er + "Line: " + st.GetFrame(0).GetFileLineNumber().ToString();
                 er = er + "Column: " + st.GetFrame(0).GetFileColumnNumber().ToString();
 
-                // The caller never sees a failure; logerror only decides whether it is reported.
+                // A failure returns false; logerror only decides whether it is also reported.
                 if (logerror == true)
                 {
                     ClassGlobals.BError.report_error(er);
                 }
+                return false;
             }
             finally
             {

@@ -166,7 +166,7 @@ namespace SydaTix.ClassGlobals
 
         public static string getOneSQLValue(string sql) { return Strings(sql).FirstOrDefault() ?? ""; }
 
-        public static void RunSQLScript(string script, bool logerror = true) { BData.RunSQLScript(script, logerror); }
+        public static bool RunSQLScript(string script, bool logerror = true) { return BData.RunSQLScript(script, logerror); }
 
         public static void loadListFromSQL(ref List<string> list, string sql) { list = Strings(sql); }
 
@@ -187,7 +187,7 @@ namespace SydaTix.ClassGlobals
 
         public static void InsertGlobalExt(string ext, string location) { Execute("insert into customphonebook_table(ext, location, locationtype, localuser) values (@e, @l, 'GLOBAL', '')", "@e", ext, "@l", location); }
 
-        public static void InsertLocalExt(string ext, string location) { Execute("insert into customphonebook_table(ext, location, locationtype, localuser) values (@e, @l, 'LOCAL', @u)", "@e", ext, "@l", location, "@u", BReg.GetKey("Extension")); }
+        public static bool InsertLocalExt(string ext, string location) { return Execute("insert into customphonebook_table(ext, location, locationtype, localuser) values (@e, @l, 'LOCAL', @u)", "@e", ext, "@l", location, "@u", BReg.GetKey("Extension")); }
 
         public static void RemoveGlobalExt(string ext, string location) { Execute("delete from customphonebook_table where ext=@e and location=@l and locationtype='GLOBAL'", "@e", ext, "@l", location); }
 
@@ -201,17 +201,19 @@ namespace SydaTix.ClassGlobals
 
         public static void RemoveFromExcluded(string myext, string ext) { Execute("delete from excluded_table where ext=@m and exttoexclude=@e", "@m", myext, "@e", ext); }
 
-        public static void Execute(string sql, params object[] nameValues)
+        public static bool Execute(string sql, params object[] nameValues)
         {
             try
             {
                 using (SqlConnection con = new SqlConnection(BData.DBConnString))
                 using (SqlCommand cmd = Command(sql, con, nameValues))
                     cmd.ExecuteNonQuery();
+                return true;
             }
             catch (Exception ex)
             {
                 BError.report_error("Globals: " + ex.Message);
+                return false;
             }
         }
 
@@ -451,12 +453,12 @@ namespace SydaTix.ClassGlobals
         public static string SocketredirectCall(string dial, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + ExtDialSep(BReg.GetKey("Extension"), dial)); }
         public static string SocketredirectCallToMe(string ext, string channel) { return SendSocket("<BOC><REDIRECTCALL>" + Tag("CHANNEL", channel) + ExtDialSep(ext, BReg.GetKey("Extension"))); }
 
-        /// <summary>Starts a supervised transfer; answers the channel of the new call to dial, which the server replies.</summary>
+        /// <summary>Starts a supervised transfer; answers the channel of the new call to dial, which the server replies, and keeps it in AttendedTransferChannel.</summary>
         public static string SocketstartsupervisedtransferCall(string dial, string channel)
         {
             string reply = SendSocket("<BOC><STARTSUPERVISEDTRANSFER>" + Tag("CHANNEL", channel) + Tag("EXT", BReg.GetKey("Extension")) + Tag("DIAL", dial));
             string[] found = DR.Dlib.GetStringInBetween("<CHANNEL>", "</CHANNEL>", reply);
-            return found.Length > 0 ? found[0] : "";
+            return AttendedTransferChannel = found.Length > 0 ? found[0] : "";
         }
 
         public static string SocketendsupervisedtransferCall(string dial, string channel)
