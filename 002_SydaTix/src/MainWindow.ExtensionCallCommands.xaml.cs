@@ -129,8 +129,7 @@ namespace SydaTix
                 else if (mySelectedCall.State == "TALK")
                 {
                     // The socket call returns the consult leg's channel. Abort, Voicemail, Park
-                    // and ParkFor later hang up that stored channel, so it must be saved here
-                    // before the dialog opens.
+                    // and ParkFor later hang up that stored channel.
                     Globals.AttendedTransferChannel = Globals.SocketstartsupervisedtransferCall(mySelectedExt.Ext, mySelectedCall.Channel);
                     StOption stOption = new StOption(mySelectedExt.Ext);
                     stOption.ShowDialog();

@@ -12,8 +12,8 @@ namespace SydaTix;
 public partial class ImportData : Window
 {
     string DataType = "CISCO";
-    string DataTypeEG = "CISCO";
-    string DataTypeGAB = "CSV";
+    const string DataTypeEG = "CISCO";
+    const string DataTypeGAB = "CSV";
     List<CiscoData> tCiscoData = new List<CiscoData>();
     List<CiscoData> tCiscoDataEG = new List<CiscoData>();
     List<CSVDataMyAB> tCSVDataMyAB = new List<CSVDataMyAB>();
@@ -180,14 +180,14 @@ public partial class ImportData : Window
             if (b == null) { return; }
             switch (b.Name)
             {
-                // Each tab has its own format flag. The personal tab's, DataType, is set where its
+                // Only the personal tab takes two formats. Its flag, DataType, is set where its
                 // grid is filled, so a cancelled load leaves it as it was.
                 case "xml4Button1": load4xmlMyAB(); break;
                 case "xml7Button1": load7xmlMyAB(); break;
                 case "csvButton1": loadCSVMyAB(); break;
-                case "csvButton2": DataTypeGAB = "CSV"; loadCSVGAB(); break;
-                case "xml4Button2": DataTypeEG = "CISCO"; load4xmlEG(); break;
-                case "xml7Button2": DataTypeEG = "CISCO"; load7xmlEG(); break;
+                case "csvButton2": loadCSVGAB(); break;
+                case "xml4Button2": load4xmlEG(); break;
+                case "xml7Button2": load7xmlEG(); break;
             }
         }
         catch { }

@@ -476,7 +476,7 @@ namespace SydaTix.ClassGlobals
         public static void parkcall(string channel, string ext, string myPhone) { SocketparkCall(channel); }
         public static void redirectcall(string channel, string line, string dial) { SocketredirectCall(dial, channel); }
         public static void blindtransfer(string channel, string dial, string ext, string myPhone) { SockettransferCall(dial, channel); logAction("TRANSFER:" + dial, "TRANSFER"); }
-        public static void beginattendedtransfer(string channel, string dial, string ext, string myPhone) { AttendedTransferChannel = SocketstartsupervisedtransferCall(dial, channel); }
+        public static void beginattendedtransfer(string channel, string dial, string ext, string myPhone) { SocketstartsupervisedtransferCall(dial, channel); }
         public static void endattendedtransfer(string channel, string dial, string ext, string myPhone) { SocketendsupervisedtransferCall(dial, channel); AttendedTransferChannel = ""; }
 
         /// <summary>Records a call parked for someone, so the park list can show it.</summary>
